@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+public class BlockColorClearCountObjective : LevelObjective
+{
+	private int requiredClearCount;
+
+	// ORDER DEPENDENT LOGIC TOO
+
+	private readonly bool[] allowedClearTypes;
+
+	private BlockColor color;
+
+	private List<ObjectiveProgressDescription> tempResult = new List<ObjectiveProgressDescription>();
+
+	public BlockColorClearCountObjective(int requiredClearCount, BlockColor color, bool[] allowedClearMethods)
+		: base(LevelObjectiveType.SPECIFIC_COLOR_BLOCK_CLEAR_COUNT)
+	{
+		this.requiredClearCount = requiredClearCount;
+		this.color = color;
+		if (allowedClearMethods == null)
+		{
+			allowedClearTypes = new bool[14];
+			for (int i = 0; i < allowedClearTypes.Length; i++)
+			{
+				allowedClearTypes[i] = true;
+			}
+		}
+		else
+		{
+			allowedClearTypes = allowedClearMethods;
+		}
+	}
+
+	public BlockColorClearCountObjective(int requiredClearCount, int colorOrdinal, bool[] allowedClearMethods)
+		: base(LevelObjectiveType.SPECIFIC_COLOR_BLOCK_CLEAR_COUNT)
+	{
+		this.requiredClearCount = requiredClearCount;
+		if (colorOrdinal >= 0 && colorOrdinal < BlockColor.AllColors.Count)
+		{
+			color = BlockColor.AllColors[colorOrdinal];
+		}
+		if (allowedClearMethods == null)
+		{
+			allowedClearTypes = new bool[14];
+			for (int i = 0; i < allowedClearTypes.Length; i++)
+			{
+				allowedClearTypes[i] = true;
+			}
+		}
+		else
+		{
+			allowedClearTypes = allowedClearMethods;
+		}
+	}
+
+	public int RequiredClearCount
+	{
+		get
+		{
+			if (Game.Instance.GameBoards.Count > 1 && !Game.Instance.GameBoards[0].GameStyles.Contains(GameStyle.Puzzle))
+			{
+				return requiredClearCount * Game.Instance.GameBoards.Count;
+			}
+			return requiredClearCount;
+		}
+	}
+
+	public BlockColor Color
+	{
+		get { return color; }
+	}
+	private int GetBlocksClearedForBoard(GameBoard Board)
+	{
+		int cleared = 0;
+		for (BlockClearingMethod method = BlockClearingMethod.Chain; (int) method < 14; ++method)
+		{
+			if (allowedClearTypes[(int) method] && Board.BlockClearCountsByColorAndMethod.ContainsKey(color) &&
+			    Board.BlockClearCountsByColorAndMethod[color].ContainsKey(method))
+			{
+				cleared += Board.BlockClearCountsByColorAndMethod[color][method];
+			}
+		}
+		return cleared;
+	}
+
+	private int GetTotalBlocksCleared()
+	{
+		int cleared = 0;
+		foreach (GameBoard board in Game.Instance.GameBoards)
+		{
+			cleared += GetBlocksClearedForBoard(board);
+		}
+		return cleared;
+	}
+
+	public override bool IsFulfilled
+	{
+		get { return GetTotalBlocksCleared() >= RequiredClearCount; }
+	}
+
+	public override bool GetIsFulfilledForBoard(GameBoard Board)
+	{
+		return GetBlocksClearedForBoard(Board) >= RequiredClearCount;
+	}
+
+	public override string ObjectiveDescription
+	{
+		get
+		{
+			return Language.Current.GetValue("LevelObjective_Clear") + " " + RequiredClearCount + " " + color.ColorName() + " " +
+			       (RequiredClearCount == 1
+				       ? Language.Current.GetValue("LevelObjective_Block")
+				       : Language.Current.GetValue("LevelObjective_Blocks")) +
+			       LevelObjective.GetProgressStringSuffixForClearMethods(
+				       allowedClearTypes);
+		}
+	}
+
+	public override List<ObjectiveProgressDescription> ProgressDescription
+	{
+		get { return ProgressDescription_Helper(GetTotalBlocksCleared()); }
+	}
+
+	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount)
+	{
+		if (clearedCount > RequiredClearCount)
+		{
+			clearedCount = RequiredClearCount;
+		}
+		if (tempResult.Count == 0)
+		{
+			tempResult.Add(new ObjectiveProgressDescription());
+		}
+		tempResult[0].Text = Language.Current.GetValue("LevelObjective_Cleared") + " " + clearedCount + " " + color.ColorName() + " " +
+		                     (RequiredClearCount == 1
+			                     ? Language.Current.GetValue("LevelObjective_Block")
+			                     : Language.Current.GetValue("LevelObjective_Blocks")) + " " +
+		                     Language.Current.GetValue("LevelObjective_Of") + " " + RequiredClearCount +
+		                     LevelObjective.GetProgressStringSuffixForClearMethods(allowedClearTypes);
+		tempResult[0].IsComplete = clearedCount >= RequiredClearCount;
+		return tempResult;
+	}
+
+	public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
+	{
+		return ProgressDescription_Helper(GetBlocksClearedForBoard(Board));
+	}
+
+	public override void SerializeToStringBuilder(StringBuilder builder)
+	{
+		builder.Append((int) ObjectiveType);
+		builder.Append(";").Append(requiredClearCount);
+		builder.Append(";").Append(color.ColorIndex);
+		bool lacking = true;
+		bool anyExcluded = false;
+		for (int i = 0; i < allowedClearTypes.Length; ++i)
+		{
+			if (!allowedClearTypes[i])
+			{
+				lacking = false;
+			}
+			else
+			{
+				anyExcluded = true;
+			}
+		}
+		if (anyExcluded && !lacking)
+		{
+			builder.Append(";");
+			bool first = true;
+			for (int i = 0; i < allowedClearTypes.Length; ++i)
+			{
+				if (allowedClearTypes[i])
+				{
+					if (first)
+					{
+						first = false;
+					}
+					else
+					{
+						builder.Append(",");
+					}
+					builder.Append(i.ToString());
+				}
+			}
+		}
+	}
+
+	public static BlockColorClearCountObjective DeserializeFromString(string[] dataTokens)
+	{
+		bool[] clearMethods = null;
+		if (dataTokens.Length > 3)
+		{
+			clearMethods = new bool[14];
+			string[] methods = dataTokens[3].Split(new[] {','});
+			foreach (string method in methods)
+			{
+				clearMethods[Convert.ToInt32(method)] = true;
+			}
+		}
+		BlockColorClearCountObjective toReturn = new BlockColorClearCountObjective(Convert.ToInt32(dataTokens[1]),
+			Convert.ToInt32(dataTokens[2]), clearMethods);
+
+		return toReturn;
+	}
+}

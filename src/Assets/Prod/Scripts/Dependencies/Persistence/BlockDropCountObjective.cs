@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+public class BlockDropCountObjective : LevelObjective
+{
+	private int requiredDropCount;
+
+	private List<ObjectiveProgressDescription> tempResult = new List<ObjectiveProgressDescription>();
+
+	public BlockDropCountObjective(int requiredDropCount)
+		: base(LevelObjectiveType.X_BLOCKS_DROPPED)
+	{
+		this.requiredDropCount = requiredDropCount;
+	}
+
+	public int RequiredDropCount
+	{
+		get
+		{
+			if (Game.Instance.GameBoards.Count > 1 && !Game.Instance.GameBoards[0].GameStyles.Contains(GameStyle.Puzzle))
+			{
+				return requiredDropCount * Game.Instance.GameBoards.Count;
+			}
+			return requiredDropCount;
+		}
+	}
+
+	private int GetTotalBlocksCleared()
+	{
+		int cleared = 0;
+		foreach (GameBoard board in Game.Instance.GameBoards)
+		{
+			cleared += board.TotalBlocksDropped;
+		}
+		return cleared;
+	}
+
+	public override bool IsFulfilled
+	{
+		get { return GetTotalBlocksCleared() >= RequiredDropCount; }
+	}
+
+	public override bool GetIsFulfilledForBoard(GameBoard Board)
+	{
+		return Board.TotalBlocksDropped >= RequiredDropCount;
+	}
+
+	public override string ObjectiveDescription
+	{
+		get
+		{
+			return Language.Current.GetValue("LevelObjective_Drop") + " " + RequiredDropCount + " " +
+			       (RequiredDropCount == 1
+				       ? Language.Current.GetValue("LevelObjective_Block")
+				       : Language.Current.GetValue("LevelObjective_Blocks"));
+		}
+	}
+
+	public override List<ObjectiveProgressDescription> ProgressDescription
+	{
+		get { return ProgressDescription_Helper(GetTotalBlocksCleared()); }
+	}
+
+	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount)
+	{
+		if (clearedCount > RequiredDropCount)
+		{
+			clearedCount = RequiredDropCount;
+		}
+		if (tempResult.Count == 0)
+		{
+			tempResult.Add(new ObjectiveProgressDescription());
+		}
+		tempResult[0].Text = clearedCount + " " + Language.Current.GetValue("LevelObjective_Of") + " " + RequiredDropCount + " " +
+		                     (RequiredDropCount == 1
+			                     ? Language.Current.GetValue("LevelObjective_Block")
+			                     : Language.Current.GetValue("LevelObjective_Blocks")) + " " +
+		                     Language.Current.GetValue("LevelObjective_Dropped");
+		tempResult[0].IsComplete = clearedCount >= RequiredDropCount;
+		return tempResult;
+	}
+
+	public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
+	{
+		return ProgressDescription_Helper(Board.TotalBlocksDropped);
+	}
+
+	public override void SerializeToStringBuilder(StringBuilder builder)
+	{
+		builder.Append((int) ObjectiveType);
+		builder.Append(";").Append(requiredDropCount);
+	}
+
+	public static BlockDropCountObjective DeserializeFromString(string[] dataTokens)
+	{
+		BlockDropCountObjective toReturn = new BlockDropCountObjective
+			(Convert.ToInt32(dataTokens[1]));
+
+		return toReturn;
+	}
+}

@@ -1,0 +1,7 @@
+namespace ICSharpCode.SharpZipLib.Core
+{
+    public interface IScanFilter
+    {
+        bool IsMatch(string name);
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using UnityEngine;
+
+
+
+public class NetworkHandling
+{
+    public NetworkHandling()
+    {
+
+    }
+    public static NetworkHandling Instance = new NetworkHandling();
+
+    public void SendGameCommandToBoardHost(GameCommand Command)
+    {
+        if (Command.BoardIndex >= Game.Instance.GameBoards.Count)
+        {
+            return;
+        }
+
+        GameBoard HostBoard = Game.Instance.GameBoards[Command.BoardIndex];
+
+        HostBoard.EnqueueGameCommand(Command);
+    }
+
+
+
+
+    public void SendCycleEnding(GameBoard Board)
+    {
+        int Version = Board.Random.Next();
+        int Version2 = Board.RandomForGeneratingBlocks.Next();
+
+        Board.GameCyclesSinceSync = 0;
+    }
+}
