@@ -1,4 +1,5 @@
 using System;
+using ICSharpCode.SharpZipLib.BZip2;
 using System.IO;
 
 public sealed class BZip2

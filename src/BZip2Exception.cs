@@ -1,4 +1,5 @@
 using System;
+using ICSharpCode.SharpZipLib;
 [Serializable]
 public class BZip2Exception : SharpZipBaseException
 {

@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public delegate void ZenmevelSingleSelectSelectionChangedDelegate<ItemType>(ItemType item);
-public delegate object ZenmevelSingleSelectItemDelegate<ItemType>(ItemType item);
-public delegate void ZenmevelSingleSelectItemMouseoverDelegate<ItemType>(ItemType item);
 public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //we could have this do multiple as well, and just return a list, or array
 {
     //items

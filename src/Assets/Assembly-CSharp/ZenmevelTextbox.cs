@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-public delegate int ZenmevelIntegerForTextboxDelegate(ZenmevelTextbox textbox);
 public class ZenmevelTextbox : AbstractZenmevelControl
 {
     //note: we don't support multiline textboxes right now, because holy crap what a lot of work to do them right

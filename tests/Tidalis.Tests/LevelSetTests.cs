@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class LevelSetTests
+{
+    [Fact]
+    public void LevelSetsListTheirLevelsByDisplayNameInNumericOrder()
+    {
+        GameLevelSet.ResetLevelSetList();
+        foreach (GameLevelSet set in GameLevelSet.LevelSetListFull)
+            set.ResetLevels();
+
+        Assert.Equal(new List<string> { "Brainteaser 2", "Brainteaser 10" }, GameLevelSet.DemoPuzzles.levelDisplayNamesForDisplay);
+        Assert.Equal(new List<string> { "Quiet Garden" }, GameLevelSet.Sampler.levelDisplayNamesForDisplay);
+        Assert.Equal("Sampler 1", GameLevelSet.Sampler.levelDisplayNamesToFilenameMapping["Quiet Garden"]);
+        Assert.True(GameLevelSet.TutorialsBasic.IsTutorial);
+        Assert.Equal(6, GameLevelSet.LevelSetListFull.Count);
+        foreach (GameLevelSet set in GameLevelSet.LevelSetListFull)
+            Assert.NotEmpty(set.levelFileNamesAll);
+    }
+}
