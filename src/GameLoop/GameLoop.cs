@@ -632,7 +632,7 @@ public class GameLoop
 		}
 
 		//check menu
-		if ( Game.Instance.RunStatus == RunStatus.Stopped &&
+		if ( Game.Instance.RunStatus == RunStatus.GameStart &&
 			Game.Instance.CurrentGameBoard == null &&
 			Game.Instance.CurrentTheme == null &&
 			!ZenmevelGUIManager.Instance.GetHasOpenWindow( true, true, true ) &&

@@ -1,7 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUIContent, GUIStyle, GUISkin). Nothing is drawn: controls answer
 // the event the player feeds in (a press and release on the same control clicks it, as in Unity), windows run their
 // function after OnGUI in their front-to-back order, and during Repaint every text, button, toggle, field, slider and
-// window is remembered with its screen rectangle for the player's `screen` command.
+// window (and every picture drawn through GUI) is remembered with its screen rectangle for the player's `screen` command.
 using System;
 using System.Collections.Generic;
 
@@ -174,8 +174,12 @@ namespace UnityEngine
                 Record("box", text, ToScreen(position));
         }
 
-        public static void DrawTexture(Rect position, Texture image) { }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
+        public static void DrawTexture(Rect position, Texture image)
+        {
+            if (image != null)
+                Record("image", "[" + image.name + "]", ToScreen(position));
+        }
+        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { DrawTexture(position, image); }
 
         public static string TextField(Rect position, string text)
         {

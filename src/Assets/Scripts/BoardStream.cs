@@ -176,7 +176,7 @@ public class BoardStream
         BlockMatchType blockMatchesColor = block.GetBlockMatchesColor(this.BlockColor);
 
 	//cores which have emitted colors before may match in a color; should only be first match
-	if ( blockMatchesColor != BlockMatchType.None && (block.CurrentChain == null || block.CurrentChain.ChainColor == block.BlockColor) )
+	if ( blockMatchesColor != BlockMatchType.NoMatch && (block.CurrentChain == null || block.CurrentChain.ChainColor == block.BlockColor) )
 	{
 	    if ( DoesThisCollideWithBlockCenterline(block) && block.EmitStream(Chain, this.BlockColor, false, false, false, blockMatchesColor, this ) )
 	    {

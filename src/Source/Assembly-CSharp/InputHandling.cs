@@ -627,7 +627,7 @@ public class InputHandling
 		}
 		if (ClickType == ClickType.Right)
 		{
-			if (blockAtZenmevelPointSim.Special != BlockSpecial.Normal)
+			if (blockAtZenmevelPointSim.Special != SpecialBlockType.None)
 			{
 				BoardMouse.ClearAfterDrag();
 				return;
@@ -684,7 +684,7 @@ public class InputHandling
 			return;
 		}
 		bool shouldShake = false;
-		if (Block.CanTryEmit(Print_InvalidEmitReason: true))
+		if (Block.CanTryEmit(IsStandardClick: true))
 		{
 			GameCommand gameCommand = GameCommand.Create(GameCommandType.BlockEmission, -1, Block.Board.BoardIndex, Block.Board.GameSessionIndex);
 			gameCommand.FillInt(Block.GameBoardBlockID);
@@ -855,7 +855,7 @@ public class InputHandling
 		}
 		BlockDirection blockDirection = BlockDirection.Length;
 		bool directionSetOnDragBlock = false;
-		if (block != null && blockAtZenmevelPointSim != block && (BoardMouse.MouseDraggingColor == null || block.BlockColor == BoardMouse.MouseDraggingColor || block.BlockColor == null || block.BlockColor.MatchesAll || BoardMouse.MouseDraggingColor.EmitsColorIndex == block.BlockColor.ColorIndex) && block.Special == BlockSpecial.Normal)
+		if (block != null && blockAtZenmevelPointSim != block && (BoardMouse.MouseDraggingColor == null || block.BlockColor == BoardMouse.MouseDraggingColor || block.BlockColor == null || block.BlockColor.MatchesAll || BoardMouse.MouseDraggingColor.EmitsColorIndex == block.BlockColor.ColorIndex) && block.Special == SpecialBlockType.None)
 		{
 			int blockCenterX = block.XSim + 23500;
 			int blockCenterY = block.YSim + 23500;
@@ -1159,7 +1159,7 @@ public class InputHandling
 				{
 					continue;
 				}
-				if (workingDragBlock.Special != BlockSpecial.Normal)
+				if (workingDragBlock.Special != SpecialBlockType.None)
 				{
 					continue;
 				}

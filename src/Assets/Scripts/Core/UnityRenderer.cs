@@ -106,6 +106,9 @@ public class UnityRenderer {
 		return rot;
 	}
 
+    public bool DrawImageFromCenterPossiblyScaledFromBase( GameImage Img, int CenterX, int CenterY, Color DiffuseColor, ShaderType ShaderType ) {
+        return DrawImageFromCenterPossiblyScaledFromBase( Img, CenterX, CenterY, DiffuseColor, ShaderType, 0f );
+    }
     public bool DrawImageFromCenterPossiblyScaledFromBase( GameImage Img, int CenterX, int CenterY, Color DiffuseColor, ShaderType ShaderType, float Rotation ) {
         bool DidScale = false;
         if ( UseRenderScale ) {
@@ -252,7 +255,7 @@ public class UnityRenderer {
         return true;
     }
 
-    public bool DrawImageWithKeyframeAnimation( GameImage Img, int UVX, int UVY, int DrawWidth, int DrawHeight, KeyframeAnimation Animation, float BaseX, float BaseY, Color DiffuseColor, ShaderType ShaderType, int BaseRotation, float BaseScale, bool FlipX, bool FlipY, bool SkipEffectivePositioning, UVUseType UVUseType ) {
+    public bool DrawImageWithKeyframeAnimation( GameImage Img, int UVX, int UVY, int DrawWidth, int DrawHeight, KeyframeAnimation Animation, float BaseX, float BaseY, Color DiffuseColor, ShaderType ShaderType, float BaseRotation, float BaseScale, bool FlipX, bool FlipY, bool SkipEffectivePositioning, UVUseType UVUseType ) {
         if ( Img == null ) return false;
         if ( Animation == null ) return false;
         if ( Img.Texture == null ) return false;

@@ -361,6 +361,7 @@ public enum ShaderType
 
 public enum SpecialBlockGroup
 {
+    NONE = -1,
     Glass = 0, //0
     Stone, //1
     Plastic, //2

@@ -10,6 +10,7 @@ using Zenmevel.Universal;
 /// </summary>
 public class GameDisplay
 {    
+    public static int ScreenBlockSize = Configuration.BlockSizeDisp;
     public static float CircleRotation = 0f;
     public static float CursorReadyScale = 1f;
     public static bool IsCursorReadyScaleIncreasing = true;
@@ -542,7 +543,7 @@ public class GameDisplay
 
         GameTheme.TitleMenu.Render( renderer );
 
-        renderer.DrawImage( this.ZenmevelLogo, this.EffectiveWidth - 200, this.EffectiveHeight - 180, global::ShaderType.Normal );
+        renderer.DrawImage( this.ZenmevelLogo, this.EffectiveWidth - 200, this.EffectiveHeight - 180, global::ShaderType.Normal, 0f, false );
     }
 
     public void ResetHUDButtonStatesForNewBoard()

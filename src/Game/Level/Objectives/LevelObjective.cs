@@ -63,7 +63,7 @@ public abstract class LevelObjective
 		case LevelObjectiveType.SPECIFIC_SPECIAL_BLOCK_CLEAR_COUNT:
 			return new BlockSpecialTypeClearCountObjective(0, 0, null);
 		case LevelObjectiveType.SPECIAL_BLOCK_GROUP_CLEAR_COUNT:
-			return new BlockSpecialGroupClearCountObjective(SpecialBlockGroup.NONE, 0, null);
+			return new BlockSpecialGroupClearCountObjective(0, SpecialBlockGroup.NONE, null);
 		case LevelObjectiveType.SCORE:
 			return new ScoreObjective(0, false, true, true);
 		case LevelObjectiveType.X_CHAINS_OF_GTE_Y_BLOCKS:

@@ -226,7 +226,7 @@ public class ZenmevelGridCell
                     1000, 1000,
                     ForegoundColor, BackgroundColor,
                     GetFont(),
-                    CheckLetterByLetterTimer: false, TextBorderOffset: 1);
+                    IncludeCorners: false, Offset: 1);
             }
             else
             {
@@ -234,7 +234,7 @@ public class ZenmevelGridCell
                     textStartX, textStartY,
                     CellInnerRect.width, CellInnerRect.height,
                     ForegoundColor, BackgroundColor, font,
-                    CheckLetterByLetterTimer: false, TextBorderOffset: 1);
+                    IncludeCorners: false, Offset: 1);
             }
         }
         else if (this.images != null && this.images.Count > 0)

@@ -70,7 +70,7 @@ public class TextboxInputPopup : AbstractZenmevelWindow
 
     protected override void SubclassPreShow()
     {
-        ZenmevelSize textSize = GameDisplay.Instance.renderer.MeasureGUIText(this.Content, 450, FontType.LightNormal);
+        ZenmevelSize textSize = GameDisplay.Instance.renderer.MeasureGUIText(this.Content, 450, FontType.LightNormal, 1);
         this.label.childBounds.width = textSize.Width;
         this.label.childBounds.height = textSize.Height;
         this.label.SetText(this.Content, FontType.LightNormal);

@@ -28,7 +28,7 @@ public class TutorialsMenu : AbstractZenmevelWindow
     {
         FillScreen();
 
-        StaggerControlsFromBottomBottomRight(GameDisplay.Instance.bottomButtonMinY, 600, 130, 45, 15, 200, 60, true);
+        StaggerControlsFromBottomBottomRight(GameDisplay.Instance.bottomButtonMinY, 600, 130, 45, 15, 200, 60, true, false, false);
     }
 
     private void ProcessClick_Basic()

@@ -833,13 +833,13 @@ public class GameBoard {
                     break;
                 case "SpecialWinObjective":
                     LevelObjective WinObjective = LevelObjective.DeserializeFromString(value);
-                    if (WinObjective != null && WinObjective.ObjectiveType == LevelObjectiveType.AndCollection) {
+                    if (WinObjective != null && WinObjective.ObjectiveType == LevelObjectiveType.COLLECTION) {
                         retVal.SpecialWinObjective = (LevelObjectiveCollection)WinObjective;
                     }
                     break;
                 case "SpecialLossObjective":
                     LevelObjective LossObjective = LevelObjective.DeserializeFromString(value);
-                    if (LossObjective != null && LossObjective.ObjectiveType == LevelObjectiveType.AndCollection) {
+                    if (LossObjective != null && LossObjective.ObjectiveType == LevelObjectiveType.COLLECTION) {
                         retVal.SpecialLossObjective = (LevelObjectiveCollection)LossObjective;
                     }
                     break;

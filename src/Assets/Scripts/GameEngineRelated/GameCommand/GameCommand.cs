@@ -108,7 +108,7 @@ public class GameCommand
 							if (candidateBlock.DyingCountRemaining >= 0 ||
 								candidateBlock.CurrentChain != null ||
 								(candidateBlock.BlockColor) != color ||
-								candidateBlock.Special != SpecialBlockGroup.None)
+								candidateBlock.Special != SpecialBlockType.None)
 							{
 								continue;
 							}

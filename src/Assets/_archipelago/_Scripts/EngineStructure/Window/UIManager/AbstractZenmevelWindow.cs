@@ -8,6 +8,7 @@ using System.Runtime.CompilerServices;
 //The root of an ZenmevelWindow, of which there should be exactly one per window created
 public abstract class AbstractZenmevelWindow
 {
+    protected const int GAP = WINDOW_LEFT_PADDING;
     /// ////////////////////////////////////////
     /// This is the part that must be subclassed
     /// ////////////////////////////////////////
