@@ -166,7 +166,7 @@ namespace UnityPlayer
             {
                 if (item.Kind != "label" && item.Kind != "image")
                 {
-                    controls.Add(new ScreenItem { Kind = item.Kind, Text = item.Text, Bounds = item.Bounds });
+                    controls.Add(new ScreenItem { Kind = item.Kind, Text = item.Text, Bounds = item.Bounds, Window = item.Window });
                     continue;
                 }
                 if (item.Text.Trim().Length == 0)
@@ -175,7 +175,7 @@ namespace UnityPlayer
                 int index = texts.FindIndex(t => t.Kind == item.Kind && t.Text == item.Text && Math.Abs(t.Bounds.x - item.Bounds.x) <= 4 && Math.Abs(t.Bounds.y - item.Bounds.y) <= 4);
                 if (index < 0)
                 {
-                    texts.Add(new ScreenItem { Kind = item.Kind, Text = item.Text, Bounds = item.Bounds });
+                    texts.Add(new ScreenItem { Kind = item.Kind, Text = item.Text, Bounds = item.Bounds, Window = item.Window });
                     spreads.Add(new Rect(item.Bounds.x, item.Bounds.y, 0, 0));
                 }
                 else
@@ -194,7 +194,7 @@ namespace UnityPlayer
                 text.Bounds.x = (spreads[i].xMin + spreads[i].xMax) / 2;
                 text.Bounds.y = (spreads[i].yMin + spreads[i].yMax) / 2;
                 Vector2 corner = new Vector2(text.Bounds.x + 2, text.Bounds.y + 2);
-                ScreenItem owner = controls.FindLast(c => (c.Kind == "button" || c.Kind == "toggle") && c.Bounds.Contains(corner));
+                ScreenItem owner = controls.FindLast(c => (c.Kind == "button" || c.Kind == "toggle") && c.Window == text.Window && c.Bounds.Contains(corner));
                 if (owner != null)
                     owner.Text = (owner.Text.Length > 0 ? owner.Text + " " : string.Empty) + text.Text;
                 else

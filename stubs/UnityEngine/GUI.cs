@@ -77,6 +77,7 @@ namespace UnityEngine
         public string Kind;
         public string Text;
         public Rect Bounds;
+        public int Window;
     }
 
     public static class GUI
@@ -103,6 +104,7 @@ namespace UnityEngine
         private static readonly List<PendingWindow> pending = new List<PendingWindow>();
         private static readonly List<int> frontToBack = new List<int>();
         private static Rect? hot;
+        private static int windowsDrawn;
         private static Rect? focusedRect;
         private static string focusedName;
         private static string nextControlName;
@@ -117,7 +119,11 @@ namespace UnityEngine
                 return;
             if (screenRect.xMax < clip.xMin || screenRect.x > clip.xMax || screenRect.yMax < clip.yMin || screenRect.y > clip.yMax)
                 return;
-            Drawn.Add(new ScreenItem { Kind = kind, Text = text ?? string.Empty, Bounds = screenRect });
+            if (Drawn.Count == 0)
+                windowsDrawn = 0;
+            if (kind == "window")
+                windowsDrawn++;
+            Drawn.Add(new ScreenItem { Kind = kind, Text = text ?? string.Empty, Bounds = screenRect, Window = windowsDrawn });
         }
 
         // A press on the control makes it hot; the release on it clicks it.

@@ -26,6 +26,65 @@ public static class Driver
         }
     }
 
+    /// <summary>
+    /// Back to the main menu through the game's own buttons and keys
+    /// </summary>
+    public static void ToMainMenu()
+    {
+        for (int i = 0; i < 8 && !MainMenu.Instance.IsVisible; i++)
+        {
+            if (ConfirmPopup.Instance.IsVisible)
+                Click("Cancel");
+            else if (BeforeLevelPopup.Instance.IsVisible)
+                Click("START");
+            else if (GameOverPopup.Instance.IsVisible)
+                Click("Menu");
+            else if (Screen().Contains(" Back"))
+                Click("Back");
+            else
+            {
+                Player.Key("Escape");
+                Player.Frames(2);
+            }
+        }
+        Assert.True(MainMenu.Instance.IsVisible, Screen());
+    }
+
+    /// <summary>
+    /// Starts a quick game from the main menu with the choices the quick game menu shows
+    /// </summary>
+    public static GameBoard StartQuickGame()
+    {
+        ToMainMenu();
+        Click("Quick Game");
+        Click("Play");
+        Player.Frames(30);
+        return Game.Instance.CurrentGameBoard;
+    }
+
+    /// <summary>
+    /// Starts a board made from these level-file lines (version 3), as a quick game
+    /// </summary>
+    public static GameBoard StartBoard(params string[] Lines)
+    {
+        ToMainMenu();
+        List<string> lines = new List<string>(Lines);
+        lines.Insert(0, "Version:3");
+        GameBoard board = GameBoard.LoadFromLines(0, string.Empty, lines.ToArray(), true);
+        board.IsQuickGame = true;
+        Game.Instance.StartBoards(new List<GameBoard> { board }, GameTheme.InGameThemeList[0]);
+        Player.Frames(2);
+        return board;
+    }
+
+    /// <summary>
+    /// The middle of a board cell on the screen
+    /// </summary>
+    public static void ClickCell(GameBoard Board, int Row, int Column)
+    {
+        Player.Click(Board.LocationX + Column * 47 + 23, Board.LocationY + Row * 47 + 23);
+    }
+
     public static string Screen()
     {
         return string.Join("\n", Player.Screen());
