@@ -164,7 +164,7 @@ namespace UnityEngine
         public static bool Toggle(Rect position, bool value, string text)
         {
             Rect r = ToScreen(position);
-            Record("toggle", (value ? "[x] " : "[ ] ") + text, r);
+            Record("toggle", (value ? "[x]" : "[ ]") + (string.IsNullOrEmpty(text) ? string.Empty : " " + text), r);
             return Click(r) ? !value : value;
         }
         public static bool Toggle(Rect position, bool value, GUIContent content)

@@ -33,12 +33,12 @@ public static class Driver
     {
         for (int i = 0; i < 8 && !MainMenu.Instance.IsVisible; i++)
         {
-            if (ConfirmPopup.Instance.IsVisible)
-                Click("Cancel");
-            else if (BeforeLevelPopup.Instance.IsVisible)
+            if (BeforeLevelPopup.Instance.IsVisible)
                 Click("START");
             else if (GameOverPopup.Instance.IsVisible)
                 Click("Menu");
+            else if (Screen().Contains(" Cancel"))
+                Click("Cancel");
             else if (Screen().Contains(" Back"))
                 Click("Back");
             else
