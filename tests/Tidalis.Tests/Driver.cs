@@ -35,8 +35,6 @@ public static class Driver
         {
             if (BeforeLevelPopup.Instance.IsVisible)
                 Click("START");
-            else if (GameOverPopup.Instance.IsVisible)
-                Click("Menu");
             else if (Screen().Contains(" Cancel"))
                 Click("Cancel");
             else if (Screen().Contains(" Back"))

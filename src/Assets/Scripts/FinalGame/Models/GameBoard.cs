@@ -437,6 +437,13 @@ public class GameBoard {
     // This is meant to count the number of total combos per chain, in case there was more than 1 chain in a combo.
     public void CountChainForClearingObjectives(Chain Chain) {
         TotalChains++;
+        int FullRowsEmptied = 0;
+        for (int Row = 0; Row < this.Height; Row++) {
+            if (Chain.LivingBlocksInChain.FindAll(B => B.ClaimedTile != null && B.Row == Row).Count == this.Width) FullRowsEmptied++;
+        }
+        if (FullRowsEmptied > 0) {
+            LineClearsBySimultaneousLineCount[FullRowsEmptied] = (LineClearsBySimultaneousLineCount.ContainsKey(FullRowsEmptied) ? LineClearsBySimultaneousLineCount[FullRowsEmptied] : 0) + 1;
+        }
 
         if (ChainsByBlockCount.ContainsKey(Chain.BlocksInChainCount)) {
             ChainsByBlockCount[Chain.BlocksInChainCount]++;
@@ -1351,12 +1358,12 @@ public class GameBoard {
         if (this.BoardPath != string.Empty) {
             GameLevelSet Folder = GameLevelSet.LevelSetDictionary[this.LevelFolderName];
             bool FoundIt = false;
-            foreach (var Level in Folder.levelDisplayNamesAll) {
+            foreach (var Level in Folder.levelDisplayNamesForDisplay) {
                 if (FoundIt) {
-                    this.NextBoardPath = Level;
+                    this.NextBoardPath = Folder.levelDisplayNamesToFilenameMapping[Level];
                     break;
                 }
-                if (Level == this.FileName) {
+                if (Folder.levelDisplayNamesToFilenameMapping[Level] == this.FileName) {
                     FoundIt = true;
                 }
             }
