@@ -87,7 +87,7 @@ namespace UnityPlayer
 
         public void Frames(int count)
         {
-            for (int i = 0; i < count && !HasQuit; i++)
+            for (int i = 0; i < count; i++)
                 Frame();
         }
 
@@ -133,8 +133,11 @@ namespace UnityPlayer
 
         public void Hold(string name)
         {
-            Input.Press(ParseKey(name));
-            Frame();
+            KeyCode key = ParseKey(name);
+            Input.Press(key);
+            if (key == KeyCode.Backspace)
+                GUI.TypedText = "\b";
+            Frame(new Event { type = EventType.KeyDown });
         }
 
         public void Release(string name)
@@ -142,10 +145,16 @@ namespace UnityPlayer
             Input.Release(ParseKey(name));
         }
 
+        /// <summary>
+        /// Types into the focused text field, a character a frame
+        /// </summary>
         public void Type(string text)
         {
-            GUI.TypedText = text;
-            Frame(new Event { type = EventType.KeyDown });
+            foreach (char character in text)
+            {
+                GUI.TypedText = character.ToString();
+                Frame(new Event { type = EventType.KeyDown });
+            }
         }
 
         private static KeyCode ParseKey(string name)

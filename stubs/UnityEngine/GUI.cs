@@ -202,7 +202,7 @@ namespace UnityEngine
             bool focused = focusedRect == r || (name != null && name == focusedName);
             if (focused && e.type == EventType.KeyDown && TypedText.Length > 0)
             {
-                text += TypedText;
+                text = TypedText == "\b" ? text.Substring(0, Math.Max(0, text.Length - 1)) : text + TypedText;
                 TypedText = string.Empty;
                 e.Use();
             }

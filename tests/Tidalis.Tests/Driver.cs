@@ -35,6 +35,8 @@ public static class Driver
         {
             if (BeforeLevelPopup.Instance.IsVisible)
                 Click("START");
+            else if (Screen().Contains(" Close"))
+                Click("Close");
             else if (Screen().Contains(" Cancel"))
                 Click("Cancel");
             else if (Screen().Contains(" Back"))
@@ -45,7 +47,7 @@ public static class Driver
                 Player.Frames(2);
             }
         }
-        Assert.True(MainMenu.Instance.IsVisible, Screen());
+        Assert.True(MainMenu.Instance.IsVisible, Game.Instance.GameSettings.Bindings.Bindings[KeyBind.Escape].KeyboardKey + " " + Game.Instance.RunStatus + " " + string.Join(",", ZenmevelGUIManager.Instance.AllWindows.FindAll(w => w.IsVisible).ConvertAll(w => w.GetType().Name)) + "\n" + Screen());
     }
 
     /// <summary>
@@ -89,14 +91,16 @@ public static class Driver
     }
 
     /// <summary>
-    /// Clicks the middle of the first button, toggle or field whose text contains this
+    /// Clicks the middle of the first button, toggle or field that reads this, or else whose text contains it
     /// </summary>
     public static void Click(string Text)
     {
-        foreach (string line in Player.Screen())
+        List<string> lines = Player.Screen().FindAll(line => line.EndsWith(" " + Text));
+        lines.AddRange(Player.Screen());
+        foreach (string line in lines)
         {
             string[] parts = line.Split(' ', 4);
-            if (parts.Length < 4 || parts[0] == "label" || parts[0] == "window" || !parts[3].Contains(Text))
+            if (parts.Length < 4 || parts[0] == "label" || parts[0] == "window" || !parts[3].Contains(Text.Trim()))
                 continue;
             string[] xy = parts[1].Split(',');
             string[] size = parts[2].Split('x');

@@ -53,6 +53,8 @@ public class MainCameraLogic : MonoBehaviour
         Language.Initialize("English");
         Game.Instance.GameSettings = new GameSettings();
         GameSoundObject.Initialize();
+        foreach (Object clip in Resources.LoadAll("Sounds", typeof(AudioClip)))
+            AddSound(clip.name);
         for (int color = 0; color <= BlockColor.STANDARD_COLOR_COUNT; color++)
         {
             for (int i = 2; i <= 20; i++)

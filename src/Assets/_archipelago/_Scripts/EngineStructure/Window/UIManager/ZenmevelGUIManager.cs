@@ -46,7 +46,7 @@ public class ZenmevelGUIManager
     }
 
     /// <summary>
-    /// Hides every window; the menu window that was open is remembered as the last shown one
+    /// Hides every window; the menu window that was open (not a popup) is remembered as the last shown one
     /// </summary>
     public void HideAllWindows()
     {
@@ -54,7 +54,7 @@ public class ZenmevelGUIManager
         {
             if (!window.IsVisible)
                 continue;
-            if (!window.IsPaletteStyleWindow && window.CountsAsMainMenuWindow)
+            if (!window.IsPaletteStyleWindow && window.CountsAsMainMenuWindow && !window.IsPopupAndShouldPreventOtherInput)
                 this.LastShownWindow = window;
             window.IsVisible = false;
         }
@@ -171,11 +171,12 @@ public class ZenmevelGUIManager
             if (window.IsVisible && window.NeedsPreShow)
                 window.PreShow();
         }
-        foreach (AbstractZenmevelWindow window in this.AllWindows.ToArray())
-        {
-            if (window.IsVisible)
-                window.Render(mouse);
-        }
+        //each window sends itself to the back as it renders, so the first rendered stays in front: popups first
+        List<AbstractZenmevelWindow> shown = this.AllWindows.FindAll(window => window.IsVisible);
+        foreach (AbstractZenmevelWindow window in shown.FindAll(window => window.IsPopupAndShouldPreventOtherInput))
+            window.Render(mouse);
+        foreach (AbstractZenmevelWindow window in shown.FindAll(window => !window.IsPopupAndShouldPreventOtherInput))
+            window.Render(mouse);
 
         GameDisplay display = GameDisplay.Instance;
         Rect screen = new Rect(display.EffectiveLeft, display.EffectiveTop, display.EffectiveWidth, display.EffectiveHeight);
