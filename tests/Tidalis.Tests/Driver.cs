@@ -51,11 +51,16 @@ public static class Driver
     }
 
     /// <summary>
-    /// Starts a quick game from the main menu with the choices the quick game menu shows
+    /// Starts a quick game from the main menu with the quick game menu's first choices: one board, four minutes
     /// </summary>
     public static GameBoard StartQuickGame()
     {
         ToMainMenu();
+        GameSettings settings = Game.Instance.GameSettings;
+        settings.LastSelectedPlayerRelationship = PlayerRelationship.Normal;
+        settings.LastSelectedActionDifficulty = 1;
+        settings.LastSelectedTimeLimit = 4;
+        settings.LastSelectedGameStyles.Clear();
         Click("Quick Game");
         Click("Play");
         Player.Frames(30);
