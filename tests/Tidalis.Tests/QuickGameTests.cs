@@ -62,7 +62,13 @@ public class QuickGameTests
         Driver.Player.Drag(board.LocationX + first.X * 47 + 23, board.LocationY + first.Y * 47 + 23, board.LocationX + last.X * 47 + 23, board.LocationY + last.Y * 47 + 23);
         BlockDirection aim = Game.Instance.GetBlockAtRowCol(board, first.Y, first.X).Direction;
         Assert.Contains(aim, first.Y == last.Y ? new[] { BlockDirection.Right, BlockDirection.LeftRight } : new[] { BlockDirection.Down, BlockDirection.UpDown });
-        Driver.ClickCell(board, first.Y, first.X);
+        // a block landing elsewhere may be firing: the click waits for the board to be still
+        for (int tries = 0; tries < 10 && board.NumberOfMoves == 0; tries++)
+        {
+            while (board.Streams.Count > 0)
+                Driver.Player.Frames(1);
+            Driver.ClickCell(board, first.Y, first.X);
+        }
         Driver.Player.Frames(150);
 
         Assert.True(board.TotalChains >= 1);
