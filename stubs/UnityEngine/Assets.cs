@@ -27,7 +27,6 @@ namespace UnityEngine
 
     public enum TextureWrapMode
     {
-        Repeat = 0,
         Clamp = 1
     }
 

@@ -51,7 +51,6 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        English = 10
     }
 
     public static class Application
