@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 using GamePlayer = UnityPlayer.Player;
 
@@ -114,5 +115,22 @@ public static class Driver
             return;
         }
         throw new Exception("No control reads '" + Text + "' on the screen:\n" + Screen());
+    }
+
+    // what the game prints while the action runs: sounds, URLs, the screen and the end
+    public static string Printed(Action Action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter printed = new StringWriter();
+        Console.SetOut(printed);
+        try
+        {
+            Action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return printed.ToString();
     }
 }

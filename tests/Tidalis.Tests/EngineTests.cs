@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Threading;
 using Xunit;
 
@@ -52,19 +51,11 @@ public class EngineTests
 
     private static string Played(string Sound)
     {
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try
+        return Driver.Printed(() =>
         {
             Game.Instance.PlaySound(Sound);
             Driver.Player.Frames(1);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return printed.ToString();
+        });
     }
 
     [Fact]

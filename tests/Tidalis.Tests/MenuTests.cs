@@ -1,27 +1,9 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class MenuTests
 {
-    // what the game prints while the action runs: sounds, URLs, the screen and the end
-    private static string Printed(Action Action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try
-        {
-            Action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return printed.ToString();
-    }
-
     private static void OpenSettings()
     {
         Driver.ToMainMenu();
@@ -36,11 +18,11 @@ public class MenuTests
         bool dragAcross = Game.Instance.GameSettings.AllowDragAcrossAnyColors;
         System.Threading.Thread.Sleep(600);
         Driver.Player.Frames(20);
-        string sounds = Printed(() => Driver.Player.Click(255, 354));
+        string sounds = Driver.Printed(() => Driver.Player.Click(255, 354));
         Assert.Contains("Sound: FlipperBig volume 0.50", sounds);
         Driver.Click("Drag across every color");
 
-        string printed = Printed(() => Driver.Click("Save"));
+        string printed = Driver.Printed(() => Driver.Click("Save"));
 
         Assert.Equal(50, Game.Instance.GameSettings.SoundVolume);
         Assert.Equal(!dragAcross, Game.Instance.GameSettings.AllowDragAcrossAnyColors);
@@ -166,7 +148,7 @@ public class MenuTests
         Assert.True(IWantMorePopup.Instance.IsVisible);
         Assert.Contains("[IWantMore]", Driver.Screen());
 
-        string printed = Printed(() => Driver.Click("Get the full game"));
+        string printed = Driver.Printed(() => Driver.Click("Get the full game"));
         Assert.Contains("OpenURL: " + Startup.VendorURL, printed);
 
         if (!MainMenu.Instance.IsVisible)
@@ -186,7 +168,7 @@ public class MenuTests
 
         InputHandling.Instance.btnQuit_MouseDown();
         Driver.Player.Frames(2);
-        string printed = Printed(() => Driver.Click("OK"));
+        string printed = Driver.Printed(() => Driver.Click("OK"));
 
         Assert.Contains("Quit", printed);
         Assert.True(Driver.Player.HasQuit);
