@@ -48,7 +48,7 @@ public static class Driver
                 Player.Frames(2);
             }
         }
-        Assert.True(MainMenu.Instance.IsVisible, Game.Instance.GameSettings.Bindings.Bindings[KeyBind.Escape].KeyboardKey + " " + Game.Instance.RunStatus + " " + string.Join(",", ZenmevelGUIManager.Instance.AllWindows.FindAll(w => w.IsVisible).ConvertAll(w => w.GetType().Name)) + "\n" + Screen());
+        Assert.True(MainMenu.Instance.IsVisible, Game.Instance.RunStatus + " " + string.Join(",", ZenmevelGUIManager.Instance.AllWindows.FindAll(w => w.IsVisible).ConvertAll(w => w.GetType().Name)) + "\n" + Screen());
     }
 
     /// <summary>
