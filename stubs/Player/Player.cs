@@ -228,7 +228,6 @@ namespace UnityPlayer
             switch (parts[0].ToLowerInvariant())
             {
                 case "":
-                case "#":
                     break;
                 case "frames": Frames(int.Parse(parts[1])); break;
                 case "click": Click(int.Parse(parts[1]), int.Parse(parts[2])); break;

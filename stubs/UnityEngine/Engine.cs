@@ -2,7 +2,6 @@
 // logging, the camera, game objects and audio. Nothing is shown or heard: AudioSource.PlayOneShot,
 // Application.OpenURL/Quit and Debug.Log print one line each.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -89,17 +88,13 @@ namespace UnityEngine
 
     public class GameObject : Object
     {
-        private readonly List<Component> components = new List<Component>();
-
         public GameObject(string name) { this.name = name; }
 
         public Transform transform { get; } = new Transform();
 
         public T AddComponent<T>() where T : Component, new()
         {
-            T component = new T { name = name, transform = transform };
-            components.Add(component);
-            return component;
+            return new T { name = name, transform = transform };
         }
     }
 

@@ -271,17 +271,13 @@ public class Game
 
     #region Sounds
     /// <summary>
-    /// Plays Resources/Sounds/(SoundName)
+    /// Plays Resources/Sounds/(SoundName), one of the sound groups made at start-up
     /// </summary>
     public void PlaySound(string SoundName)
     {
         GameSoundGroup group;
-        if (!this.Sounds.TryGetValue(SoundName, out group))
-        {
-            group = new GameSoundGroup(SoundName);
-            this.Sounds[SoundName] = group;
-        }
-        group.Play();
+        if (this.Sounds.TryGetValue(SoundName, out group))
+            group.Play();
     }
     #endregion
 }
