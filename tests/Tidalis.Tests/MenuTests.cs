@@ -160,14 +160,13 @@ public class MenuTests
     public void QuitAsksFirstThenEndsTheProgram()
     {
         Driver.ToMainMenu();
-        InputHandling.Instance.btnQuit_MouseDown();
-        Driver.Player.Frames(2);
+        Driver.Click("Quit");
         Assert.Contains("Do you really want to leave the game?", Driver.Screen());
         Driver.Click("Cancel");
         Assert.False(Driver.Player.HasQuit);
+        Assert.True(MainMenu.Instance.IsVisible);
 
-        InputHandling.Instance.btnQuit_MouseDown();
-        Driver.Player.Frames(2);
+        Driver.Click("Quit");
         string printed = Driver.Printed(() => Driver.Click("OK"));
 
         Assert.Contains("Quit", printed);

@@ -22,7 +22,7 @@ public class StartTests
             player.WaitForExit();
 
             List<string> lines = new List<string>(screen.Split('\n'));
-            foreach (string button in new[] { "Quick Game", "Levels", "Tutorials", "Settings", "1 Player", "I want more" })
+            foreach (string button in new[] { "Quick Game", "Levels", "Tutorials", "Settings", "1 Player", "I want more", "Quit" })
                 Assert.Contains(lines, line => line.StartsWith("button ") && line.EndsWith(" " + button));
             Assert.DoesNotContain("MISSING", screen);
         }

@@ -55,6 +55,7 @@ public class GameDisplay
     public ZenmevelButton btnSettings = null;
     public ZenmevelButton btnIWantMore = null;
     public ZenmevelButton btnNumberOfPlayers = null;
+    public ZenmevelButton btnQuit = null;
 
     //Right side of the gameboard
     public ZenmevelCustomButton[] btnFastForwards = null;
@@ -1435,6 +1436,22 @@ public class GameDisplay
             this.bottomButtons.Add( this.btnIWantMore );
         }
         this.btnIWantMore.IsVisible = this.btnSettings.IsVisible;
+        if ( this.btnQuit == null )
+        {
+            this.btnQuit = new ZenmevelButton();
+            this.btnQuit.FontType = FontType.BlackSemiSmall;
+            this.btnQuit.DoesFontIncludeCorners = true;
+            this.btnQuit.FontBorderOffset = 2;
+            this.btnQuit.TextOffset.Y = 2;
+            this.btnQuit.TextBorderColor = ColorMath.RoyalBlue;
+            this.btnQuit.Style = MainCameraLogic.Instance.CurrentSkin.customStyles[STYLE_FREESTANDING_SMALL_BUTTON];
+            this.btnQuit.childBounds = new Rect( 5, 0, 134, 44 );
+            this.btnQuit.SetText( Language.Current.GetValue( "MainMenuQuit" ) );
+            this.btnQuit.SetClickDelegate( new ZenmevelButtonClickDelegate( InputHandling.Instance.btnQuit_MouseDown ) );
+            ZenmevelGUIManager.Instance.FloatingControls.Add( btnQuit );
+            this.bottomButtons.Add( this.btnQuit );
+        }
+        this.btnQuit.IsVisible = this.btnSettings.IsVisible;
 
         this.bottomButtonMinY = Mathf.RoundToInt( y - this.btnSettings.childBounds.height );
         float bottomButtonCurX = 5;
