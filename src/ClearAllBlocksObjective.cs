@@ -78,7 +78,7 @@ public class ClearAllBlocksObjective : LevelObjective
     /// </summary>
     public override bool GetIsFulfilledForBoard(GameBoard Board)
     {
-        return GetOperatorResult(Board.Blocks.Count, this.RequiredNumberRemaining, this.AllowLessThan, this.AllowEqualTo, this.AllowGreaterThan);
+        return GetOperatorResult(Board.Blocks.FindAll(item => item.SpecialData == null || !item.SpecialData.IsWall).Count, this.RequiredNumberRemaining, this.AllowLessThan, this.AllowEqualTo, this.AllowGreaterThan);
     }
 
     /// <summary>
@@ -162,7 +162,9 @@ public class ClearAllBlocksObjective : LevelObjective
     }
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return this.ProgressDescription;
+        List<ObjectiveProgressDescription> result = this.ProgressDescription;
+        result[0].IsComplete = this.GetIsFulfilledForBoard(Board);
+        return result;
     }
 
     /// <summary>

@@ -189,7 +189,9 @@ public class ClearAllBlocksOfSpeciaGroupObjective : LevelObjective
     }
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return this.ProgressDescription;
+        List<ObjectiveProgressDescription> result = this.ProgressDescription;
+        result[0].IsComplete = this.GetIsFulfilledForBoard(Board);
+        return result;
     }
 
     /// <summary>

@@ -96,7 +96,7 @@ public class CombosOfBlockCountObjective : LevelObjective
     /// </summary>
     public override bool GetIsFulfilledForBoard(GameBoard Board)
     {
-        return this.GetEligibleItemsForBoard(Board) >= this.RequiredComboCount;
+        return this.GetEligibleItemsForBoard(Board) >= this.requiredComboCount;
     }
 
     /// <summary>
@@ -119,30 +119,30 @@ public class CombosOfBlockCountObjective : LevelObjective
     private List<ObjectiveProgressDescription> tempResult = new List<ObjectiveProgressDescription>();
     public override List<ObjectiveProgressDescription> ProgressDescription
     {
-        get { return this.ProgressDescription_Helper(this.GetCountOfEligibleItems()); }
+        get { return this.ProgressDescription_Helper(this.GetCountOfEligibleItems(), this.RequiredComboCount); }
     }
-    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current)
+    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current, int required)
     {
-        if (current > this.RequiredComboCount)
-            current = this.RequiredComboCount;
+        if (current > required)
+            current = required;
 
         if (this.tempResult.Count == 0)
             this.tempResult.Add(new ObjectiveProgressDescription());
 
         this.tempResult[0].Text = current.ToString() + " "
             + Language.Current.GetValue("LevelObjective_Of") + " "
-            + this.RequiredComboCount + " "
-            + (this.RequiredComboCount == 1 ? Language.Current.GetValue("LevelObjective_Combo") : Language.Current.GetValue("LevelObjective_Combos")) + " "
+            + required + " "
+            + (required == 1 ? Language.Current.GetValue("LevelObjective_Combo") : Language.Current.GetValue("LevelObjective_Combos")) + " "
             + Language.Current.GetValue("LevelObjective_Of") + " "
             + LevelObjective.GetOperatorString(this.AllowLessThan, this.AllowEqualTo, this.AllowGreaterThan) + " "
             + this.RequiredBlockCount + " "
             + Language.Current.GetValue("LevelObjective_Blocks");
-        this.tempResult[0].IsComplete = current >= this.RequiredComboCount;
+        this.tempResult[0].IsComplete = current >= required;
         return this.tempResult;
     }
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return this.ProgressDescription_Helper(this.GetEligibleItemsForBoard(Board));
+        return this.ProgressDescription_Helper(this.GetEligibleItemsForBoard(Board), this.requiredComboCount);
     }
 
     /// <summary>

@@ -150,6 +150,43 @@ public class ObjectiveTests
     }
 
     [Fact]
+    public void AWallLeftOnAPuzzleBoardDoesNotKeepItFromBeingCleared()
+    {
+        GameBoard board = Driver.StartBoard("Size:5|7", "IsPuzzle:1", "BlockList:0,6,1,4|1,6,1,4|2,6,1,4|4,6,-1,1,22", "SpecialWinObjective:BEGIN_AND|10;0;0;1;0|END_AND");
+        Driver.ClickCell(board, 6, 0);
+        Driver.Player.Frames(300);
+        Assert.Single(board.Blocks);
+        Assert.True(board.IsGameOver && board.IsVictory);
+    }
+
+    // in a game of two boards the left one alone has met each of these, on its own board but not for the two
+    [Fact]
+    public void InAGameOfTwoBoardsEachBoardIsMeasuredAgainstItsOwnShare()
+    {
+        Driver.ToMainMenu();
+        GameBoard left = GameBoard.LoadFromLines(0, string.Empty, new[] { "Version:3", "Size:5|7", "CustomDifficulty_StartingFreeRows:7" }, true);
+        GameBoard right = GameBoard.LoadFromLines(1, string.Empty, new[] { "Version:3", "Size:5|7", "CustomDifficulty_StartingFreeRows:7" }, true);
+        Game.Instance.StartBoards(new List<GameBoard> { left, right }, GameTheme.InGameThemeList[0]);
+        Block stone = Block.GetNextFree(right);
+        stone.SetY((right.Height - 1) * Configuration.FullBlockSizeSim, true);
+        stone.SetBlockDesc(SpecialBlockType.Stone, BlockColor.AllColors[1]);
+        right.AddBlock(stone, false, false);
+        left.BoardScore = 500;
+        left.BlockClearCountsByMethod[BlockClearingMethod.Chain] = 30;
+        left.CombosByBlockCount[6] = 1;
+        left.LineClearsBySimultaneousLineCount[2] = 1;
+        left.TotalBlocksUncharred = 5;
+
+        foreach (string text in new[] { "1;30", "4;500;0;1;1", "6;1;6;0;1;1", "13;1;2;0;1;1", "14;2", "19;5;0", "10;0;0;1;0", "12;2;0;0;1;0", "15;0;0;1;0", "17;1;0;0;1;0" })
+        {
+            LevelObjective objective = LevelObjective.DeserializeFromString(text);
+            Assert.True(objective.GetIsFulfilledForBoard(left), text);
+            Assert.True(objective.GetProgressDescriptionForBoard(left)[0].IsComplete, text);
+            Assert.False(objective.IsFulfilled, text);
+        }
+    }
+
+    [Fact]
     public void AnAndCollectionNeedsEveryObjectiveAndAnOrCollectionOne()
     {
         Driver.Player.Frames(1);

@@ -126,13 +126,13 @@ public class CombosOfChainCountObjective : LevelObjective
     }
 
     /// <summary>
-    /// Return the objective fulfillment status of this objective for all game boards.
+    /// Return the objective fulfillment status of this objective for the given board.
     /// </summary>
     /// <param name="Board">The board to return the fulfillment status of this objective for.</param>
     /// <returns>Whether this objective's conditions are fulfilled on the given board.</returns>
     public override bool GetIsFulfilledForBoard(GameBoard Board)
     {
-        return GetEligibleItemsForBoard(Board) >= RequiredComboCount;
+        return GetEligibleItemsForBoard(Board) >= requiredComboCount;
     }
 
     /// <summary>
@@ -159,7 +159,7 @@ public class CombosOfChainCountObjective : LevelObjective
     {
         get
         {
-            return ProgressDescription_Helper(GetCountOfEligibleItems());
+            return ProgressDescription_Helper(GetCountOfEligibleItems(), RequiredComboCount);
         }
     }
     
@@ -167,25 +167,26 @@ public class CombosOfChainCountObjective : LevelObjective
     /// Private helper method for constructing the progress description for this objective.
     /// </summary>
     /// <param name="current">The current completion statuses of this objective.</param>
+    /// <param name="required">The combos to make, on all boards or on one.</param>
     /// <returns>ObjectiveProgressDescription of this completion.</returns>
-    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current)
+    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current, int required)
     {
-        if (current > RequiredComboCount)
-            current = RequiredComboCount;
+        if (current > required)
+            current = required;
 
         if (tempResult.Count == 0)
             tempResult.Add(new ObjectiveProgressDescription());
 
         tempResult[0].Text = current
             + " " + Language.Current.GetValue("LevelObjective_Of")
-            + " " + RequiredComboCount
-            + " " + ((RequiredComboCount == 1) ? Language.Current.GetValue("LevelObjective_Combo") : Language.Current.GetValue("LevelObjective_Combos"))
+            + " " + required
+            + " " + ((required == 1) ? Language.Current.GetValue("LevelObjective_Combo") : Language.Current.GetValue("LevelObjective_Combos"))
             + " " + Language.Current.GetValue("LevelObjective_Of")
             + " " + GetOperatorString(AllowLessThan, AllowEqualTo, AllowGreaterThan)
             + " " + RequiredChainCount
             + " " + Language.Current.GetValue("LevelObjective_Chains");
 
-        tempResult[0].IsComplete = (current >= RequiredComboCount);
+        tempResult[0].IsComplete = (current >= required);
         return tempResult;
     }
 
@@ -197,7 +198,7 @@ public class CombosOfChainCountObjective : LevelObjective
     /// <returns></returns>
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return ProgressDescription_Helper(GetEligibleItemsForBoard(Board));
+        return ProgressDescription_Helper(GetEligibleItemsForBoard(Board), requiredComboCount);
     }
     #endregion
 

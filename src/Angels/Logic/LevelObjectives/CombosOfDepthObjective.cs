@@ -130,7 +130,7 @@ public class CombosOfDepthObjective : LevelObjective
 
     public override bool GetIsFulfilledForBoard(GameBoard Board)
     {
-        return GetEligibleItemsForBoard(Board) >= RequiredComboCount;
+        return GetEligibleItemsForBoard(Board) >= requiredComboCount;
     }
 
     public override string ObjectiveDescription
@@ -151,7 +151,7 @@ public class CombosOfDepthObjective : LevelObjective
     {
         get
         {
-            return ProgressDescription_Helper(GetCountOfEligibleItems());
+            return ProgressDescription_Helper(GetCountOfEligibleItems(), RequiredComboCount);
         }
     }
     
@@ -159,25 +159,26 @@ public class CombosOfDepthObjective : LevelObjective
     /// Private helper method for constructing the progress description for this objective.
     /// </summary>
     /// <param name="current">The current completion statuses of this objective.</param>
+    /// <param name="required">The combos to make, on all boards or on one.</param>
     /// <returns>ObjectiveProgressDescription of this completion.</returns>
-    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current)
+    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current, int required)
     {
-        if (current > RequiredComboCount)
-            current = RequiredComboCount;
+        if (current > required)
+            current = required;
 
         if (tempResult.Count == 0)
             tempResult.Add(new ObjectiveProgressDescription());
 
         tempResult[0].Text = current
             + " " + Language.Current.GetValue("LevelObjective_Of")
-            + " " + RequiredComboCount
-            + " " + ((RequiredComboCount == 1) ? Language.Current.GetValue("LevelObjective_Combo") : Language.Current.GetValue("LevelObjective_Combos"))
+            + " " + required
+            + " " + ((required == 1) ? Language.Current.GetValue("LevelObjective_Combo") : Language.Current.GetValue("LevelObjective_Combos"))
             + " " + Language.Current.GetValue("LevelObjective_Of")
             + " " + GetOperatorString(AllowLessThan, AllowEqualTo, AllowGreaterThan)
             + " " + RequiredDepth
             + " " + Language.Current.GetValue("LevelObjective_Depth");
 
-        tempResult[0].IsComplete = (current >= RequiredComboCount);
+        tempResult[0].IsComplete = (current >= required);
         return tempResult;
     }
 
@@ -189,7 +190,7 @@ public class CombosOfDepthObjective : LevelObjective
     /// <returns></returns>
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return ProgressDescription_Helper(GetEligibleItemsForBoard(Board));
+        return ProgressDescription_Helper(GetEligibleItemsForBoard(Board), requiredComboCount);
     }
 
     #endregion

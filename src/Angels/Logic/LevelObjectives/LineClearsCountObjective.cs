@@ -75,7 +75,7 @@ public class LineClearsCountObjective : LevelObjective
 
     public override bool GetIsFulfilledForBoard(GameBoard Board)
     {
-        return GetEligibleItemsForBoard(Board) >= RequiredLineCount;
+        return GetEligibleItemsForBoard(Board) >= requiredLineCount;
     }
 
     public override string ObjectiveDescription
@@ -90,7 +90,7 @@ public class LineClearsCountObjective : LevelObjective
     {
         get
         {
-            return ProgressDescription_Helper(GetCountOfEligibleItems());
+            return ProgressDescription_Helper(GetCountOfEligibleItems(), RequiredLineCount);
         }
     }
     
@@ -98,17 +98,18 @@ public class LineClearsCountObjective : LevelObjective
     /// Private helper method for constructing the progress description for this objective.
     /// </summary>
     /// <param name="current">The current completion statuses of this objective.</param>
+    /// <param name="required">The lines to clear, on all boards or on one.</param>
     /// <returns>ObjectiveProgressDescription of this completion.</returns>
-    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current)
+    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current, int required)
     {
-        if (current > RequiredLineCount)
-            current = RequiredLineCount;
+        if (current > required)
+            current = required;
 
         if(tempResult.Count == 0)
             tempResult.Add(new ObjectiveProgressDescription());
 
-        tempResult[0].Text = current + " " + Language.Current.GetValue("LevelObjective_Of") + " " + RequiredLineCount + " " + ((RequiredLineCount == 1) ? Language.Current.GetValue("LevelObjective_Line") : Language.Current.GetValue("LevelObjective_Lines"));
-        tempResult[0].IsComplete = (current >= RequiredLineCount);
+        tempResult[0].Text = current + " " + Language.Current.GetValue("LevelObjective_Of") + " " + required + " " + ((required == 1) ? Language.Current.GetValue("LevelObjective_Line") : Language.Current.GetValue("LevelObjective_Lines"));
+        tempResult[0].IsComplete = (current >= required);
         return tempResult;
     }
 
@@ -120,7 +121,7 @@ public class LineClearsCountObjective : LevelObjective
     /// <returns></returns>
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return ProgressDescription_Helper(GetEligibleItemsForBoard(Board));
+        return ProgressDescription_Helper(GetEligibleItemsForBoard(Board), requiredLineCount);
     }
     #endregion
 

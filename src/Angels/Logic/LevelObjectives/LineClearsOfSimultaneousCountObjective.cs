@@ -127,13 +127,13 @@ public class LineClearsOfSimultaneousCountObjective : LevelObjective
     }
 
     /// <summary>
-    /// Return the objective fulfillment status of this objective for all game boards.
+    /// Return the objective fulfillment status of this objective for the given board.
     /// </summary>
     /// <param name="Board">The board to return the fulfillment status of this objective for.</param>
     /// <returns>Whether this objective's conditions are fulfilled on the given board.</returns>
     public override bool GetIsFulfilledForBoard(GameBoard Board)
     {
-        return GetEligibleItemsForBoard(Board) >= RequiredDistinctClearsCount;
+        return GetEligibleItemsForBoard(Board) >= requiredDistinctClearsCount;
     }
 
     /// <summary>
@@ -160,7 +160,7 @@ public class LineClearsOfSimultaneousCountObjective : LevelObjective
     {
         get
         {
-            return ProgressDescription_Helper(GetCountOfEligibleItems());
+            return ProgressDescription_Helper(GetCountOfEligibleItems(), RequiredDistinctClearsCount);
         }
     }
     
@@ -168,25 +168,26 @@ public class LineClearsOfSimultaneousCountObjective : LevelObjective
     /// Private helper method for constructing the progress description for this objective.
     /// </summary>
     /// <param name="current">The current completion statuses of this objective.</param>
+    /// <param name="required">The distinct clears to make, on all boards or on one.</param>
     /// <returns>ObjectiveProgressDescription of this completion.</returns>
-    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current)
+    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current, int required)
     {
-        if (current > RequiredDistinctClearsCount)
-            current = RequiredDistinctClearsCount;
+        if (current > required)
+            current = required;
 
         if (tempResult.Count == 0)
             tempResult.Add(new ObjectiveProgressDescription());
 
         tempResult[0].Text = current
             + " " + Language.Current.GetValue("LevelObjective_Of")
-            + " " + RequiredDistinctClearsCount
-            + " " + ((RequiredDistinctClearsCount == 1) ? Language.Current.GetValue("LevelObjective_LineClear") : Language.Current.GetValue("LevelObjective_LineClears"))
+            + " " + required
+            + " " + ((required == 1) ? Language.Current.GetValue("LevelObjective_LineClear") : Language.Current.GetValue("LevelObjective_LineClears"))
             + " " + Language.Current.GetValue("LevelObjective_Of")
             + " " + GetOperatorString(AllowLessThan, AllowEqualTo, AllowGreaterThan)
             + " " + RequiredSimultaneousLinesPerDistinctClear
             + " " + Language.Current.GetValue("LevelObjective_Lines");
 
-        tempResult[0].IsComplete = (current >= RequiredDistinctClearsCount);
+        tempResult[0].IsComplete = (current >= required);
         return tempResult;
     }
 
@@ -198,7 +199,7 @@ public class LineClearsOfSimultaneousCountObjective : LevelObjective
     /// <returns></returns>
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return ProgressDescription_Helper(GetEligibleItemsForBoard(Board));
+        return ProgressDescription_Helper(GetEligibleItemsForBoard(Board), requiredDistinctClearsCount);
     }
 
     #endregion

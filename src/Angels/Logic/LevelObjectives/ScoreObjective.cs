@@ -133,7 +133,11 @@ public class ScoreObjective : LevelObjective
 
     public override bool GetIsFulfilledForBoard(GameBoard Board)
     {
-        return GetOperatorResult(Board.BoardScore, RequiredScore, AllowLessThan, AllowEqualTo, AllowGreaterThan);
+        //The board's own share of the required score: unmultiplied in a puzzle, else by its handicap as in RequiredScore.
+        int boardRequiredScore = requiredScore;
+        if (Board.HandicapPositiveMultiplier > Mat.Zero && !Board.GameStyles.Contains(GameStyle.Puzzle))
+            boardRequiredScore = (InvertHandicapMultiplier ? requiredScore * Board.HandicapPositiveMultiplier : requiredScore / Board.HandicapPositiveMultiplier).IntValue;
+        return GetOperatorResult(Board.BoardScore, boardRequiredScore, AllowLessThan, AllowEqualTo, AllowGreaterThan);
     }
 
     public override string ObjectiveDescription
@@ -158,7 +162,9 @@ public class ScoreObjective : LevelObjective
 
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return ProgressDescription;
+        List<ObjectiveProgressDescription> result = ProgressDescription;
+        result[0].IsComplete = GetIsFulfilledForBoard(Board);
+        return result;
     }
     #endregion
 

@@ -72,7 +72,7 @@ public class UncharCountObjective : LevelObjective
 
     public override bool GetIsFulfilledForBoard(GameBoard Board)
     {
-        return GetBlocksClearedForBoard(Board) >= RequiredCount;
+        return GetBlocksClearedForBoard(Board) >= requiredCount;
     }
 
     /// <summary>
@@ -93,7 +93,7 @@ public class UncharCountObjective : LevelObjective
     {
         get
         {
-            return ProgressDescription_Helper(GetTotalBlocksCleared());
+            return ProgressDescription_Helper(GetTotalBlocksCleared(), RequiredCount);
         }
     }
 
@@ -101,19 +101,20 @@ public class UncharCountObjective : LevelObjective
     /// Private helper method for constructing the progress description for this objective.
     /// </summary>
     /// <param name="clearedCount">The amount of blocks uncharred or charred so far.</param>
+    /// <param name="required">The blocks to unchar or char, on all boards or on one.</param>
     /// <returns>ObjectiveProgressDescription of this completion.</returns>
-    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount)
+    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount, int required)
     {
         int cleared = clearedCount;
-        if (cleared > RequiredCount)
-            cleared = RequiredCount;
+        if (cleared > required)
+            cleared = required;
 
         if (tempResult.Count == 0)
             tempResult.Add(new ObjectiveProgressDescription());
 
         tempResult[0].Text = Language.Current.GetValue(charInstead ? "LevelObjective_Charred" : "LevelObjective_Uncharred") + " " + cleared + " " + Language.Current.GetValue((cleared == 1) ? "LevelObjective_Block" : "LevelObjective_Blocks")
-            + " " + Language.Current.GetValue("LevelObjective_Of") + " " + RequiredCount;
-        tempResult[0].IsComplete = (cleared >= RequiredCount);
+            + " " + Language.Current.GetValue("LevelObjective_Of") + " " + required;
+        tempResult[0].IsComplete = (cleared >= required);
         return tempResult;
     }
 
@@ -125,7 +126,7 @@ public class UncharCountObjective : LevelObjective
     /// <returns></returns>
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return ProgressDescription_Helper(GetBlocksClearedForBoard(Board));
+        return ProgressDescription_Helper(GetBlocksClearedForBoard(Board), requiredCount);
     }
     #endregion
 

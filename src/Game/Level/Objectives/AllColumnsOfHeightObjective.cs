@@ -105,7 +105,9 @@ public class AllColumnsOfHeightObjective : LevelObjective
 	
 	public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
 	{
-		return ProgressDescription;
+		List<ObjectiveProgressDescription> result = ProgressDescription;
+		result[0].IsComplete = GetIsFulfilledForBoard(Board);
+		return result;
 	}
 	
 	public override void SerializeToStringBuilder(StringBuilder builder)

@@ -74,7 +74,7 @@ public class BlockClearCountObjective : LevelObjective
 	
 	public override bool GetIsFulfilledForBoard(GameBoard Board)
 	{
-		return GetBlocksClearedForBoard(Board) >= RequiredClearCount;
+		return GetBlocksClearedForBoard(Board) >= requiredClearCount;
 	}
 
 	public override string ObjectiveDescription
@@ -89,21 +89,21 @@ public class BlockClearCountObjective : LevelObjective
 	{
 		get
 		{
-			return this.ProgressDescription_Helper(this.GetTotalBlocksCleared());
+			return this.ProgressDescription_Helper(this.GetTotalBlocksCleared(), this.RequiredClearCount);
 		}
 	}
-	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount)
+	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount, int required)
 	{
-		if(clearedCount > this.RequiredClearCount)
+		if(clearedCount > required)
 		{
-			clearedCount = this.RequiredClearCount;
+			clearedCount = required;
 		}
 		if(this.tempResult.Count == 0)
 		{
 			tempResult.Add(new ObjectiveProgressDescription());
 		}
-		this.tempResult[0].Text = Language.Current.GetValue("LevelObjective_Cleared")+" "+clearedCount+" "+(this.RequiredClearCount == 1 ? Language.Current.GetValue("LevelObjective_Block") : Language.Current.GetValue("LevelObjective_Blocks"))+" "+Language.Current.GetValue("LevelObjective_Of")+" "+this.RequiredClearCount+LevelObjective.GetProgressStringSuffixForClearMethods(allowedClearTypes);
-		this.tempResult[0].IsComplete = clearedCount >= this.RequiredClearCount;
+		this.tempResult[0].Text = Language.Current.GetValue("LevelObjective_Cleared")+" "+clearedCount+" "+(required == 1 ? Language.Current.GetValue("LevelObjective_Block") : Language.Current.GetValue("LevelObjective_Blocks"))+" "+Language.Current.GetValue("LevelObjective_Of")+" "+required+LevelObjective.GetProgressStringSuffixForClearMethods(allowedClearTypes);
+		this.tempResult[0].IsComplete = clearedCount >= required;
 		
 		return this.tempResult;
 	}
@@ -111,7 +111,7 @@ public class BlockClearCountObjective : LevelObjective
 	private List<ObjectiveProgressDescription> tempResult = new List<ObjectiveProgressDescription>();
 	public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
 	{
-		return ProgressDescription_Helper(GetBlocksClearedForBoard(Board));
+		return ProgressDescription_Helper(GetBlocksClearedForBoard(Board), requiredClearCount);
 	}
 
 	public override void SerializeToStringBuilder(StringBuilder builder)

@@ -122,7 +122,11 @@ public abstract class LevelObjective
 				LevelObjectiveCollection collection = new LevelObjectiveCollection(isAndCollection, !isAndCollection);
 				for(int i = 1; i < tokens.Length-1; i++)
 				{
-					collection.AddObjective(DeserializeFromString(tokens[i]));
+					LevelObjective objective = DeserializeFromString(tokens[i]);
+					if(objective != null)
+					{
+						collection.AddObjective(objective);
+					}
 				}
 				
 				return collection;

@@ -102,7 +102,7 @@ public class BlockColorClearCountObjective : LevelObjective
 
 	public override bool GetIsFulfilledForBoard(GameBoard Board)
 	{
-		return GetBlocksClearedForBoard(Board) >= RequiredClearCount;
+		return GetBlocksClearedForBoard(Board) >= requiredClearCount;
 	}
 
 	public override string ObjectiveDescription
@@ -120,32 +120,32 @@ public class BlockColorClearCountObjective : LevelObjective
 
 	public override List<ObjectiveProgressDescription> ProgressDescription
 	{
-		get { return ProgressDescription_Helper(GetTotalBlocksCleared()); }
+		get { return ProgressDescription_Helper(GetTotalBlocksCleared(), RequiredClearCount); }
 	}
 
-	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount)
+	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount, int required)
 	{
-		if (clearedCount > RequiredClearCount)
+		if (clearedCount > required)
 		{
-			clearedCount = RequiredClearCount;
+			clearedCount = required;
 		}
 		if (tempResult.Count == 0)
 		{
 			tempResult.Add(new ObjectiveProgressDescription());
 		}
 		tempResult[0].Text = Language.Current.GetValue("LevelObjective_Cleared") + " " + clearedCount + " " + color.ColorName() + " " +
-		                     (RequiredClearCount == 1
+		                     (required == 1
 			                     ? Language.Current.GetValue("LevelObjective_Block")
 			                     : Language.Current.GetValue("LevelObjective_Blocks")) + " " +
-		                     Language.Current.GetValue("LevelObjective_Of") + " " + RequiredClearCount +
+		                     Language.Current.GetValue("LevelObjective_Of") + " " + required +
 		                     LevelObjective.GetProgressStringSuffixForClearMethods(allowedClearTypes);
-		tempResult[0].IsComplete = clearedCount >= RequiredClearCount;
+		tempResult[0].IsComplete = clearedCount >= required;
 		return tempResult;
 	}
 
 	public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
 	{
-		return ProgressDescription_Helper(GetBlocksClearedForBoard(Board));
+		return ProgressDescription_Helper(GetBlocksClearedForBoard(Board), requiredClearCount);
 	}
 
 	public override void SerializeToStringBuilder(StringBuilder builder)

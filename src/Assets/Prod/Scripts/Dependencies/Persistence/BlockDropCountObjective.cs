@@ -43,7 +43,7 @@ public class BlockDropCountObjective : LevelObjective
 
 	public override bool GetIsFulfilledForBoard(GameBoard Board)
 	{
-		return Board.TotalBlocksDropped >= RequiredDropCount;
+		return Board.TotalBlocksDropped >= requiredDropCount;
 	}
 
 	public override string ObjectiveDescription
@@ -59,31 +59,31 @@ public class BlockDropCountObjective : LevelObjective
 
 	public override List<ObjectiveProgressDescription> ProgressDescription
 	{
-		get { return ProgressDescription_Helper(GetTotalBlocksCleared()); }
+		get { return ProgressDescription_Helper(GetTotalBlocksCleared(), RequiredDropCount); }
 	}
 
-	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount)
+	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount, int required)
 	{
-		if (clearedCount > RequiredDropCount)
+		if (clearedCount > required)
 		{
-			clearedCount = RequiredDropCount;
+			clearedCount = required;
 		}
 		if (tempResult.Count == 0)
 		{
 			tempResult.Add(new ObjectiveProgressDescription());
 		}
-		tempResult[0].Text = clearedCount + " " + Language.Current.GetValue("LevelObjective_Of") + " " + RequiredDropCount + " " +
-		                     (RequiredDropCount == 1
+		tempResult[0].Text = clearedCount + " " + Language.Current.GetValue("LevelObjective_Of") + " " + required + " " +
+		                     (required == 1
 			                     ? Language.Current.GetValue("LevelObjective_Block")
 			                     : Language.Current.GetValue("LevelObjective_Blocks")) + " " +
 		                     Language.Current.GetValue("LevelObjective_Dropped");
-		tempResult[0].IsComplete = clearedCount >= RequiredDropCount;
+		tempResult[0].IsComplete = clearedCount >= required;
 		return tempResult;
 	}
 
 	public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
 	{
-		return ProgressDescription_Helper(Board.TotalBlocksDropped);
+		return ProgressDescription_Helper(Board.TotalBlocksDropped, requiredDropCount);
 	}
 
 	public override void SerializeToStringBuilder(StringBuilder builder)

@@ -100,7 +100,7 @@ public class BlockSpecialGroupClearCountObjective : LevelObjective
 
 	public override bool GetIsFulfilledForBoard(GameBoard Board)
 	{
-		return GetBlocksClearedForBoard(Board) >= RequiredClearCount;
+		return GetBlocksClearedForBoard(Board) >= requiredClearCount;
 	}
 
 	public override string ObjectiveDescription
@@ -118,32 +118,32 @@ public class BlockSpecialGroupClearCountObjective : LevelObjective
 
 	public override List<ObjectiveProgressDescription> ProgressDescription
 	{
-		get { return ProgressDescription_Helper(GetTotalBlocksCleared()); }
+		get { return ProgressDescription_Helper(GetTotalBlocksCleared(), RequiredClearCount); }
 	}
 
-	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int ClearedCount)
+	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int ClearedCount, int required)
 	{
-		if (ClearedCount > RequiredClearCount)
+		if (ClearedCount > required)
 		{
-			ClearedCount = RequiredClearCount;
+			ClearedCount = required;
 		}
 		if (tempResult.Count == 0)
 		{
 			tempResult.Add(new ObjectiveProgressDescription());
 		}
 		tempResult[0].Text = Language.Current.GetValue("LevelObjective_Cleared") + " " + ClearedCount + " " + Language.Current.GetValue("SBG_" + SpecialGroup.ToString()) + " " +
-		                     (RequiredClearCount == 1
+		                     (required == 1
 			                     ? Language.Current.GetValue("LevelObjective_Block")
 			                     : Language.Current.GetValue("LevelObjective_Blocks")) + " " +
-		                     Language.Current.GetValue("LevelObjective_Of") + " " + RequiredClearCount +
+		                     Language.Current.GetValue("LevelObjective_Of") + " " + required +
 		                     LevelObjective.GetProgressStringSuffixForClearMethods(allowedClearTypes);
-		tempResult[0].IsComplete = ClearedCount >= RequiredClearCount;
+		tempResult[0].IsComplete = ClearedCount >= required;
 		return tempResult;
 	}
 
 	public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
 	{
-		return ProgressDescription_Helper(GetBlocksClearedForBoard(Board));
+		return ProgressDescription_Helper(GetBlocksClearedForBoard(Board), requiredClearCount);
 	}
 
 	public override void SerializeToStringBuilder(StringBuilder builder)

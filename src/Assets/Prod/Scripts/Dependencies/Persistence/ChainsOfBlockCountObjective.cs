@@ -85,7 +85,7 @@ public class ChainsOfBlockCountObjective : LevelObjective
 
 	public override bool GetIsFulfilledForBoard(GameBoard Board)
 	{
-		return GetEligibleItemsForBoard(Board) >= RequiredChainCount;
+		return GetEligibleItemsForBoard(Board) >= requiredChainCount;
 	}
 
 	public override string ObjectiveDescription
@@ -107,21 +107,21 @@ public class ChainsOfBlockCountObjective : LevelObjective
 
 	public override List<ObjectiveProgressDescription> ProgressDescription
 	{
-		get { return ProgressDescription_Helper(GetCountOfEligibleItems()); }
+		get { return ProgressDescription_Helper(GetCountOfEligibleItems(), RequiredChainCount); }
 	}
 
-	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current)
+	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int current, int required)
 	{
-		if (current > RequiredChainCount)
+		if (current > required)
 		{
-			current = RequiredChainCount;
+			current = required;
 		}
 		if (tempResult.Count == 0)
 		{
 			tempResult.Add(new ObjectiveProgressDescription());
 		}
-		tempResult[0].Text = current + " " + Language.Current.GetValue("LevelObjective_Of") + " " + RequiredChainCount + " " +
-		                     (RequiredChainCount == 1
+		tempResult[0].Text = current + " " + Language.Current.GetValue("LevelObjective_Of") + " " + required + " " +
+		                     (required == 1
 			                     ? Language.Current.GetValue("LevelObjective_Chain")
 			                     : Language.Current.GetValue("LevelObjective_Chains")) + " " +
 		                     Language.Current.GetValue("LevelObjective_Of") + " " +
@@ -130,13 +130,13 @@ public class ChainsOfBlockCountObjective : LevelObjective
 		                     (RequiredBlockCount == 1
 			                     ? Language.Current.GetValue("LevelObjective_Block")
 			                     : Language.Current.GetValue("LevelObjective_Blocks"));
-		tempResult[0].IsComplete = current >= RequiredChainCount;
+		tempResult[0].IsComplete = current >= required;
 		return tempResult;
 	}
 
 	public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
 	{
-		return ProgressDescription_Helper(GetEligibleItemsForBoard(Board));
+		return ProgressDescription_Helper(GetEligibleItemsForBoard(Board), requiredChainCount);
 	}
 
 	public override void SerializeToStringBuilder(StringBuilder builder)
