@@ -77,6 +77,7 @@ public class BoardAI
 			BlockDirection EndDirection = BlockDirection.UpDown;
 			AIBlockChain SelectedChain = null;
 			bool IsWorkingChainBranching = false;
+			int CountBeforeBranching = 0;
 			for (int i = 0; i < Chain.Count; i++)
 			{
 				ActiveBlock = Chain[i];
@@ -134,7 +135,7 @@ public class BoardAI
 					if(CurrentDirection == BlockDirection.Down || CurrentDirection == BlockDirection.UpDown)
 					{
 						int StartTile = ActiveBlock.ClaimedTile.Row + 1;
-						int EndTile = StartTile + (Configuration.StreamCrossTiles - 1);
+						int EndTile = StartTile + Configuration.StreamCrossTiles;
 						if(EndTile > Board.Height)
 						{
 							EndTile = Board.Height;
@@ -182,7 +183,7 @@ public class BoardAI
 					if(CurrentDirection == BlockDirection.Right || CurrentDirection == BlockDirection.LeftRight)
 					{
 						int StartTile = ActiveBlock.ClaimedTile.Col + 1;
-						int EndTile = StartTile + (Configuration.StreamCrossTiles - 1);
+						int EndTile = StartTile + Configuration.StreamCrossTiles;
 						if(EndTile > Board.Width)
 						{
 							EndTile = Board.Width;
@@ -208,13 +209,14 @@ public class BoardAI
 					{
 						if(IsWorkingChainBranching)
 						{
-							SelectedChain = GetCopyMinusLast();
+							SelectedChain = GetCopyMinusLast(CountBeforeBranching);
 							workingChains.Add(SelectedChain);
 						}
 						else
 						{
 							IsWorkingChainBranching = true;
 							SelectedChain = this;
+							CountBeforeBranching = Chain.Count;
 						}
 
 						if(MatchInWorkingDirection != null)
@@ -242,13 +244,13 @@ public class BoardAI
 
 		private CheckResult CheckTile(GameBoardTile Tile, BlockColor Color, int BlocksCurrentlyInChain)
 		{
-			if(Tile.ClaimedBlock == null)
-			{
-				return CheckResult.Continue;
-			}
 			if(Tile.IsWall)
 			{
 				return CheckResult.Break;
+			}
+			if(Tile.ClaimedBlock == null)
+			{
+				return CheckResult.Continue;
 			}
 
 			if(Tile.ClaimedBlock.GetBlockAbsorbsColor(Color))
@@ -319,11 +321,11 @@ public class BoardAI
 			released.Add(Item);
 		}
 
-		public AIBlockChain GetCopyMinusLast()
+		public AIBlockChain GetCopyMinusLast(int Count)
 		{
 			AIBlockChain loc = AIBlockChain.GetNextFree();
 
-			for (int i = 0; i < Chain.Count - 1; i++)
+			for (int i = 0; i < Count; i++)
 			{
 				Block Item = Chain[i];
 				loc.Chain.Add(Item);
@@ -386,6 +388,7 @@ public class BoardAI
 				addtile = 5;
 				break;
 			case 5:
+			case 6:
 			case 7:
 			case 8:
 				addtile = 4;

@@ -188,6 +188,18 @@ public class QuickGameTests
         Assert.Equal(BlockColor.AllColors[1], Game.Instance.GetBlockAtRowCol(board, 6, 2).BlockColor);
     }
 
+    // metal, a type that is never made, and no colour: the one column without a special block, where metal may not go, stays empty
+    [Fact]
+    public void AColumnThatTheLevelsFrequenciesGiveNoBlockStaysEmpty()
+    {
+        GameBoard board = Driver.StartBoard("Size:5|7", "CustomDifficulty_StartingFreeRows:7", "CustomDifficulty_BlockInterval:10", "SpecialBlockTypeFrequencies:5;500|16;500", "BlockList:0,6,-1,1,16|1,6,-1,1,16|2,6,-1,1,16|3,6,-1,1,16");
+        Driver.Player.Frames(200);
+
+        Assert.True(board.Blocks.Count > 4);
+        Assert.All(board.Blocks, block => Assert.Equal(SpecialBlockType.Metal, block.Special));
+        Assert.Equal(0, board.GetBlockCountInColumn(4, true));
+    }
+
     [Theory]
     [InlineData("", false)]
     [InlineData("GameStyle:2", true)]

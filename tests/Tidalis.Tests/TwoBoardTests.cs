@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 public class TwoBoardTests
@@ -38,6 +39,26 @@ public class TwoBoardTests
         Assert.True(opponent.TotalChains > 0);
         Assert.True(opponent.BoardScore > opponent.TotalBlocksDropped);
         Assert.Equal(0, Game.Instance.GameBoards[0].TotalChains);
+    }
+
+    // five blocks of one colour in a cross, the middle one turning either way: the best chain takes four of them
+    [Fact]
+    public void TheComputerPicksAChainItsStreamsCanReach()
+    {
+        Driver.ToMainMenu();
+        string[] quiet = { "Version:3", "Size:5|7", "PlayerRelationship:2", "AIDifficulty:10", "CustomDifficulty_StartingFreeRows:7", "CustomDifficulty_BlockInterval:100000", "ColorFrequencies:2;1000" };
+        GameBoard player = GameBoard.LoadFromLines(0, string.Empty, quiet, true);
+        GameBoard opponent = GameBoard.LoadFromLines(1, string.Empty, new List<string>(quiet) { "BlockList:2,5,1,5|2,4,1,1|2,6,1,1|1,5,1,1|3,5,1,1|1,6,3,1|3,6,3,1" }.ToArray(), true);
+        player.IsQuickGame = opponent.IsQuickGame = true;
+        Game.Instance.StartBoards(new List<GameBoard> { player, opponent }, GameTheme.InGameThemeList[0]);
+        Assert.NotNull(opponent.AI);
+
+        for (int second = 0; second < 10 && opponent.TotalChains == 0; second++)
+            Driver.Player.Frames(GameLoop.CyclesPerSecond);
+        Driver.Player.Frames(100);
+
+        Assert.Equal(1, opponent.TotalChains);
+        Assert.Equal(4, opponent.BlockClearCountsByMethod[BlockClearingMethod.Chain]);
     }
 
     [Fact]

@@ -41,7 +41,7 @@ public class ActionDifficultyData
                 return (this.ChanceForWhiteBlock * Board.HandicapNegativeMultiplier).IntValue;
             if (Board.HandicapPositiveMultiplier > 0)
             {
-                int result = (ChanceForWhiteBlock - ChanceForWhiteBlock * Board.HandicapPositiveMultiplier - ChanceForWhiteBlock * Board.HandicapPositiveMultiplier).IntValue;
+                int result = (ChanceForWhiteBlock - ChanceForWhiteBlock * Board.HandicapPositiveMultiplier).IntValue;
                 if (result < 300)
                     return 300;
                 return result;

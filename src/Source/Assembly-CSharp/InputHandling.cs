@@ -994,8 +994,8 @@ public class InputHandling
 					}
 				}
 			}
-			int addedLeft = ((deltaX > 0) ? absDeltaX : 0);
-			int addedRight = ((deltaX < 0) ? absDeltaX : 0);
+			int addedLeft = ((deltaX < 0) ? absDeltaX : 0);
+			int addedRight = ((deltaX > 0) ? absDeltaX : 0);
 			int addedUp = ((deltaY < 0) ? absDeltaY : 0);
 			int addedDown = ((deltaY > 0) ? absDeltaY : 0);
 			CheckMouseMove_HistoricalVectorMagnitudes_Left[0] += addedLeft;

@@ -725,10 +725,10 @@ public class GameBoard {
                             wY = Convert.ToInt32(xAndYAndColorAndDirectionAndSpecial[1]) + HeightMod;
 
                             if (wX < 0)
-                                wX = 0;
+                                continue;
 
                             if (wY < 0)
-                                wY = 0;
+                                continue;
 
                             if (retVal.Width > wX && retVal.Height > wY) {
 
@@ -962,6 +962,7 @@ public class GameBoard {
             sb.AppendLine("IsQuickGame:1");
         }
         sb.AppendLine("ChanceForSpecialBlock:" + ChanceForSpecialBlock);
+        sb.AppendLine("ChanceForEmbeddedItem:" + ChanceForEmbeddedItem);
         if (IsAdventureGame) {
             sb.AppendLine("IsAdventureGame:1");
         }
@@ -1458,6 +1459,7 @@ public class GameBoard {
                     Frequency = this.SpecialBlockTypeFrequencies[(int)i];
                     if (Frequency <= 0) continue;
                     SpecialData = SpecialBlockGroupData.GetGroupDataForType((SpecialBlockType)i);
+                    if (SpecialData == null) continue;
                     if (IsForInitialCreation) {
                         if (!SpecialData.CanBePlacedAtStart) continue;
                         if (IsForInitialBottomRow && !SpecialData.CanBePlacedAtStartOnBottomRow) continue;
@@ -1792,10 +1794,12 @@ public class GameBoard {
             priorColor2 = priorColor1;
             priorColor1 = ChosenColor;
             ChosenBlock = null;
-            while (ChosenBlock == null) {
+            Tries = 0;
+            while (ChosenBlock == null && Tries++ <= 20) {
                 ChosenBlock = this.CreateRandomBlockInColumn(this.NextBlockAddColumn, ChosenColor, false, false, false, this.AllowedSpecialBlocksFull
                 );
             }
+            if (ChosenBlock == null) break; // No block can be made for this column
             Count++;
             this.AddBlock(ChosenBlock, true, true);
         }

@@ -121,7 +121,7 @@ public class GameCommand
 							{
 								block = candidateBlock;
 							}
-							else if (candidateBlock.YSim < block.YSim)
+							else if (Board.ColumnDireLevels[candidateBlock.Column] == Board.ColumnDireLevels[block.Column] && candidateBlock.YSim < block.YSim)
 							{
 								block = candidateBlock;
 							}

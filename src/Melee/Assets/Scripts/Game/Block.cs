@@ -728,7 +728,7 @@ public class Block{
           CurrentJumpRate = Configuration.BlockJumpMaxRateSim;          
         }
         if ( CurrentJumpRate < CurrentJumpRemaining ) { CurrentJumpRemaining -= CurrentJumpRate;  ShiftUpwards(YSim - CurrentJumpRate); }
-        else { CurrentJumpRemaining = 0; CurrentJumpRate = 0; ShiftUpwards(YSim-CurrentJumpRemaining); }
+        else { ShiftUpwards(YSim-CurrentJumpRemaining); CurrentJumpRemaining = 0; CurrentJumpRate = 0; }
       }
 
       // Now, let's check whether we need to stop.
