@@ -63,7 +63,7 @@ public class KeyframeAnimation
                 }
                 catch
                 {
-                    GameDisplay.Instance.DebugText += System.Environment.NewLine + NameToShowWithErrors + "Invalid FrameMS '" + TimeInMSBetweenFrames + "'";
+                    GameDisplay.Instance.DebugText += System.Environment.NewLine + NameToShowWithErrors + "Invalid FrameMS '" + (Parts.Length > 1 ? Parts[1] : string.Empty) + "'";
                 }
                 continue;
             }
@@ -98,9 +98,9 @@ public class KeyframeAnimation
                 MaxFrameIndex = TmpInt;
             }
 
-            SecondPart = Parts[1];
             try
             {
+                SecondPart = Parts[1];
                 ThirdPart = Parts[2];
 
                 if (SecondPart == "Alpha")
@@ -287,7 +287,7 @@ public class KeyframeAnimation
     /// </summary>
     public void FixedTimingUpdate()
     {
-        if ((int)Math.Round((DateTime.Now - TimeOfLastFrameChange).TotalMilliseconds) < TimeInMSBetweenFrames)
+        if (FullFramesList == null || (int)Math.Round((DateTime.Now - TimeOfLastFrameChange).TotalMilliseconds) < TimeInMSBetweenFrames)
             return;
 
         TimeOfLastFrameChange = DateTime.Now;

@@ -108,7 +108,7 @@ public class Language
             }
             catch (Exception E)
             {
-                Configuration.WriteToErrorFile("LocalizationMissingErrors", "Error adding node", "Error adding " + LocaSegment.Attributes["id"].Value + "(" + LanguageLocation + "): " + E);
+                Configuration.WriteToErrorFile("LocalizationMissingErrors", "Error adding node", "Error adding " + LocaSegment.Attributes["id"]?.Value + "(" + LanguageLocation + "): " + E);
             }
         }
     }

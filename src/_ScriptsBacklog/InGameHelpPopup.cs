@@ -116,6 +116,7 @@ public class InGameHelpPopup : AbstractZenmevelWindow
 
             // Game Styles
             ZenmevelCustomButton gameStyleButton = null;
+            lastControl = null;
             this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_GameStyles"), FontType.BlackMedium, effectiveWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, LEFT_INDENT, ref lastBelow);
             if (!OutOfBoardReference && Game.Instance.CurrentGameBoard.GameStyles.Count <= 0)
             {

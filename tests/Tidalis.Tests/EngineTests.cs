@@ -29,13 +29,18 @@ public class EngineTests
     {
         Driver.Player.Frames(1);
         GameTheme theme = GameTheme.ThemeDictionary["FishingVillage"];
-        string keyframes = Compressor.CompressStringBZip("0:Alpha:1\n5:Alpha:lots\n10:Alpha:0.5\n");
-        theme.LoadDetailsFromLines(new[] { "Version:2", "Layer:1|0|Test", "Sprite:Boat|-|10|20|0|Boat|-|-|-|1|0|0|0|0|0|" + keyframes, "Sprite:Gull|-|30|40|0|Gull" });
+        string keyframes = Compressor.CompressStringBZip("7\n0:Alpha:1\n5:Alpha:lots\n10:Alpha:0.5\n");
+        string still = Compressor.CompressStringBZip("0:Alpha:1\n");
+        theme.LoadDetailsFromLines(new[] { "Version:2", "Layer:1|0|Test", "Sprite:Boat|-|10|20|0|Boat|-|-|-|1|0|0|0|0|0|" + keyframes, "Sprite:Gull|-|30|40|0|Gull|-|-|-|1|0|0|0|0|0|" + still });
         try
         {
             theme.Update();
             Driver.Player.Frames(1);
+            Thread.Sleep(100);
+            theme.Update();
+            Driver.Player.Frames(1);
 
+            Assert.Contains("(Test: Boat) Invalid Value '' for property ''", GameDisplay.Instance.DebugText);
             Assert.Contains("(Test: Boat) Invalid Value 'lots' for property 'Alpha'", GameDisplay.Instance.DebugText);
             Assert.Contains("Invalid Value 'lots'", Driver.Screen());
             Assert.Equal(2, theme.Layers[0].Sprites.Count);

@@ -77,4 +77,16 @@ public class LevelTests
         Assert.Contains("Try again", screen);
         Assert.Contains("The clock ran out.", screen);
     }
+
+    // the fourth style starts a second row of icons, even when the third has no icon of its own
+    [Fact]
+    public void TheSideListsALevelsStylesInRowsOfThree()
+    {
+        Driver.StartBoard("Size:5|7", "GameStyle:2,4,3,5");
+        Driver.Player.Frames(2);
+
+        string screen = Driver.Screen();
+        Assert.Contains("[Zen]", screen);
+        Assert.Contains("[Graviton]", screen);
+    }
 }

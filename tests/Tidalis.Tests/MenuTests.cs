@@ -78,6 +78,8 @@ public class MenuTests
         OpenSettings();
         Driver.Click("Keys");
         InputBindings before = Game.Instance.GameSettings.Bindings;
+        Driver.Click("G");
+        Driver.Click("Return");
         Driver.Click("Back to the first keys");
         Assert.True(ConfirmPopup.Instance.IsVisible);
         Assert.Contains("Put every key back", Driver.Screen());
@@ -88,6 +90,8 @@ public class MenuTests
         Driver.Click("OK");
 
         Assert.NotSame(before, Game.Instance.GameSettings.Bindings);
+        Assert.Equal(KeyCode.G, Game.Instance.GameSettings.Bindings.Bindings[KeyBind.SecondaryBlockEmit].KeyboardKey);
+        Driver.Click("Save");
         Assert.Equal(KeyCode.G, Game.Instance.GameSettings.Bindings.Bindings[KeyBind.SecondaryBlockEmit].KeyboardKey);
     }
 
@@ -114,6 +118,12 @@ public class MenuTests
         Assert.Contains("1 Player", Driver.Screen());
     }
 
+    private static int Top(string Text)
+    {
+        string line = Driver.Player.Screen().Find(item => item.EndsWith(" " + Text) || item.Contains(" " + Text + " ["));
+        return int.Parse(line.Split(' ')[1].Split(',')[1]);
+    }
+
     [Fact]
     public void InGameHelpPausesTheGameAndCloseResumesIt()
     {
@@ -121,7 +131,8 @@ public class MenuTests
         Driver.Click("Help");
         Assert.Equal(RunStatus.Paused, Game.Instance.RunStatus);
         Assert.True(InGameHelpPopup.Instance.IsVisible);
-        Assert.Contains("Colors", Driver.Screen());
+        // a game of no styles: the plain rules line stands between the styles header and the colours
+        Assert.True(Top("Game styles") < Top("Plain rules") && Top("Plain rules") < Top("Colors"), Driver.Screen());
 
         Driver.Click("Close");
 

@@ -297,6 +297,8 @@ public class GameThemeSprite
             this.Image1 = Game.Instance.LoadImageRaw("Themes/" + this.Layer.Theme.ThemeFolder + "/" + ImageName, true, this.IsHighPriorityLoad);
             this.imageSize = this.Image1.Width;
         }
+        else
+            this.Image1 = null;
     }
 
     public void Update()
@@ -352,7 +354,7 @@ public class GameThemeSprite
             if (this.alphaFloat < 1)
                 Diffuse = ColorMath.FromAlphaAndColor(Diffuse, this.alphaFloat);
 
-            if (this.KeyframeAnimation != null)
+            if (this.KeyframeAnimation != null && this.KeyframeAnimation.FullFramesList != null)
             {
                 // Render the sprite with keyframe animation either as UV or not as UV
                 if (this.UseUV)
@@ -380,6 +382,6 @@ public class GameThemeSprite
     public void RenderBorder(UnityRenderer R, int OffsetX, int OffsetY, Color BorderColor)
     {
         if (this.Image1 != null)
-            GameDisplay.Instance.RenderZenmevelRectangle(this.LocationX.IntValue + OffsetX, this.LocationY.IntValue + OffsetY, this.Image1.Width, this.Image1.Texture.width, 1.5f, BorderColor);
+            GameDisplay.Instance.RenderZenmevelRectangle(this.LocationX.IntValue + OffsetX, this.LocationY.IntValue + OffsetY, this.Image1.Width, this.Image1.Height, 1.5f, BorderColor);
     }
 }

@@ -30,11 +30,11 @@ public class UnityRenderer {
     }
 
     public void Reset() {
-        ZDepth = ((this.ActualHeight * 2) / 3);
-
         EffectiveLeft = GameDisplay.Instance.EffectiveLeft;
         EffectiveTop = GameDisplay.Instance.EffectiveTop;
         ActualHeight = GameDisplay.Instance.ActualHeight;
+
+        ZDepth = ((this.ActualHeight * 2) / 3);
     }
 
     public bool DrawImage( GameImage Img, int X, int Y, ShaderType ShaderType, float RotationDegrees, bool Unused ) {
@@ -163,11 +163,6 @@ public class UnityRenderer {
         SpriteObject Sprite = Game.Instance.GetSpriteForImage( Img );
         if ( Sprite == null ) return false;
 
-        if ( !SkipEffectivePositioning ) {
-            X += EffectiveLeft;
-            Y += EffectiveTop;
-        }
-
         Vector3 Scale;
         if ( UseRenderScale ) {
             X = Mathf.RoundToInt( X * RenderScale );
@@ -175,6 +170,11 @@ public class UnityRenderer {
             Scale = new Vector3( RenderScale, RenderScale, 1f );
         } else {
             Scale = new Vector3(1f,1f,1f);
+        }
+
+        if ( !SkipEffectivePositioning ) {
+            X += EffectiveLeft;
+            Y += EffectiveTop;
         }
 
         float halfX = Sprite.fixedHalfSize;

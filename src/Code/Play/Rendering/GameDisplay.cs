@@ -839,7 +839,7 @@ public class GameDisplay
                         if ( i + 1 < Game.Instance.CurrentGameBoard.GameStyles.Count )
                         {
                             curGameStyleX = 0; //wrap to next line
-                            topLeftY += def.Image.Height + 2;
+                            topLeftY += ( def.Image != null ? def.Image.Height : largestInRow - 15 ) + 2; // an image-less style takes the row's image height
                         }
                 }
                 topLeftY += largestInRow;

@@ -95,13 +95,13 @@ public class TextboxInputPopup : AbstractZenmevelWindow
     {
         if (!this.IsVisible)
         {
+            this.Content = Content;
             if (!this.HasInitialized)
             {
                 PreShow();
             }
 
             this.IsVisible = true;
-            this.Content = Content;
 
             txtInput.SetText(StartingText);
             txtInput.SetFocus();

@@ -97,6 +97,8 @@ public class PlayerPreferencesMenu : AbstractZenmevelWindow
       secondaryPlayerName = null;
       secondaryPlayerIsEnabled = null;
       secondaryPlayerHandicap = null;
+      mouseAssignedToLeftBoardToggle = null;
+      keyboardAssignedToLeftBoardToggle = null;
     }
     else
     {

@@ -267,7 +267,7 @@ public static class Configuration
     public static string ToTimespanString(System.TimeSpan T)
     {
         string ToReturn = string.Empty;
-        if (T.TotalHours > 0)
+        if (T.TotalHours >= 1)
         {
             ToReturn += (int)Math.Floor(T.TotalHours) + ":";
         }

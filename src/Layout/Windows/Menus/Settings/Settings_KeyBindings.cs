@@ -86,6 +86,7 @@ public class Settings_KeyBindings : AbstractZenmevelWindow
                         delegate()
                         {
                             Game.Instance.GameSettings.Bindings = InputBindings.CreateDefaultInputBindings();
+                            PreShow();
                         },
                         null
                         );
