@@ -103,11 +103,12 @@ public class MenuTests
         Driver.Click("Player ");
         for (int i = 0; i < 20; i++)
             Driver.Player.Key("Backspace");
-        Driver.Player.Type("Ann|Lee,Jo");
+        // a name holds twenty characters
+        Driver.Player.Type("Ann|Lee,Jo0123456789xyz");
         Driver.Click("Second player joins");
         Driver.Click("Save");
 
-        Assert.Equal("AnnLeeJo", Game.Instance.GameSettings.PlayerPreferencesList[0].PlayerName);
+        Assert.Equal("AnnLeeJo0123456789", Game.Instance.GameSettings.PlayerPreferencesList[0].PlayerName);
         Assert.Equal(2, Game.Instance.NumberLocalPlayers);
         Assert.Contains("2 Players Local", Driver.Screen());
 

@@ -50,6 +50,20 @@ public class QuickGameTests
     }
 
     [Fact]
+    public void SurpriseMeCanPickTheLongestGame()
+    {
+        Driver.ToMainMenu();
+        Driver.Click("Quick Game");
+        bool longest = false;
+        for (int i = 0; i < 40 && !longest; i++)
+        {
+            Driver.Click("Surprise me");
+            longest = Driver.Screen().Contains(" 4 minutes");
+        }
+        Assert.True(longest);
+    }
+
+    [Fact]
     public void AimingALineWithTheMouseAndClickingMakesAChainThatScores()
     {
         GameBoard board = Driver.StartQuickGame();

@@ -67,7 +67,7 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
                         if( asStack.Length > 0 && asStack[0].Texture != null )
                         {
                             contentSize.x = asStack[0].Texture.width * asStack.Length;
-                            contentSize.y = asStack[0].Texture.height * asStack.Length;
+                            contentSize.y = asStack[0].Texture.height;
                         }
                     }
                     else if (content is string asString)

@@ -107,7 +107,7 @@ public class ZenmevelTextbox : AbstractZenmevelControl
         {
             case ZenmevelTextboxValidationType.NONE:
                 //length cap
-                if (MaxTextLength <= 0 || newContent.Length < MaxTextLength)
+                if (MaxTextLength <= 0 || newContent.Length <= MaxTextLength)
                     content = newContent;
                 break;
             case ZenmevelTextboxValidationType.INTEGER:

@@ -52,6 +52,7 @@ public class ZenmevelGridCell
             {
                 this.Table.NeedsSizeRecheck = true;
                 this.text = value;
+                this.FontDrawOffset = ZenmevelPoint.Create(-100000, -100000);
             }
         }
     }
@@ -211,7 +212,7 @@ public class ZenmevelGridCell
             int textStartY = (int)Mathf.Round(CellInnerRect.y);
             if (this.ClickDelegate != null)
             {
-                Rect buttonRect = new Rect(textStartX - 4, textStartY, CellInnerRect.width, CellInnerRect.height);
+                Rect buttonRect = new Rect(CellInnerRect.x, textStartY, CellInnerRect.width, CellInnerRect.height);
                 bool whetherClicked = GUI.Button(buttonRect, string.Empty);
                 if (whetherClicked)
                 {

@@ -31,7 +31,7 @@ public class ZenmevelHorizontalSlider<ItemType> : AbstractZenmevelControl
     {
         if (items.Count == 0)
             return;
-        selectedIndex = Configuration.PermanentRandom.Next(0, items.Count - 1);
+        selectedIndex = Configuration.PermanentRandom.Next(0, items.Count);
     }
 
     
@@ -84,7 +84,7 @@ public class ZenmevelHorizontalSlider<ItemType> : AbstractZenmevelControl
 
         ZenmevelGUIManager.Instance.DrawTextViaRenderer(valueBounds, valueDisplay, FontType.LightNormal, false, true);
 
-        if ( newSelection != selectedIndex &&
+        if ( (int)newSelection != selectedIndex &&
              newSelection >= 0 && newSelection < items.Count )
         {
             SetSelectedItem( items[ (int)newSelection ] );

@@ -87,7 +87,7 @@ public class ZenmevelLabel : AbstractZenmevelControl
         else
         {
             if ( CenterHorizontally )
-                innerRect.x = ( innerRect.width - texture.width )/2;
+                innerRect.x += ( innerRect.width - texture.width )/2;
             innerRect.height = texture.height;
             innerRect.width = texture.width;
             GUI.DrawTexture( innerRect, texture );

@@ -297,8 +297,8 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
             if (Content != null)
                 ZenmevelGUIManager.Instance.ReleaseGUIContent(Content);
 
-            ExternalRectButProobablyInternalRect.x += AbsBounds.x;
-            ExternalRectButProobablyInternalRect.y += AbsBounds.y;
+            ExternalRectButProobablyInternalRect.x += AbsBounds.x - this.scrollPosition.x;
+            ExternalRectButProobablyInternalRect.y += AbsBounds.y - this.scrollPosition.y;
             index++;
             if (this.itemMouseoverDelegate != null && ExternalRectButProobablyInternalRect.Contains(MousePositionFromTopLeft))
                 this.itemMouseoverDelegate(Item);

@@ -44,6 +44,10 @@ public class ZenmevelCustomButton : AbstractZenmevelControl
                 if (Event.current.type == EventType.Used)
                     IsMouseDown = false;
             }
+            else if (Event.current.type == EventType.Repaint)
+            {
+                IsMouseDown = false;
+            }
         }
         else
         {

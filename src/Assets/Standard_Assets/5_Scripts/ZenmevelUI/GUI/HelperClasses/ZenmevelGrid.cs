@@ -189,7 +189,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
         }
         else if (TableTopLeft.Width > 0 && TableTopLeft.Height > 0)
         {
-            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), TableTopLeft.Width, GRID_BORDER_WIDTH), imgBorderNormal.Texture);
+            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), TableTopLeft.Width, GRID_BORDER_WIDTH), imgBorderNormal.Texture);
             GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1) + TableTopLeft.Width, this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), GRID_BORDER_WIDTH, TableTopLeft.Height), imgBorderNormal.Texture);
             GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1) + TableTopLeft.Height, TableTopLeft.Width, GRID_BORDER_WIDTH), imgBorderNormal.Texture);
             GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), GRID_BORDER_WIDTH, TableTopLeft.Height), imgBorderNormal.Texture);        
@@ -208,7 +208,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
                     if (this.FreezeFirstRow && rowDividerCoordsIndex == 0)
                         DividerDrawingRect.y = yCoord;
                     else
-                        DividerDrawingRect.y = yCoord - this.ScrollPosition.y;
+                        DividerDrawingRect.y = yCoord;
                     DividerDrawingRect.width = TableTopLeft.Width;
                     DividerDrawingRect.height = 2;
 
@@ -232,7 +232,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
                 foreach (float xCoord in this.columnDividerXCoordinates)
                 {
                     Rect DividerDrawingRect = new Rect();
-                    DividerDrawingRect.x = xCoord - this.ScrollPosition.x;
+                    DividerDrawingRect.x = xCoord;
                     DividerDrawingRect.y = 0;
 
                     DividerDrawingRect.width = 2;
@@ -267,7 +267,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
             if (this.FreezeFirstRow && i == 0)
                 rowRect.y = rowY;
             else
-                rowRect.y = rowY - this.ScrollPosition.y;
+                rowRect.y = rowY;
             
             rowRect.width = TableTopLeft.Width - GRID_BORDER_WIDTH - GRID_BORDER_WIDTH;
             rowRect.height = Row.EffectiveHeight;
@@ -298,7 +298,8 @@ public class ZenmevelGrid : AbstractZenmevelControl
             rowRect.width = TableTopLeft.Width - GRID_BORDER_WIDTH - GRID_BORDER_WIDTH;
             rowRect.height = Row.EffectiveHeight;
 
-            GUI.DrawTexture(rowRect, imgBackgroundNormal.Texture);
+            if (imgBackgroundNormal.Texture != null)
+                GUI.DrawTexture(rowRect, imgBackgroundNormal.Texture);
 
             //we're going to render it even if it's out of the visible range, because we want it frozen
             Row.Render(rowRect);

@@ -139,7 +139,6 @@ public abstract class AbstractZenmevelWindow
     {
         controls.Clear();
         freestandingButtons.Clear();
-        Init();
         controlXMax = 0;
         controlYMax = 0;
         nextRowOfControlsXMin = 0;
@@ -147,6 +146,7 @@ public abstract class AbstractZenmevelWindow
 
         nextControlWithinRowXMin = INVALID_COORDINATE_VALUE;
         nextControlWithinRowYMin = INVALID_COORDINATE_VALUE;
+        Init();
     }
 
     public bool HasInitialized
