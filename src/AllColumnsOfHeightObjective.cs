@@ -50,7 +50,7 @@ public class AllColumnsOfHeightObjective : LevelObjective
 		}
 	}
 	
-	private int[] TempCountByColumn = new int[12];
+	private int[] TempCountByColumn = new int[Configuration.BoardMaxWidth];
 	public override bool GetIsFulfilledForBoard(GameBoard Board)
 	{
 		for(int i = 0; i < TempCountByColumn.Length; i++)
@@ -129,8 +129,6 @@ public class AllColumnsOfHeightObjective : LevelObjective
 		bool allowEqualTo = Configuration.ReadBool(dataTokens[3]);
 		bool allowGreaterThan = Configuration.ReadBool(dataTokens[4]);
 		
-		AllColumnsOfHeightObjective objective = new AllColumnsOfHeightObjective(requiredHeight,allowLessThan,allowEqualTo, allowGreaterThan);
-		
-		return objective;
+		return new AllColumnsOfHeightObjective(requiredHeight,allowLessThan,allowEqualTo, allowGreaterThan);
 	}
 }

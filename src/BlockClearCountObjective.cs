@@ -12,7 +12,7 @@ public class BlockClearCountObjective : LevelObjective
 		this.requiredClearCount = requiredClearCount;
 		if(allowedClearMethods == null)
 		{
-			allowedClearTypes = new bool[14];
+			allowedClearTypes = new bool[(int)BlockClearingMethod.Length];
 			for(int i = 0; i < allowedClearTypes.Length;i++)
 			{
 				allowedClearTypes[i] = true;
@@ -42,7 +42,7 @@ public class BlockClearCountObjective : LevelObjective
 	private int GetBlocksClearedForBoard(GameBoard Board)
 	{
 		int result = 0;
-		for (BlockClearingMethod method = BlockClearingMethod.Chain; (int)method < 14; method++)
+		for (BlockClearingMethod method = BlockClearingMethod.Chain; method < BlockClearingMethod.Length; method++)
 		{
 			if (this.allowedClearTypes[(int)method])
 			{
@@ -165,7 +165,7 @@ public class BlockClearCountObjective : LevelObjective
 		bool[] allowedClearTypes = null;
 		if (dataTokens.Length > 2) //the allowed types are optional
 		{
-			allowedClearTypes = new bool[14];
+			allowedClearTypes = new bool[(int)BlockClearingMethod.Length];
 			string[] allowedClearTypeTokens = dataTokens[2].Split(',');
 			foreach (string allowedClearTypeToken in allowedClearTypeTokens)
 			{
@@ -173,8 +173,6 @@ public class BlockClearCountObjective : LevelObjective
 			}
 		}
 
-		BlockClearCountObjective objective = new BlockClearCountObjective(requiredClearCount, allowedClearTypes);
-
-		return objective;
+		return new BlockClearCountObjective(requiredClearCount, allowedClearTypes);
 	}
 }

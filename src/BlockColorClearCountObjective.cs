@@ -21,7 +21,7 @@ public class BlockColorClearCountObjective : LevelObjective
 		this.color = color;
 		if (allowedClearMethods == null)
 		{
-			allowedClearTypes = new bool[14];
+			allowedClearTypes = new bool[(int)BlockClearingMethod.Length];
 			for (int i = 0; i < allowedClearTypes.Length; i++)
 			{
 				allowedClearTypes[i] = true;
@@ -43,7 +43,7 @@ public class BlockColorClearCountObjective : LevelObjective
 		}
 		if (allowedClearMethods == null)
 		{
-			allowedClearTypes = new bool[14];
+			allowedClearTypes = new bool[(int)BlockClearingMethod.Length];
 			for (int i = 0; i < allowedClearTypes.Length; i++)
 			{
 				allowedClearTypes[i] = true;
@@ -74,7 +74,7 @@ public class BlockColorClearCountObjective : LevelObjective
 	private int GetBlocksClearedForBoard(GameBoard Board)
 	{
 		int cleared = 0;
-		for (BlockClearingMethod method = BlockClearingMethod.Chain; (int) method < 14; ++method)
+		for (BlockClearingMethod method = BlockClearingMethod.Chain; method < BlockClearingMethod.Length; ++method)
 		{
 			if (allowedClearTypes[(int) method] && Board.BlockClearCountsByColorAndMethod.ContainsKey(color) &&
 			    Board.BlockClearCountsByColorAndMethod[color].ContainsKey(method))
@@ -153,20 +153,20 @@ public class BlockColorClearCountObjective : LevelObjective
 		builder.Append((int) ObjectiveType);
 		builder.Append(";").Append(requiredClearCount);
 		builder.Append(";").Append(color.ColorIndex);
-		bool lacking = true;
-		bool anyExcluded = false;
+		bool allowAny = true;
+		bool anyAllowed = false;
 		for (int i = 0; i < allowedClearTypes.Length; ++i)
 		{
 			if (!allowedClearTypes[i])
 			{
-				lacking = false;
+				allowAny = false;
 			}
 			else
 			{
-				anyExcluded = true;
+				anyAllowed = true;
 			}
 		}
-		if (anyExcluded && !lacking)
+		if (anyAllowed && !allowAny)
 		{
 			builder.Append(";");
 			bool first = true;
@@ -193,16 +193,14 @@ public class BlockColorClearCountObjective : LevelObjective
 		bool[] clearMethods = null;
 		if (dataTokens.Length > 3)
 		{
-			clearMethods = new bool[14];
+			clearMethods = new bool[(int)BlockClearingMethod.Length];
 			string[] methods = dataTokens[3].Split(new[] {','});
 			foreach (string method in methods)
 			{
 				clearMethods[Convert.ToInt32(method)] = true;
 			}
 		}
-		BlockColorClearCountObjective toReturn = new BlockColorClearCountObjective(Convert.ToInt32(dataTokens[1]),
+		return new BlockColorClearCountObjective(Convert.ToInt32(dataTokens[1]),
 			Convert.ToInt32(dataTokens[2]), clearMethods);
-
-		return toReturn;
 	}
 }

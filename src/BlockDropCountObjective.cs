@@ -26,19 +26,19 @@ public class BlockDropCountObjective : LevelObjective
 		}
 	}
 
-	private int GetTotalBlocksCleared()
+	private int GetTotalBlocksDropped()
 	{
-		int cleared = 0;
+		int dropped = 0;
 		foreach (GameBoard board in Game.Instance.GameBoards)
 		{
-			cleared += board.TotalBlocksDropped;
+			dropped += board.TotalBlocksDropped;
 		}
-		return cleared;
+		return dropped;
 	}
 
 	public override bool IsFulfilled
 	{
-		get { return GetTotalBlocksCleared() >= RequiredDropCount; }
+		get { return GetTotalBlocksDropped() >= RequiredDropCount; }
 	}
 
 	public override bool GetIsFulfilledForBoard(GameBoard Board)
@@ -59,25 +59,25 @@ public class BlockDropCountObjective : LevelObjective
 
 	public override List<ObjectiveProgressDescription> ProgressDescription
 	{
-		get { return ProgressDescription_Helper(GetTotalBlocksCleared(), RequiredDropCount); }
+		get { return ProgressDescription_Helper(GetTotalBlocksDropped(), RequiredDropCount); }
 	}
 
-	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount, int required)
+	private List<ObjectiveProgressDescription> ProgressDescription_Helper(int droppedCount, int required)
 	{
-		if (clearedCount > required)
+		if (droppedCount > required)
 		{
-			clearedCount = required;
+			droppedCount = required;
 		}
 		if (tempResult.Count == 0)
 		{
 			tempResult.Add(new ObjectiveProgressDescription());
 		}
-		tempResult[0].Text = clearedCount + " " + Language.Current.GetValue("LevelObjective_Of") + " " + required + " " +
+		tempResult[0].Text = droppedCount + " " + Language.Current.GetValue("LevelObjective_Of") + " " + required + " " +
 		                     (required == 1
 			                     ? Language.Current.GetValue("LevelObjective_Block")
 			                     : Language.Current.GetValue("LevelObjective_Blocks")) + " " +
 		                     Language.Current.GetValue("LevelObjective_Dropped");
-		tempResult[0].IsComplete = clearedCount >= required;
+		tempResult[0].IsComplete = droppedCount >= required;
 		return tempResult;
 	}
 
@@ -94,9 +94,7 @@ public class BlockDropCountObjective : LevelObjective
 
 	public static BlockDropCountObjective DeserializeFromString(string[] dataTokens)
 	{
-		BlockDropCountObjective toReturn = new BlockDropCountObjective
+		return new BlockDropCountObjective
 			(Convert.ToInt32(dataTokens[1]));
-
-		return toReturn;
 	}
 }

@@ -21,7 +21,7 @@ public class BlockSpecialGroupClearCountObjective : LevelObjective
 		this.SpecialGroup = SpecialGroup;
 		if (AllowedClearMethods == null)
 		{
-			allowedClearTypes = new bool[14];
+			allowedClearTypes = new bool[(int)BlockClearingMethod.Length];
 			for (int i = 0; i < allowedClearTypes.Length; i++)
 			{
 				allowedClearTypes[i] = true;
@@ -37,13 +37,13 @@ public class BlockSpecialGroupClearCountObjective : LevelObjective
 		: base(LevelObjectiveType.SPECIAL_BLOCK_GROUP_CLEAR_COUNT)
 	{
 		requiredClearCount = RequiredClearCount;
-		if (GroupOrdinal >= 0 && GroupOrdinal < 40)
+		if (GroupOrdinal >= 0 && GroupOrdinal < (int) SpecialBlockGroup.Length)
 		{
 			SpecialGroup = (SpecialBlockGroup) GroupOrdinal;
 		}
 		if (AllowedClearMethods == null)
 		{
-			allowedClearTypes = new bool[14];
+			allowedClearTypes = new bool[(int)BlockClearingMethod.Length];
 			for (int i = 0; i < allowedClearTypes.Length; i++)
 			{
 				allowedClearTypes[i] = true;
@@ -71,7 +71,7 @@ public class BlockSpecialGroupClearCountObjective : LevelObjective
 	private int GetBlocksClearedForBoard(GameBoard Board)
 	{
 		int cleared = 0;
-		for (BlockClearingMethod method = BlockClearingMethod.Chain; (int) method < 14; ++method)
+		for (BlockClearingMethod method = BlockClearingMethod.Chain; method < BlockClearingMethod.Length; ++method)
 		{
 			if (allowedClearTypes[(int) method] &&
 			    Board.BlockClearCountsBySpecialGroupAndMethod.ContainsKey(SpecialGroup) &&
@@ -151,20 +151,20 @@ public class BlockSpecialGroupClearCountObjective : LevelObjective
 		builder.Append((int) ObjectiveType);
 		builder.Append(";").Append(requiredClearCount);
 		builder.Append(";").Append((int) SpecialGroup);
-		bool lacking = true;
-		bool anyExcluded = false;
+		bool allowAny = true;
+		bool anyAllowed = false;
 		for (int i = 0; i < allowedClearTypes.Length; ++i)
 		{
 			if (!allowedClearTypes[i])
 			{
-				lacking = false;
+				allowAny = false;
 			}
 			else
 			{
-				anyExcluded = true;
+				anyAllowed = true;
 			}
 		}
-		if (anyExcluded && !lacking)
+		if (anyAllowed && !allowAny)
 		{
 			builder.Append(";");
 			bool first = true;
@@ -191,16 +191,14 @@ public class BlockSpecialGroupClearCountObjective : LevelObjective
 		bool[] clearMethods = null;
 		if (DataTokens.Length > 3)
 		{
-			clearMethods = new bool[14];
+			clearMethods = new bool[(int)BlockClearingMethod.Length];
 			string[] methods = DataTokens[3].Split(new[] {','});
 			foreach (string method in methods)
 			{
 				clearMethods[Convert.ToInt32(method)] = true;
 			}
 		}
-		BlockSpecialGroupClearCountObjective toReturn = new BlockSpecialGroupClearCountObjective(Convert.ToInt32(DataTokens[1]),
+		return new BlockSpecialGroupClearCountObjective(Convert.ToInt32(DataTokens[1]),
 			Convert.ToInt32(DataTokens[2]), clearMethods);
-
-		return toReturn;
 	}
 }

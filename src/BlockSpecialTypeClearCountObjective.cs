@@ -21,7 +21,7 @@ public class BlockSpecialTypeClearCountObjective : LevelObjective
 		this.specialType = specialType;
 		if (allowedClearMethods == null)
 		{
-			allowedClearTypes = new bool[14];
+			allowedClearTypes = new bool[(int)BlockClearingMethod.Length];
 			for (int i = 0; i < allowedClearTypes.Length; i++)
 			{
 				allowedClearTypes[i] = true;
@@ -37,13 +37,13 @@ public class BlockSpecialTypeClearCountObjective : LevelObjective
 		: base(LevelObjectiveType.SPECIFIC_SPECIAL_BLOCK_CLEAR_COUNT)
 	{
 		this.requiredClearCount = requiredClearCount;
-		if (typeOrdinal >= 0 && typeOrdinal < 50)
+		if (typeOrdinal >= 0 && typeOrdinal < (int) SpecialBlockType.Length)
 		{
 			specialType = (SpecialBlockType) typeOrdinal;
 		}
 		if (allowedClearMethods == null)
 		{
-			allowedClearTypes = new bool[14];
+			allowedClearTypes = new bool[(int)BlockClearingMethod.Length];
 			for (int i = 0; i < allowedClearTypes.Length; i++)
 			{
 				allowedClearTypes[i] = true;
@@ -76,7 +76,7 @@ public class BlockSpecialTypeClearCountObjective : LevelObjective
 	private int GetBlocksClearedForBoard(GameBoard Board)
 	{
 		int cleared = 0;
-		for (BlockClearingMethod method = BlockClearingMethod.Chain; (int) method < 14; ++method)
+		for (BlockClearingMethod method = BlockClearingMethod.Chain; method < BlockClearingMethod.Length; ++method)
 		{
 			if (allowedClearTypes[(int) method] &&
 			    Board.BlockClearCountsBySpecialTypeAndMethod.ContainsKey(SpecialType) &&
@@ -156,20 +156,20 @@ public class BlockSpecialTypeClearCountObjective : LevelObjective
 		builder.Append((int) ObjectiveType);
 		builder.Append(";").Append(requiredClearCount);
 		builder.Append(";").Append((int) SpecialType);
-		bool lacking = true;
-		bool anyExcluded = false;
+		bool allowAny = true;
+		bool anyAllowed = false;
 		for (int i = 0; i < allowedClearTypes.Length; ++i)
 		{
 			if (!allowedClearTypes[i])
 			{
-				lacking = false;
+				allowAny = false;
 			}
 			else
 			{
-				anyExcluded = true;
+				anyAllowed = true;
 			}
 		}
-		if (anyExcluded && !lacking)
+		if (anyAllowed && !allowAny)
 		{
 			builder.Append(";");
 			bool first = true;
@@ -196,16 +196,14 @@ public class BlockSpecialTypeClearCountObjective : LevelObjective
 		bool[] clearMethods = null;
 		if (dataTokens.Length > 3)
 		{
-			clearMethods = new bool[14];
+			clearMethods = new bool[(int)BlockClearingMethod.Length];
 			string[] methods = dataTokens[3].Split(new[] {','});
 			foreach (string method in methods)
 			{
 				clearMethods[Convert.ToInt32(method)] = true;
 			}
 		}
-		BlockSpecialTypeClearCountObjective toReturn = new BlockSpecialTypeClearCountObjective(Convert.ToInt32(dataTokens[1]),
+		return new BlockSpecialTypeClearCountObjective(Convert.ToInt32(dataTokens[1]),
 			Convert.ToInt32(dataTokens[2]), clearMethods);
-
-		return toReturn;
 	}
 }

@@ -159,8 +159,7 @@ public class ChainsOfBlockCountObjective : LevelObjective
 			allowEqual = Configuration.ReadBool(dataTokens[4]);
 			allowGreater = Configuration.ReadBool(dataTokens[5]);
 		}
-		ChainsOfBlockCountObjective toReturn = new ChainsOfBlockCountObjective(
+		return new ChainsOfBlockCountObjective(
 			Convert.ToInt32(dataTokens[1]), Convert.ToInt32(dataTokens[2]), allowLess, allowEqual, allowGreater);
-		return toReturn;
 	}
 }

@@ -197,7 +197,6 @@ public class ClearAllBlocksObjective : LevelObjective
             greaterThan = Configuration.ReadBool(dataTokens[4]);
         }
 
-        ClearAllBlocksObjective newObjective = new ClearAllBlocksObjective(number, lessThan, equalTo, greaterThan);
-        return newObjective;
+        return new ClearAllBlocksObjective(number, lessThan, equalTo, greaterThan);
     }
 }

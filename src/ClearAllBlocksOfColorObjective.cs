@@ -225,7 +225,6 @@ public class ClearAllBlocksOfColorObjective : LevelObjective
             greaterThan = Configuration.ReadBool(dataTokens[5]);
         }
 
-        ClearAllBlocksOfColorObjective newObjective = new ClearAllBlocksOfColorObjective(Convert.ToInt32(dataTokens[1]), number, lessThan, equalTo, greaterThan);
-        return newObjective;
+        return new ClearAllBlocksOfColorObjective(Convert.ToInt32(dataTokens[1]), number, lessThan, equalTo, greaterThan);
     }
 }

@@ -29,11 +29,11 @@ public class ClearAllBlocksOfSpeciaGroupObjective : LevelObjective
         this.allowGreaterThan = AllowGreaterThan;
     }
 
-    public ClearAllBlocksOfSpeciaGroupObjective(int typeOrdinal, int RequiredNumberRemaining, bool AllowLessThan, bool AllowEqualTo, bool AllowGreaterThan)
+    public ClearAllBlocksOfSpeciaGroupObjective(int groupOrdinal, int RequiredNumberRemaining, bool AllowLessThan, bool AllowEqualTo, bool AllowGreaterThan)
         : base(LevelObjectiveType.X_BLOCKS_OF_SPECIAL_GROUP_REMAINING)
     {
-        if (typeOrdinal >= 0 && typeOrdinal < 40)
-            this.specialGroup = (SpecialBlockGroup)typeOrdinal;
+        if (groupOrdinal >= 0 && groupOrdinal < (int)SpecialBlockGroup.Length)
+            this.specialGroup = (SpecialBlockGroup)groupOrdinal;
 
         this.requiredNumberRemaining = RequiredNumberRemaining;
         this.allowLessThan = AllowLessThan;
@@ -225,7 +225,6 @@ public class ClearAllBlocksOfSpeciaGroupObjective : LevelObjective
             greaterThan = Configuration.ReadBool(dataTokens[5]);
         }
 
-        ClearAllBlocksOfSpeciaGroupObjective newObjective = new ClearAllBlocksOfSpeciaGroupObjective(Convert.ToInt32(dataTokens[1]), number, lessThan, equalTo, greaterThan);
-        return newObjective;
+        return new ClearAllBlocksOfSpeciaGroupObjective(Convert.ToInt32(dataTokens[1]), number, lessThan, equalTo, greaterThan);
     }
 }

@@ -32,7 +32,7 @@ public class ClearAllBlocksOfSpecialTypeObjective : LevelObjective
     public ClearAllBlocksOfSpecialTypeObjective(int typeOrdinal, int RequiredNumberRemaining, bool AllowLessThan, bool AllowEqualTo, bool AllowGreaterThan)
         : base(LevelObjectiveType.ALL_BLOCKS_OF_SPECIAL_TYPE_CLEARED)
     {
-        if (typeOrdinal >= 0 && typeOrdinal < 50)
+        if (typeOrdinal >= 0 && typeOrdinal < (int)SpecialBlockType.Length)
             this.specialType = (SpecialBlockType)typeOrdinal;
 
         this.requiredNumberRemaining = RequiredNumberRemaining;
@@ -226,7 +226,6 @@ public class ClearAllBlocksOfSpecialTypeObjective : LevelObjective
             greaterThan = Configuration.ReadBool(dataTokens[5]);
         }
 
-        ClearAllBlocksOfSpecialTypeObjective newObjective = new ClearAllBlocksOfSpecialTypeObjective(Convert.ToInt32(dataTokens[1]), number, lessThan, equalTo, greaterThan);
-        return newObjective;
+        return new ClearAllBlocksOfSpecialTypeObjective(Convert.ToInt32(dataTokens[1]), number, lessThan, equalTo, greaterThan);
     }
 }

@@ -173,7 +173,6 @@ public class CombosOfBlockCountObjective : LevelObjective
             greaterThan = Configuration.ReadBool(dataTokens[5]);
         }
 
-        CombosOfBlockCountObjective newObjective = new CombosOfBlockCountObjective(Convert.ToInt32(dataTokens[1]), Convert.ToInt32(dataTokens[2]), lessThan, equalTo, greaterThan);
-        return newObjective;
+        return new CombosOfBlockCountObjective(Convert.ToInt32(dataTokens[1]), Convert.ToInt32(dataTokens[2]), lessThan, equalTo, greaterThan);
     }
 }

@@ -231,8 +231,7 @@ public class CombosOfChainCountObjective : LevelObjective
             allowEqualTo = Configuration.ReadBool(dataTokens[4]);
             allowGreaterThan = Configuration.ReadBool(dataTokens[5]);
         }
-        CombosOfChainCountObjective ret = new CombosOfChainCountObjective(Convert.ToInt32(dataTokens[1]), Convert.ToInt32(dataTokens[2]), allowLessThan, allowEqualTo, allowGreaterThan);
-        return ret;
+        return new CombosOfChainCountObjective(Convert.ToInt32(dataTokens[1]), Convert.ToInt32(dataTokens[2]), allowLessThan, allowEqualTo, allowGreaterThan);
     }
     #endregion
 }

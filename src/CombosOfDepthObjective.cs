@@ -223,8 +223,7 @@ public class CombosOfDepthObjective : LevelObjective
             allowEqualTo = Configuration.ReadBool(dataTokens[4]);
             allowGreaterThan = Configuration.ReadBool(dataTokens[5]);
         }
-        CombosOfDepthObjective ret = new CombosOfDepthObjective(Convert.ToInt32(dataTokens[1]), Convert.ToInt32(dataTokens[2]), allowLessThan, allowEqualTo, allowGreaterThan);
-        return ret;
+        return new CombosOfDepthObjective(Convert.ToInt32(dataTokens[1]), Convert.ToInt32(dataTokens[2]), allowLessThan, allowEqualTo, allowGreaterThan);
     }
     #endregion
 }

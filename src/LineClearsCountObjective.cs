@@ -44,9 +44,9 @@ public class LineClearsCountObjective : LevelObjective
     private int GetEligibleItemsForBoard(GameBoard Board)
     {
         int eligibleItemCount = 0;
-        foreach (int curLineClearGemCount in Board.LineClearsBySimultaneousLineCount.Keys)
+        foreach (int curSimultaneousLineCount in Board.LineClearsBySimultaneousLineCount.Keys)
         {
-            eligibleItemCount += Board.LineClearsBySimultaneousLineCount[curLineClearGemCount] * curLineClearGemCount;
+            eligibleItemCount += Board.LineClearsBySimultaneousLineCount[curSimultaneousLineCount] * curSimultaneousLineCount;
         }
         return eligibleItemCount;
     }
@@ -143,8 +143,7 @@ public class LineClearsCountObjective : LevelObjective
     /// <returns></returns>
     public static LineClearsCountObjective DeserializeFromString(string[] dataTokens)
     {
-        LineClearsCountObjective ret = new LineClearsCountObjective(Convert.ToInt32(dataTokens[1]));
-        return ret;
+        return new LineClearsCountObjective(Convert.ToInt32(dataTokens[1]));
     }
     #endregion
 }

@@ -89,12 +89,12 @@ public class LineClearsOfSimultaneousCountObjective : LevelObjective
     private int GetEligibleItemsForBoard(GameBoard Board)
     {
         int eligibleItemCount = 0;
-        foreach (int curSimultaneousClearPerLine in Board.LineClearsBySimultaneousLineCount.Keys)
+        foreach (int curSimultaneousLineCount in Board.LineClearsBySimultaneousLineCount.Keys)
         {
-            if (GetOperatorResult(curSimultaneousClearPerLine, RequiredSimultaneousLinesPerDistinctClear, AllowLessThan, AllowEqualTo, AllowGreaterThan))
+            if (GetOperatorResult(curSimultaneousLineCount, RequiredSimultaneousLinesPerDistinctClear, AllowLessThan, AllowEqualTo, AllowGreaterThan))
             {
                 // The operator allows this amount of simultaneous lines.
-                eligibleItemCount += Board.LineClearsBySimultaneousLineCount[curSimultaneousClearPerLine];
+                eligibleItemCount += Board.LineClearsBySimultaneousLineCount[curSimultaneousLineCount];
             }
         }
 
@@ -232,8 +232,7 @@ public class LineClearsOfSimultaneousCountObjective : LevelObjective
             allowEqualTo = Configuration.ReadBool(dataTokens[4]);
             allowGreaterThan = Configuration.ReadBool(dataTokens[5]);
         }
-        LineClearsOfSimultaneousCountObjective ret = new LineClearsOfSimultaneousCountObjective(Convert.ToInt32(dataTokens[1]), Convert.ToInt32(dataTokens[2]), allowLessThan, allowEqualTo, allowGreaterThan);
-        return ret;
+        return new LineClearsOfSimultaneousCountObjective(Convert.ToInt32(dataTokens[1]), Convert.ToInt32(dataTokens[2]), allowLessThan, allowEqualTo, allowGreaterThan);
     }
     #endregion
 }

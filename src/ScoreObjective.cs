@@ -68,20 +68,20 @@ public class ScoreObjective : LevelObjective
             }
             else if(Game.Instance.GameBoards.Count > 0 && Game.Instance.GameBoards[0].GameStyles.Contains(GameStyle.Puzzle))
                 return requiredScore;
-            int unmultipliedRequiredScore = 0;
+            int totalRequiredScore = 0;
             foreach (GameBoard Board in Game.Instance.GameBoards)
             {
                 if (Board.HandicapPositiveMultiplier > Mat.Zero)
                 {
                     if (InvertHandicapMultiplier)
-                        unmultipliedRequiredScore += (requiredScore * Board.HandicapPositiveMultiplier).IntValue;
+                        totalRequiredScore += (requiredScore * Board.HandicapPositiveMultiplier).IntValue;
                     else
-                        unmultipliedRequiredScore += (requiredScore / Board.HandicapPositiveMultiplier).IntValue;
+                        totalRequiredScore += (requiredScore / Board.HandicapPositiveMultiplier).IntValue;
                 }
                 else
-                    unmultipliedRequiredScore += requiredScore;
+                    totalRequiredScore += requiredScore;
             }
-            return unmultipliedRequiredScore;
+            return totalRequiredScore;
         }
     }
 
@@ -117,10 +117,10 @@ public class ScoreObjective : LevelObjective
     /// <returns>The total score of all boards.</returns>
     private long GetTotalScore()
     {
-        long playerScore = 0;
+        long totalScore = 0;
         foreach (GameBoard Board in Game.Instance.GameBoards)
-            playerScore += Board.BoardScore;
-        return playerScore;
+            totalScore += Board.BoardScore;
+        return totalScore;
     }
 
     public override bool IsFulfilled
@@ -197,8 +197,7 @@ public class ScoreObjective : LevelObjective
             allowEqualTo = Configuration.ReadBool(dataTokens[3]);
             allowGreaterThan = Configuration.ReadBool(dataTokens[4]);
         }
-        ScoreObjective ret = new ScoreObjective(Convert.ToInt32(dataTokens[1]), allowLessThan, allowEqualTo, allowGreaterThan);
-        return ret;
+        return new ScoreObjective(Convert.ToInt32(dataTokens[1]), allowLessThan, allowEqualTo, allowGreaterThan);
     }
 
     #endregion

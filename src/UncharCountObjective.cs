@@ -43,7 +43,7 @@ public class UncharCountObjective : LevelObjective
     /// Helper method for getting a blocks cleared/charred amount on a given board.
     /// </summary>
     /// <param name="Board">The board to check for the eligible item criteria.</param>
-    private int GetBlocksClearedForBoard(GameBoard Board)
+    private int GetBlocksCharredOrUncharredForBoard(GameBoard Board)
     {
         return charInstead ? Board.TotalBlocksCharred : Board.TotalBlocksUncharred;
     }
@@ -52,27 +52,27 @@ public class UncharCountObjective : LevelObjective
     /// Helper method for getting a count of the total blocks cleared/charred over all game boards.
     /// </summary>
     /// <returns>Count of blocks cleared/charred.</returns>
-    private int GetTotalBlocksCleared()
+    private int GetTotalBlocksCharredOrUncharred()
     {
-        int blocksChargedOrUncharged = 0;
+        int blocksCharredOrUncharred = 0;
         foreach (GameBoard Board in Game.Instance.GameBoards)
         {
-            blocksChargedOrUncharged += GetBlocksClearedForBoard(Board);
+            blocksCharredOrUncharred += GetBlocksCharredOrUncharredForBoard(Board);
         }
-        return blocksChargedOrUncharged;
+        return blocksCharredOrUncharred;
     }
 
     public override bool IsFulfilled
     {
         get
         {
-            return GetTotalBlocksCleared() >= RequiredCount;
+            return GetTotalBlocksCharredOrUncharred() >= RequiredCount;
         }
     }
 
     public override bool GetIsFulfilledForBoard(GameBoard Board)
     {
-        return GetBlocksClearedForBoard(Board) >= requiredCount;
+        return GetBlocksCharredOrUncharredForBoard(Board) >= requiredCount;
     }
 
     /// <summary>
@@ -93,28 +93,27 @@ public class UncharCountObjective : LevelObjective
     {
         get
         {
-            return ProgressDescription_Helper(GetTotalBlocksCleared(), RequiredCount);
+            return ProgressDescription_Helper(GetTotalBlocksCharredOrUncharred(), RequiredCount);
         }
     }
 
     /// <summary>
     /// Private helper method for constructing the progress description for this objective.
     /// </summary>
-    /// <param name="clearedCount">The amount of blocks uncharred or charred so far.</param>
+    /// <param name="charredOrUncharredCount">The amount of blocks uncharred or charred so far.</param>
     /// <param name="required">The blocks to unchar or char, on all boards or on one.</param>
     /// <returns>ObjectiveProgressDescription of this completion.</returns>
-    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int clearedCount, int required)
+    private List<ObjectiveProgressDescription> ProgressDescription_Helper(int charredOrUncharredCount, int required)
     {
-        int cleared = clearedCount;
-        if (cleared > required)
-            cleared = required;
+        if (charredOrUncharredCount > required)
+            charredOrUncharredCount = required;
 
         if (tempResult.Count == 0)
             tempResult.Add(new ObjectiveProgressDescription());
 
-        tempResult[0].Text = Language.Current.GetValue(charInstead ? "LevelObjective_Charred" : "LevelObjective_Uncharred") + " " + cleared + " " + Language.Current.GetValue((cleared == 1) ? "LevelObjective_Block" : "LevelObjective_Blocks")
+        tempResult[0].Text = Language.Current.GetValue(charInstead ? "LevelObjective_Charred" : "LevelObjective_Uncharred") + " " + charredOrUncharredCount + " " + Language.Current.GetValue((charredOrUncharredCount == 1) ? "LevelObjective_Block" : "LevelObjective_Blocks")
             + " " + Language.Current.GetValue("LevelObjective_Of") + " " + required;
-        tempResult[0].IsComplete = (cleared >= required);
+        tempResult[0].IsComplete = (charredOrUncharredCount >= required);
         return tempResult;
     }
 
@@ -126,7 +125,7 @@ public class UncharCountObjective : LevelObjective
     /// <returns></returns>
     public override List<ObjectiveProgressDescription> GetProgressDescriptionForBoard(GameBoard Board)
     {
-        return ProgressDescription_Helper(GetBlocksClearedForBoard(Board), requiredCount);
+        return ProgressDescription_Helper(GetBlocksCharredOrUncharredForBoard(Board), requiredCount);
     }
     #endregion
 
@@ -147,8 +146,7 @@ public class UncharCountObjective : LevelObjective
     /// </summary>
     public static UncharCountObjective DeserializeFromString(string[] dataTokens)
     {
-        UncharCountObjective ret = new UncharCountObjective(Convert.ToInt32(dataTokens[1]), Configuration.ReadBool(dataTokens[2]));
-        return ret;
+        return new UncharCountObjective(Convert.ToInt32(dataTokens[1]), Configuration.ReadBool(dataTokens[2]));
     }
     #endregion
 }
