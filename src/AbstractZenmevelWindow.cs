@@ -300,12 +300,12 @@ public abstract class AbstractZenmevelWindow
     protected void SetFromControls()
     {
         float newWidth = toolbarSize.Width, newHeight = toolbarSize.Height;
-        foreach (AbstractZenmevelControl arc in controls)
+        foreach (AbstractZenmevelControl control in controls)
         {
-            if (arc.childBounds.xMax > newWidth)
-                newWidth = arc.childBounds.xMax;
-            if (arc.childBounds.yMax > newHeight)
-                newHeight = arc.childBounds.yMax;
+            if (control.childBounds.xMax > newWidth)
+                newWidth = control.childBounds.xMax;
+            if (control.childBounds.yMax > newHeight)
+                newHeight = control.childBounds.yMax;
         }
 
         bounds.width = newWidth;
@@ -333,7 +333,7 @@ public abstract class AbstractZenmevelWindow
 
     protected void FillScreen()
     {
-        bounds = new Rect((float)GameDisplay.Instance.EffectiveLeft, (float)GameDisplay.Instance.EffectiveTop, (float)GameDisplay.Instance.EffectiveWidth, (float)GameDisplay.Instance.EffectiveHeight);
+        bounds = new Rect(GameDisplay.Instance.EffectiveLeft, GameDisplay.Instance.EffectiveTop, GameDisplay.Instance.EffectiveWidth, GameDisplay.Instance.EffectiveHeight);
     }
 
     public String ToolbarText
@@ -433,11 +433,10 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
         vertical_currentScrollableAreaMaxY = nextRowOfControlsYMin + HeightOnScreen + LAYOUT_PADDING;
 
         nextRowOfControlsYMin += LAYOUT_PADDING; //so we're inside the bounds a smidgen
-        int width = ExpectedWidth;
-        vertical_ScrollAreaOnScreen = new Rect(XOffset, YOffset, width, HeightOnScreen);
+        vertical_ScrollAreaOnScreen = new Rect(XOffset, YOffset, ExpectedWidth, HeightOnScreen);
 
         //the height here should be equal to or less than the height on screen
-        vertical_ScrollAreaInternalPlane = new Rect(0, YOffset, width-/*20 for scroll bar*/20, HeightOfInternalPlane);
+        vertical_ScrollAreaInternalPlane = new Rect(0, YOffset, ExpectedWidth-/*20 for scroll bar*/20, HeightOfInternalPlane);
 
         vertical_ScrollAreaFirstEnclosedControlIndex = controls.Count;
 
@@ -669,13 +668,13 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
 
     protected ZenmevelHorizontalSlider<ItemType> AddHorizontalSlider<ItemType>(int Width, int Height, int ValueDisplayWidth, IEnumerable<ItemType> Items, ZenmevelHorizontalSliderSelectionChangedDelegate<ItemType> SelectionChangedDelegate, ZenmevelHorizontalSliderItemDelegate<ItemType> ItemToGUIContentDelegate)
     {
-        ZenmevelHorizontalSlider<ItemType> toggleSet = new ZenmevelHorizontalSlider<ItemType>();
-        toggleSet.SetItems(Items);
-        toggleSet.SetValueDisplayWidth(ValueDisplayWidth);
-        toggleSet.SetSelectionChangedDelegate(SelectionChangedDelegate);
-        toggleSet.SetItemDelegate(ItemToGUIContentDelegate);
-        AddControl(toggleSet, Width, Height);
-        return toggleSet;
+        ZenmevelHorizontalSlider<ItemType> slider = new ZenmevelHorizontalSlider<ItemType>();
+        slider.SetItems(Items);
+        slider.SetValueDisplayWidth(ValueDisplayWidth);
+        slider.SetSelectionChangedDelegate(SelectionChangedDelegate);
+        slider.SetItemDelegate(ItemToGUIContentDelegate);
+        AddControl(slider, Width, Height);
+        return slider;
     }
 
     //This allows too-long lists for now
@@ -729,9 +728,9 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
         //allow for some amount of scrollbar width that will be added automatically
         Width += 20;
 
-        ZenmevelGrid multiSelectToggleSet = new ZenmevelGrid();
-        AddControl(multiSelectToggleSet, Width, Height);
-        return multiSelectToggleSet;
+        ZenmevelGrid grid = new ZenmevelGrid();
+        AddControl(grid, Width, Height);
+        return grid;
     }
 
     protected void StaggerControlsFromBottomBottomRight(int Bottom, int Right, int UpperMin, int XSpacer, int YSpacer, int ControlWidth, int ControlHeight, bool UseMainMenuOffsets, bool GroupControlPairsOnSameRow, bool IgnoreInvisibleControls)
@@ -770,35 +769,35 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
 
         //first, compute the size that this will have, including bottom offset
         int totalHeight = 0;
-        bool bumpException = true;
+        bool isFirstOfPair = true;
 
-        float maxHeightAlongLayerPair = 0;
-        foreach ( AbstractZenmevelControl arc in controls )
+        float maxHeightOfPair = 0;
+        foreach ( AbstractZenmevelControl control in controls )
         {
-            if (IgnoreInvisibleControls && !arc.IsVisible)
+            if (IgnoreInvisibleControls && !control.IsVisible)
             {
                 continue;
             }
 
             if ( GroupControlPairsOnSameRow )
             {
-                if ( bumpException )
+                if ( isFirstOfPair )
                 {
-                    maxHeightAlongLayerPair = arc.childBounds.height;
-                    bumpException = false;
+                    maxHeightOfPair = control.childBounds.height;
+                    isFirstOfPair = false;
                 }
                 else
                 {
-                    if (maxHeightAlongLayerPair < arc.childBounds.height)
-                        maxHeightAlongLayerPair = arc.childBounds.height;
-                    totalHeight += Mathf.RoundToInt(maxHeightAlongLayerPair);
-                    bumpException = true;
+                    if (maxHeightOfPair < control.childBounds.height)
+                        maxHeightOfPair = control.childBounds.height;
+                    totalHeight += Mathf.RoundToInt(maxHeightOfPair);
+                    isFirstOfPair = true;
                 }
 
             }
             else
             {
-                totalHeight += Mathf.RoundToInt(arc.childBounds.height);
+                totalHeight += Mathf.RoundToInt(control.childBounds.height);
             }
         }
 
@@ -809,16 +808,16 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
         if (stepY < YSpacer)
             YSpacer = stepY;
 
-        int totalRequestedHeight = totalHeight + YSpacer * (GroupControlPairsOnSameRow ? (int)(controls.Count / 2) : (int)(controls.Count));
+        int totalRequestedHeight = totalHeight + YSpacer * (GroupControlPairsOnSameRow ? controls.Count / 2 : controls.Count);
         if (totalRequestedHeight < (Bottom - UpperMin))
-            Bottom -= (int)((Bottom - UpperMin - (totalRequestedHeight)) / 2);
+            Bottom -= (Bottom - UpperMin - (totalRequestedHeight)) / 2;
 
         stepX = Right - ControlWidth;
         int yOffset = Bottom;
         AbstractZenmevelControl zenmevelCont;
         //do this loop in reverse so the first-added is at the bottom
         AbstractZenmevelControl zenmevelPrev = null;
-        bumpException = true;
+        isFirstOfPair = true;
         for (int i = controls.Count - 1; i >= 0; i-- )
         {
             zenmevelCont = controls[i];
@@ -828,35 +827,35 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
             }
             if (GroupControlPairsOnSameRow)
             {
-                if (bumpException)
+                if (isFirstOfPair)
                 {
                     yOffset -=  Mathf.RoundToInt(zenmevelCont.childBounds.height);
-                    zenmevelCont.childBounds.x = (float)(GameDisplay.Instance.EffectiveLeft + stepX);
-                    zenmevelCont.childBounds.y = (float)(GameDisplay.Instance.EffectiveTop + yOffset);
-                    bumpException = false;
+                    zenmevelCont.childBounds.x = GameDisplay.Instance.EffectiveLeft + stepX;
+                    zenmevelCont.childBounds.y = GameDisplay.Instance.EffectiveTop + yOffset;
+                    isFirstOfPair = false;
                 }
                 else
                 {
                     if (zenmevelPrev == null)
                     {
-                        zenmevelCont.childBounds.x = (float)(GameDisplay.Instance.EffectiveLeft + stepX);
+                        zenmevelCont.childBounds.x = GameDisplay.Instance.EffectiveLeft + stepX;
                     }
                     else
                     {
-                        zenmevelCont.childBounds.x = (float)(GameDisplay.Instance.EffectiveLeft + stepX + WINDOW_LEFT_PADDING + zenmevelPrev.childBounds.width);
+                        zenmevelCont.childBounds.x = GameDisplay.Instance.EffectiveLeft + stepX + WINDOW_LEFT_PADDING + zenmevelPrev.childBounds.width;
                     }
 
-                    zenmevelCont.childBounds.y = (float)(GameDisplay.Instance.EffectiveTop + yOffset);
+                    zenmevelCont.childBounds.y = GameDisplay.Instance.EffectiveTop + yOffset;
                     stepX -= XSpacer;
                     yOffset -= YSpacer;
-                    bumpException = true;
+                    isFirstOfPair = true;
                 }
             }
             else
             {
                 yOffset -= Mathf.RoundToInt(zenmevelCont.childBounds.height);
-                zenmevelCont.childBounds.x = (float)(GameDisplay.Instance.EffectiveLeft + stepX);
-                zenmevelCont.childBounds.y = (float)(GameDisplay.Instance.EffectiveTop + yOffset);
+                zenmevelCont.childBounds.x = GameDisplay.Instance.EffectiveLeft + stepX;
+                zenmevelCont.childBounds.y = GameDisplay.Instance.EffectiveTop + yOffset;
                 stepX -= XSpacer;
                 yOffset -= YSpacer;
             }
@@ -947,16 +946,16 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
 
     private void WindowFunctionCall(int WindowID)
     {
-        Rect tooltipBounds = new Rect(0, 0, bounds.width, toolbarSize.Height + WINDOW_TOP_PADDING);
+        Rect toolbarBounds = new Rect(0, 0, bounds.width, toolbarSize.Height + WINDOW_TOP_PADDING);
         if (IsCenteredDarkness)
         {
-            tooltipBounds.x += ((windowBoxBounds.width + CenteringOffsetX - bounds.width) / 2);
-            tooltipBounds.y += ((windowBoxBounds.height - bounds.height) / 2);
+            toolbarBounds.x += ((windowBoxBounds.width + CenteringOffsetX - bounds.width) / 2);
+            toolbarBounds.y += ((windowBoxBounds.height - bounds.height) / 2);
         }
 
         //draw the top bar
         if (IsWindowBackgroundDrawn && toolbarText != String.Empty)
-            ZenmevelGUIManager.Instance.DrawTextViaRenderer(tooltipBounds, toolbarText, FontType.BlackSemiSmall, true, true);
+            ZenmevelGUIManager.Instance.DrawTextViaRenderer(toolbarBounds, toolbarText, FontType.BlackSemiSmall, true, true);
 
         Rect BackgroundBounds = new Rect(0, 0, bounds.width, bounds.height);
         Rect controlBounds = new Rect(WINDOW_LEFT_PADDING, toolbarSize.Height + WINDOW_TOP_PADDING, bounds.width, bounds.height);
@@ -1054,7 +1053,7 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
         if (IsWindowBackgroundDrawn && !IsCenteredDarkness && WindowID >= 0)
         {
             if (toolbarText != String.Empty)
-                UnityEngine.GUI.DragWindow(tooltipBounds);
+                UnityEngine.GUI.DragWindow(toolbarBounds);
             else
                 UnityEngine.GUI.DragWindow();
         }
@@ -1073,7 +1072,7 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
     {
         ZenmevelSize size = ZenmevelGUIManager.Instance.MeasureTextViaRenderer(Text, FType, ScrollAreaWidth - 40);
         ZenmevelLabel label = AddLabel(size.Width, size.Height, Text, FType);
-        label.childBounds.x = ((float)ScrollAreaWidth - label.childBounds.width) / 2;
+        label.childBounds.x = (ScrollAreaWidth - label.childBounds.width) / 2;
         label.childBounds.y = nextY;
         label.InnerColor = InnerColor;
         label.OuterColor = OuterColor;

@@ -51,7 +51,7 @@ public class MersenneTwister
     {
         if (MaxValue <= MinValue)
             return MinValue;
-        return MinValue + (int)(((ulong)NextUInt() * (ulong)((long)MaxValue - MinValue)) >> 32);
+        return MinValue + (int)((NextUInt() * (ulong)((long)MaxValue - MinValue)) >> 32);
     }
 
     public bool NextBool()

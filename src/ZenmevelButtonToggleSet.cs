@@ -166,13 +166,13 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
     { 
         get
         {
-            int ToReturn = 0;
+            int count = 0;
             for (int i = 0; i < this.items.Count; i++)
             {
                 if (this.selectionStates[i])
-                    ToReturn++;
+                    count++;
             }
-            return ToReturn;
+            return count;
         }
     }
     public int TotalItemCount
@@ -208,8 +208,8 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
         this.scrollViewRect.width = this.childBounds.width - 20;
         if (this.sizePerItem.Width > 0 && this.sizePerItem.Height > 0)
         {
-            float widthOfGridToUseIfWeGotRightAmountOfItem = Mathf.Floor(this.scrollViewRect.width / this.sizePerItem.Width);
-            int ItemsPerColumn = Mathf.CeilToInt(this.items.Count / widthOfGridToUseIfWeGotRightAmountOfItem);
+            float itemsPerRow = Mathf.Floor(this.scrollViewRect.width / this.sizePerItem.Width);
+            int ItemsPerColumn = Mathf.CeilToInt(this.items.Count / itemsPerRow);
             this.scrollViewRect.height = this.sizePerItem.Height * ItemsPerColumn;
         }
         else
@@ -250,11 +250,11 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
             }
 
             isOn = this.selectionStates[index];
-            Rect ExternalRectButProobablyInternalRect = new Rect(propX, propY, this.sizePerItem.Width, this.sizePerItem.Height);
+            Rect itemRect = new Rect(propX, propY, this.sizePerItem.Width, this.sizePerItem.Height);
             
             if (isOn ?
-                GUI.Button(ExternalRectButProobablyInternalRect, string.Empty) :
-                GUI.Button(ExternalRectButProobablyInternalRect, string.Empty, offButton))
+                GUI.Button(itemRect, string.Empty) :
+                GUI.Button(itemRect, string.Empty, offButton))
             {
                 bool oldSelectionState = this.selectionStates[index];
                 if (!this.AllowMultiSelect)
@@ -264,8 +264,8 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
             }
             if (texIfAny != null) //draw the image centered on the button
             {
-                float drawingX = ExternalRectButProobablyInternalRect.x + (ExternalRectButProobablyInternalRect.width - texIfAny.width) / 2;
-                float drawingY = ExternalRectButProobablyInternalRect.y + (ExternalRectButProobablyInternalRect.height - texIfAny.height) / 2;
+                float drawingX = itemRect.x + (itemRect.width - texIfAny.width) / 2;
+                float drawingY = itemRect.y + (itemRect.height - texIfAny.height) / 2;
                 GUI.DrawTexture(
                     new Rect(drawingX, drawingY,
                         texIfAny.width, texIfAny.height), 
@@ -275,7 +275,7 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
             }
             if (Content.text != null && Content.text != string.Empty)
             {
-                Rect DrawingRect = ExternalRectButProobablyInternalRect;
+                Rect DrawingRect = itemRect;
                 DrawingRect.y -= 2f;
                 ZenmevelGUIManager.Instance.DrawTextViaRenderer(DrawingRect,
                                                                 Content.text,
@@ -285,7 +285,7 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
             }
 
             if (!isOn)
-                GUI.Box(ExternalRectButProobablyInternalRect, string.Empty, offButton);
+                GUI.Box(itemRect, string.Empty, offButton);
 
 
             propX += this.sizePerItem.Width;
@@ -297,10 +297,10 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
             if (Content != null)
                 ZenmevelGUIManager.Instance.ReleaseGUIContent(Content);
 
-            ExternalRectButProobablyInternalRect.x += AbsBounds.x - this.scrollPosition.x;
-            ExternalRectButProobablyInternalRect.y += AbsBounds.y - this.scrollPosition.y;
+            itemRect.x += AbsBounds.x - this.scrollPosition.x;
+            itemRect.y += AbsBounds.y - this.scrollPosition.y;
             index++;
-            if (this.itemMouseoverDelegate != null && ExternalRectButProobablyInternalRect.Contains(MousePositionFromTopLeft))
+            if (this.itemMouseoverDelegate != null && itemRect.Contains(MousePositionFromTopLeft))
                 this.itemMouseoverDelegate(Item);
         }
         GUI.EndScrollView();

@@ -139,60 +139,60 @@ public class ZenmevelGrid : AbstractZenmevelControl
         this.rowDividerYCoordinates.Clear();
         this.columnDividerXCoordinates.Clear();
 
-        ZenmevelSize TableTopLeft = ZenmevelSize.Create(0, 0);
+        ZenmevelSize TableSize = ZenmevelSize.Create(0, 0);
         
         if (this.ColumnDefinitions.Count > 0)
         {
-            TableTopLeft.Width += GRID_BORDER_WIDTH;
+            TableSize.Width += GRID_BORDER_WIDTH;
             for (int i = 0; i < this.ColumnDefinitions.Count; i++)
             {
                 ZenmevelGridColumnDefinition Column = this.ColumnDefinitions[i];
-                TableTopLeft.Width += Column.EffectiveWidth;
-                this.columnDividerXCoordinates.Add(TableTopLeft.Width);
-                TableTopLeft.Width += GRID_COLUMN_DIVIDER_WIDTH;
+                TableSize.Width += Column.EffectiveWidth;
+                this.columnDividerXCoordinates.Add(TableSize.Width);
+                TableSize.Width += GRID_COLUMN_DIVIDER_WIDTH;
             }
-            TableTopLeft.Width += GRID_BORDER_WIDTH;
+            TableSize.Width += GRID_BORDER_WIDTH;
 
-            TableTopLeft.Height += GRID_BORDER_WIDTH;
-            for (int rowindex = 0; rowindex < this.Rows.Count; rowindex++)
+            TableSize.Height += GRID_BORDER_WIDTH;
+            for (int rowIndex = 0; rowIndex < this.Rows.Count; rowIndex++)
             {
-                ZenmevelGridRow Row = this.Rows[rowindex];
-                TableTopLeft.Height += Row.EffectiveHeight;
-                this.rowDividerYCoordinates.Add(TableTopLeft.Height);
-                TableTopLeft.Height += GRID_ROW_DIVIDER_WIDTH;
+                ZenmevelGridRow Row = this.Rows[rowIndex];
+                TableSize.Height += Row.EffectiveHeight;
+                this.rowDividerYCoordinates.Add(TableSize.Height);
+                TableSize.Height += GRID_ROW_DIVIDER_WIDTH;
             }
-            TableTopLeft.Height += GRID_BORDER_WIDTH;
+            TableSize.Height += GRID_BORDER_WIDTH;
         }
 
         if (this.UseDefinedBoundsEvenIfActualContentIsSmaller)
         {
-            if (TableTopLeft.Width < ZenmevelRectangle.width - 20)
-                TableTopLeft.Width = Mathf.CeilToInt(ZenmevelRectangle.width) - 20;
-            if (TableTopLeft.Height < ZenmevelRectangle.height - 20)
-                TableTopLeft.Height = Mathf.CeilToInt(ZenmevelRectangle.height) - 20;
+            if (TableSize.Width < ZenmevelRectangle.width - 20)
+                TableSize.Width = Mathf.CeilToInt(ZenmevelRectangle.width) - 20;
+            if (TableSize.Height < ZenmevelRectangle.height - 20)
+                TableSize.Height = Mathf.CeilToInt(ZenmevelRectangle.height) - 20;
         }
 
-        this.ScrollPosition = GUI.BeginScrollView(ZenmevelRectangle, this.ScrollPosition, new Rect(0, 0, TableTopLeft.Width, TableTopLeft.Height));
+        this.ScrollPosition = GUI.BeginScrollView(ZenmevelRectangle, this.ScrollPosition, new Rect(0, 0, TableSize.Width, TableSize.Height));
         
         if (imgBackgroundNormal.Texture == null)
         {
             //do nothing
         } 
-        else if (TableTopLeft.Width > 0 && TableTopLeft.Height > 0)
+        else if (TableSize.Width > 0 && TableSize.Height > 0)
         {
-            GUI.DrawTexture(new Rect(0, 0, TableTopLeft.Width, TableTopLeft.Height), imgBackgroundNormal.Texture);
+            GUI.DrawTexture(new Rect(0, 0, TableSize.Width, TableSize.Height), imgBackgroundNormal.Texture);
         }
 
         if (imgBorderNormal.Texture == null)
         {
             //do nothing
         }
-        else if (TableTopLeft.Width > 0 && TableTopLeft.Height > 0)
+        else if (TableSize.Width > 0 && TableSize.Height > 0)
         {
-            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), TableTopLeft.Width, GRID_BORDER_WIDTH), imgBorderNormal.Texture);
-            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1) + TableTopLeft.Width, this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), GRID_BORDER_WIDTH, TableTopLeft.Height), imgBorderNormal.Texture);
-            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1) + TableTopLeft.Height, TableTopLeft.Width, GRID_BORDER_WIDTH), imgBorderNormal.Texture);
-            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), GRID_BORDER_WIDTH, TableTopLeft.Height), imgBorderNormal.Texture);        
+            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), TableSize.Width, GRID_BORDER_WIDTH), imgBorderNormal.Texture);
+            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1) + TableSize.Width, this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), GRID_BORDER_WIDTH, TableSize.Height), imgBorderNormal.Texture);
+            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1) + TableSize.Height, TableSize.Width, GRID_BORDER_WIDTH), imgBorderNormal.Texture);
+            GUI.DrawTexture(new Rect(this.ScrollPosition.x + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), this.ScrollPosition.y + GRID_BORDER_WIDTH - (GRID_BORDER_WIDTH - 1), GRID_BORDER_WIDTH, TableSize.Height), imgBorderNormal.Texture);        
         }
 
 
@@ -209,7 +209,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
                         DividerDrawingRect.y = yCoord;
                     else
                         DividerDrawingRect.y = yCoord;
-                    DividerDrawingRect.width = TableTopLeft.Width;
+                    DividerDrawingRect.width = TableSize.Width;
                     DividerDrawingRect.height = 2;
 
                     if (this.FreezeFirstRow && rowDividerCoordsIndex == 0)
@@ -236,7 +236,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
                     DividerDrawingRect.y = 0;
 
                     DividerDrawingRect.width = 2;
-                    DividerDrawingRect.height = TableTopLeft.Height;
+                    DividerDrawingRect.height = TableSize.Height;
 
                     if (DividerDrawingRect.xMax < this.ScrollPosition.x)
                         continue; //we're too far left to do any rendering
@@ -269,7 +269,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
             else
                 rowRect.y = rowY;
             
-            rowRect.width = TableTopLeft.Width - GRID_BORDER_WIDTH - GRID_BORDER_WIDTH;
+            rowRect.width = TableSize.Width - GRID_BORDER_WIDTH - GRID_BORDER_WIDTH;
             rowRect.height = Row.EffectiveHeight;
 
             if (rowRect.y > this.ScrollPosition.y + ZenmevelRectangle.height)
@@ -295,7 +295,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
             //top edge at the moment
             rowRect.y = this.ScrollPosition.y;
 
-            rowRect.width = TableTopLeft.Width - GRID_BORDER_WIDTH - GRID_BORDER_WIDTH;
+            rowRect.width = TableSize.Width - GRID_BORDER_WIDTH - GRID_BORDER_WIDTH;
             rowRect.height = Row.EffectiveHeight;
 
             if (imgBackgroundNormal.Texture != null)

@@ -19,7 +19,7 @@ public class ZenmevelGridCell
     public Color BackgroundColor = Color.blue;
     public Color ForegoundColor = Color.white;
 
-    private ZenmevelPoint FontDrawOffset = ZenmevelPoint.Create(-100000,-100000);
+    private ZenmevelPoint FontDrawOffset = ZenmevelPoint.Create(Configuration.OutOfBounds,Configuration.OutOfBounds);
 
     public ZenmevelGridCell(int ColumnIndex, int RowIndex, ZenmevelGrid Table, string Text, bool IsBold)
     {
@@ -52,7 +52,7 @@ public class ZenmevelGridCell
             {
                 this.Table.NeedsSizeRecheck = true;
                 this.text = value;
-                this.FontDrawOffset = ZenmevelPoint.Create(-100000, -100000);
+                this.FontDrawOffset = ZenmevelPoint.Create(Configuration.OutOfBounds, Configuration.OutOfBounds);
             }
         }
     }
@@ -220,7 +220,7 @@ public class ZenmevelGridCell
                     this.ClickDelegate();
                     
                 }
-                if (this.FontDrawOffset.X == -100000)
+                if (this.FontDrawOffset.X == Configuration.OutOfBounds)
                     this.FontDrawOffset = ZenmevelPoint.Create((int)Mathf.Round((buttonRect.width - textSize.Width) / 2), (int)Mathf.Round((buttonRect.height - textSize.Height) / 2));
                 GameDisplay.Instance.renderer.DrawGUITextBorderedOffset(text,
                     (int)Mathf.Round(buttonRect.x + FontDrawOffset.X), (int)Mathf.Round(buttonRect.y + FontDrawOffset.Y),

@@ -86,10 +86,9 @@ public class ZenmevelGridRow
     {
         //different rows can have different amounts of cells
 
-        int columnIndex = 0;
         float cellStartX = RowInnerRect.x;
 
-        for (columnIndex = 0; columnIndex < this.Table.ColumnDefinitions.Count; columnIndex++)
+        for (int columnIndex = 0; columnIndex < this.Table.ColumnDefinitions.Count; columnIndex++)
         {
             ZenmevelGridCell Cell = columnIndex < this.Cells.Count ? this.Cells[columnIndex] : null;
             ZenmevelGridColumnDefinition Column = this.Table.ColumnDefinitions[columnIndex];

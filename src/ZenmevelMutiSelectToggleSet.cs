@@ -81,13 +81,13 @@ public class ZenmevelMutiSelectToggleSet<ItemType> : AbstractZenmevelControl
     {
         get
         {
-            int num = 0;
+            int count = 0;
             for ( int i = 0; i < items.Count; i++ )
             {
                 if (selectionStates[ i ])
-                    num++;
+                    count++;
             }
-            return num;
+            return count;
         }
     }
 

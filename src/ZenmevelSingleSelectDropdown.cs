@@ -12,7 +12,7 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
     private int heightPerItem = -1;
     //presentation
     public GUIStyle OverrideGUIStyle;
-    private bool autoSizesWidthToItems = false;
+    private bool autoSizesToItems = false;
     public bool IncludeClearingButtonInDropdown;
     //misc
     private ZenmevelSingleSelectSelectionChangedDelegate<ItemType> selectionChangedDelegate;
@@ -48,7 +48,7 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
         //automatically size the control based on the contents, if asked
         if( AutoSizesToItems )
         {
-            float selectedWidth = 0, selectedHeight = 0;
+            float largestWidth = 0, largestHeight = 0;
             foreach (ItemType thisItem in items)
             {
                 Vector2 contentSize = new Vector2();
@@ -74,14 +74,14 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
                     {
                         contentSize = GameDisplay.Instance.renderer.MeasureButtonText( asString );
                     }
-                    if (selectedWidth < contentSize.x)
-                        selectedWidth = contentSize.x;
-                    if (selectedHeight < contentSize.y)
-                        selectedHeight = contentSize.y;
+                    if (largestWidth < contentSize.x)
+                        largestWidth = contentSize.x;
+                    if (largestHeight < contentSize.y)
+                        largestHeight = contentSize.y;
                 }
             }
-            SetWidth( selectedWidth );
-            SetHeight( selectedHeight );
+            SetWidth( largestWidth );
+            SetHeight( largestHeight );
         }
     }
     public List<ItemType> GetItems()
@@ -129,12 +129,12 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
     {
         get
         {
-            return autoSizesWidthToItems;
+            return autoSizesToItems;
         }
 
         set
         {
-            autoSizesWidthToItems = value;
+            autoSizesToItems = value;
         }
     }
 
@@ -164,9 +164,9 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
 
     public override void Render(Rect ParentBounds, Vector2 EffectiveScrollPosition, Vector3 MousePositionFromTopLeft)
     {
-        Rect rParentBounds = GetBounds(ParentBounds);
-        Rect rParentAbsoluteBounds = GetAbsoluteBounds( ParentBounds );
-        lastAbsBounds = rParentAbsoluteBounds;
+        Rect bounds = GetBounds(ParentBounds);
+        Rect absoluteBounds = GetAbsoluteBounds( ParentBounds );
+        lastAbsBounds = absoluteBounds;
         lastAbsBounds.x -= EffectiveScrollPosition.x;
         lastAbsBounds.y -= EffectiveScrollPosition.y;
 
@@ -192,9 +192,9 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
 
         bool wasClicked = false;
         if (OverrideGUIStyle == null)
-            wasClicked = GUI.Button( rParentBounds, string.Empty );
+            wasClicked = GUI.Button( bounds, string.Empty );
         else
-            wasClicked = GUI.Button(rParentBounds, string.Empty, OverrideGUIStyle);
+            wasClicked = GUI.Button(bounds, string.Empty, OverrideGUIStyle);
         if( wasClicked ) {
             if( ZenmevelGUIManager.Instance.ExpandedDropdown == this ) {
                 ZenmevelGUIManager.Instance.ExpandedDropdown = null;
@@ -207,19 +207,19 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
 
         if (selectedContent is string)
         {
-            var textBounds = rParentBounds;
+            var textBounds = bounds;
             textBounds.y -= 2;
             ZenmevelGUIManager.Instance.DrawTextViaRenderer( textBounds, selectedContent.ToString(), FontType.LightNormal, true, true);
         }
         if (selectedTexture != null)
-            GUI.DrawTexture(new Rect(rParentBounds.xMin + 2, rParentBounds.yMin + 2, selectedTexture.width, selectedTexture.height), selectedTexture, ScaleMode.ScaleToFit, true);
+            GUI.DrawTexture(new Rect(bounds.xMin + 2, bounds.yMin + 2, selectedTexture.width, selectedTexture.height), selectedTexture, ScaleMode.ScaleToFit, true);
         else if( selectedStack != null ) {
-            float nextX = rParentBounds.xMin + 2;
+            float nextX = bounds.xMin + 2;
             foreach (GameImage stackItem in selectedStack)
             {
                 if( stackItem.Texture == null )
                     continue;
-                GUI.DrawTexture(new Rect(nextX, rParentBounds.yMin + 2, stackItem.Texture.width, stackItem.Texture.height), stackItem.Texture, ScaleMode.ScaleToFit, true);
+                GUI.DrawTexture(new Rect(nextX, bounds.yMin + 2, stackItem.Texture.width, stackItem.Texture.height), stackItem.Texture, ScaleMode.ScaleToFit, true);
                 nextX += stackItem.Texture.width;
             }
         }
