@@ -273,7 +273,7 @@ public class InputBindings
         InputBindings retval = new InputBindings();
         InputKeyBinding inputBinding;
 
-        for ( KeyBind bind = KeyBind.Escape; (int)bind < 55; bind++ )
+        for ( KeyBind bind = KeyBind.Escape; bind < KeyBind.Length; bind++ )
         {
             inputBinding = new InputKeyBinding( bind );
             retval.Bindings[bind] = inputBinding;
@@ -474,7 +474,7 @@ public class InputBindings
                     case KeyBindMappingType.Keyboard:
                     case KeyBindMappingType.KeyboardModifier1:
                     case KeyBindMappingType.KeyboardModifier2:
-                        for ( KeyCode i = KeyCode.None; (int)i < 323; i++ )
+                        for ( KeyCode i = KeyCode.None; i < KeyCode.Mouse0; i++ )
                         {
                             if ( Input.GetKeyDown( i ) )
                             {
@@ -495,7 +495,7 @@ public class InputBindings
                         }
                         break;
                     case KeyBindMappingType.Mouse:
-                        for ( KeyCode i = KeyCode.Mouse0; (int)i < 330; i++ )
+                        for ( KeyCode i = KeyCode.Mouse0; i < KeyCode.JoystickButton0; i++ )
                         {
                             if ( Input.GetKeyDown( i ) )
                             {
@@ -505,7 +505,7 @@ public class InputBindings
                         }
                         break;
                     case KeyBindMappingType.Joystick:
-                        for ( KeyCode i = KeyCode.JoystickButton0; (int)i <= 409; i++ )
+                        for ( KeyCode i = KeyCode.JoystickButton0; i <= InputHandling.KeyCode_MAX_VALUE; i++ )
                         {
                             if ( Input.GetKeyDown( i ) )
                             {

@@ -4,9 +4,9 @@ using UnityEngine;
 
 public class InputHandling
 {
-	public const KeyCode KeyCode_MAX_VALUE = (KeyCode)409;
+	public const KeyCode KeyCode_MAX_VALUE = KeyCode.Joystick3Button19;
 
-	public bool[] ActiveKeyBinds = new bool[55];
+	public bool[] ActiveKeyBinds = new bool[(int)KeyBind.Length];
 
 	public List<KeyBind> KeyBindsActivatedByGUIAliasLastFrame = new List<KeyBind>();
 
@@ -36,7 +36,7 @@ public class InputHandling
 
 	public string LevelFileNameForLevelPreviewTooltip;
 
-	private static Block[] lastBlocksMarked = new Block[4];
+	private static Block[] lastBlocksMarked = new Block[Configuration.DistinctMarkCount];
 
 	private bool SecondaryCursorTriedToSetHintColorThisFrame;
 
@@ -179,7 +179,7 @@ public class InputHandling
 
 	public void ClearKeyDowns()
 	{
-		for (int i = 0; i < 55; i++)
+		for (int i = 0; i < (int)KeyBind.Length; i++)
 		{
 			ActiveKeyBinds[i] = false;
 		}
@@ -740,7 +740,7 @@ public class InputHandling
 	{
 		if (MarkNumber < 0)
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < Configuration.DistinctMarkCount; i++)
 			{
 				if (lastBlocksMarked[i] == Block)
 				{
@@ -754,13 +754,13 @@ public class InputHandling
 			lastBlocksMarked[MarkNumber] = null;
 			return;
 		}
-		if (MarkNumber >= 0 && MarkNumber < 4 && lastBlocksMarked[MarkNumber] != null)
+		if (MarkNumber >= 0 && MarkNumber < Configuration.DistinctMarkCount && lastBlocksMarked[MarkNumber] != null)
 		{
 			lastBlocksMarked[MarkNumber].Mark = -1;
 			lastBlocksMarked[MarkNumber] = null;
 		}
 		Block.Mark = MarkNumber;
-		if (MarkNumber >= 0 && MarkNumber < 4)
+		if (MarkNumber >= 0 && MarkNumber < Configuration.DistinctMarkCount)
 		{
 			lastBlocksMarked[MarkNumber] = Block;
 		}
@@ -768,7 +768,7 @@ public class InputHandling
 
 	private void MoveSecondaryCursorToLastMark(int MarkNumber, GameBoard Board)
 	{
-		if (MarkNumber >= 0 && MarkNumber < 4)
+		if (MarkNumber >= 0 && MarkNumber < Configuration.DistinctMarkCount)
 		{
 			Block block = lastBlocksMarked[MarkNumber];
 			if (block != null && block.Board == Board)
@@ -781,7 +781,7 @@ public class InputHandling
 
 	private void MoveTertiaryCursorToLastMark(int MarkNumber, GameBoard Board)
 	{
-		if (MarkNumber >= 0 && MarkNumber < 4)
+		if (MarkNumber >= 0 && MarkNumber < Configuration.DistinctMarkCount)
 		{
 			Block block = lastBlocksMarked[MarkNumber];
 			if (block != null && block.Board == Board)
@@ -827,11 +827,11 @@ public class InputHandling
 		}
 		if (Game.Instance.GameSettings.SmartDragMode)
 		{
-			foreach (Block directionChangedSinceStartedChangingDirection in CheckMouseMove_BlocksDirectionChangedSinceStartedChangingDirections)
+			foreach (Block changedBlock in CheckMouseMove_BlocksDirectionChangedSinceStartedChangingDirections)
 			{
-				if (!Game.Instance.GameSettings.AllowDragAcrossAnyColors || BoardMouse.HintColor == null || BoardMouse.HintColor == directionChangedSinceStartedChangingDirection.BlockColor)
+				if (!Game.Instance.GameSettings.AllowDragAcrossAnyColors || BoardMouse.HintColor == null || BoardMouse.HintColor == changedBlock.BlockColor)
 				{
-					directionChangedSinceStartedChangingDirection.IsSmartDragQuasiLocked = true;
+					changedBlock.IsSmartDragQuasiLocked = true;
 				}
 			}
 		}
@@ -857,8 +857,8 @@ public class InputHandling
 		bool directionSetOnDragBlock = false;
 		if (block != null && blockAtZenmevelPointSim != block && (BoardMouse.MouseDraggingColor == null || block.BlockColor == BoardMouse.MouseDraggingColor || block.BlockColor == null || block.BlockColor.MatchesAll || BoardMouse.MouseDraggingColor.EmitsColorIndex == block.BlockColor.ColorIndex) && block.Special == SpecialBlockType.None)
 		{
-			int blockCenterX = block.XSim + 23500;
-			int blockCenterY = block.YSim + 23500;
+			int blockCenterX = block.XSim + Configuration.BlockHalfSizeSim;
+			int blockCenterY = block.YSim + Configuration.BlockHalfSizeSim;
 			int offsetX = BoardMouse.MouseCursorZenmevelPointSim.X - blockCenterX;
 			int offsetY = BoardMouse.MouseCursorZenmevelPointSim.Y - blockCenterY;
 			int absOffsetX = Math.Abs(offsetX);
@@ -1108,23 +1108,23 @@ public class InputHandling
 				if (BoardMouse.MouseCursorZenmevelPointSim.Y < priorDragMouseCursorZenmevelPointSim.Y)
 				{
 					walkEnd.Y = BoardMouse.MouseCursorZenmevelPointSim.Y;
-					walkStep.Y = -47000;
+					walkStep.Y = -Configuration.BlockSizeSim;
 				}
 				else if (BoardMouse.MouseCursorZenmevelPointSim.Y > priorDragMouseCursorZenmevelPointSim.Y)
 				{
 					walkEnd.Y = BoardMouse.MouseCursorZenmevelPointSim.Y;
-					walkStep.Y = 47000;
+					walkStep.Y = Configuration.BlockSizeSim;
 				}
 			}
 			else if (BoardMouse.MouseCursorZenmevelPointSim.X < priorDragMouseCursorZenmevelPointSim.X)
 			{
 				walkEnd.X = BoardMouse.MouseCursorZenmevelPointSim.X;
-				walkStep.X = -47000;
+				walkStep.X = -Configuration.BlockSizeSim;
 			}
 			else if (BoardMouse.MouseCursorZenmevelPointSim.X > priorDragMouseCursorZenmevelPointSim.X)
 			{
 				walkEnd.X = BoardMouse.MouseCursorZenmevelPointSim.X;
-				walkStep.X = 47000;
+				walkStep.X = Configuration.BlockSizeSim;
 			}
 			while (true)
 			{
@@ -1266,7 +1266,7 @@ public class InputHandling
 				ZenmevelGUIManager.Instance.ShowLastShownWindowOrThis(MainMenu.Instance);
 			}
 		}
-		else if (AllowSetRunStatus && Game.Instance.RunStatus != 0)
+		else if (AllowSetRunStatus && Game.Instance.RunStatus != RunStatus.GameStart)
 		{
 			Game.Instance.SetRunStatus(RunStatus.Running, ShowPauseBar: true, SendNetworkMessage: true);
 		}
@@ -1339,7 +1339,7 @@ public class InputHandling
 		IWantMorePopup.Instance.Show();
 	}
 
-	public GameBoardTile GetTileAtZenmevelPoint(GameBoard Board, int col, int row)
+	public GameBoardTile GetTileAtColRow(GameBoard Board, int col, int row)
 	{
 		if (col < 0 || col >= Board.Width)
 		{
@@ -1455,7 +1455,7 @@ public class InputHandling
 		{
 			return;
 		}
-		if (boardSecondaryKeyboard == BoardSecondaryKeyboard && ActiveKeyBinds[10])
+		if (boardSecondaryKeyboard == BoardSecondaryKeyboard && ActiveKeyBinds[(int)KeyBind.SecondaryBlockDrag])
 		{
 			SetDirectionOfBlockAtSecondaryCursor(Direction, boardSecondaryKeyboard);
 		}
@@ -1474,7 +1474,7 @@ public class InputHandling
 			SecondaryCursorColumn++;
 			break;
 		}
-		if (boardSecondaryKeyboard == BoardSecondaryKeyboard && ActiveKeyBinds[11])
+		if (boardSecondaryKeyboard == BoardSecondaryKeyboard && ActiveKeyBinds[(int)KeyBind.SecondaryBlockReverseDrag])
 		{
 			KeyboardCursorDirection keyboardCursorDirection = Direction;
 			switch (Direction)
@@ -1602,7 +1602,7 @@ public class InputHandling
 		{
 			return;
 		}
-		if (boardTertiaryKeyboard == BoardTertiaryKeyboard && ActiveKeyBinds[34])
+		if (boardTertiaryKeyboard == BoardTertiaryKeyboard && ActiveKeyBinds[(int)KeyBind.TertiaryBlockDrag])
 		{
 			SetDirectionOfBlockAtTertiaryCursor(Direction, boardTertiaryKeyboard);
 		}
@@ -1621,7 +1621,7 @@ public class InputHandling
 			TertiaryCursorColumn++;
 			break;
 		}
-		if (boardTertiaryKeyboard == BoardTertiaryKeyboard && ActiveKeyBinds[35])
+		if (boardTertiaryKeyboard == BoardTertiaryKeyboard && ActiveKeyBinds[(int)KeyBind.TertiaryBlockReverseDrag])
 		{
 			KeyboardCursorDirection keyboardCursorDirection = Direction;
 			switch (Direction)
@@ -1750,8 +1750,7 @@ public class InputHandling
 
 	private void SetDirectionForBlockOnTile(GameBoardTile Tile, KeyboardCursorDirection Direction, bool RespectKeyboardHintColor, bool CheckTertiaryInsteadOfSecondary = false)
 	{
-		Block block = null;
-		block = ((Tile.ClaimedBlock != null) ? Tile.ClaimedBlock : Game.Instance.GetBlockAtRowCol(Tile.Board, Tile.Row, Tile.Col));
+		Block block = ((Tile.ClaimedBlock != null) ? Tile.ClaimedBlock : Game.Instance.GetBlockAtRowCol(Tile.Board, Tile.Row, Tile.Col));
 		bool cursorTriedToSetHintColor = (CheckTertiaryInsteadOfSecondary ? TertiaryCursorTriedToSetHintColorThisFrame : SecondaryCursorTriedToSetHintColorThisFrame);
 		if (block != null && (!RespectKeyboardHintColor || !cursorTriedToSetHintColor || block.Board == null || block.Board.HintColor == null || block.Board.HintColor == block.BlockColor))
 		{

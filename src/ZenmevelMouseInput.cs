@@ -55,7 +55,7 @@ public class ZenmevelMouseInput {
     }
 
     public ClickType ForGUI_GetClickType() {
-        if (InputHandling.Instance.ActiveKeyBinds[2]) {
+        if (InputHandling.Instance.ActiveKeyBinds[(int)KeyBind.LeftClickActsAsRightClick_UKB1]) {
             Debug.Log("a");
             switch (Event.current.button) {
                 case 0:
