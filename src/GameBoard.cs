@@ -108,7 +108,7 @@ public class GameBoard {
     public List<SpecialBlockGroupData> AllowedSpecialBlocksFull = new List<SpecialBlockGroupData>();
     public List<SpecialBlockGroupData> AllowedSpecialBlocksForStart = new List<SpecialBlockGroupData>();
     public List<SpecialBlockGroupData> AllowedSpecialBlocksForStartForBottomRow = new List<SpecialBlockGroupData>();
-    private int numberOfDistinctColors = 6;
+    private int numberOfDistinctColors = BlockColor.STANDARD_COLOR_COUNT;
     public int TimeLimit = -1;
     public string DuringPlayText = string.Empty;
     public string AfterWinText = string.Empty;
@@ -306,7 +306,7 @@ public class GameBoard {
             return this.numberOfDistinctColors;
         }
         set {
-            if (value < 1 || value > 6) return;
+            if (value < BlockColor.MINIMUM_ALLOWED_DISTINCT_COLORS || value > BlockColor.STANDARD_COLOR_COUNT) return;
 
             this.numberOfDistinctColors = value;
         }
@@ -325,11 +325,11 @@ public class GameBoard {
 
     public List<Block> WorkingDragBlocks = new List<Block>();
 
-    bool[] TempFreeColumns = new bool[12];
+    bool[] TempFreeColumns = new bool[Configuration.BoardMaxWidth];
     int LastNonSpecialColumnResult = -1;
     public int NonSpecialColumn {
         get {
-            for (int i = 0; i < 12; i++) {
+            for (int i = 0; i < Configuration.BoardMaxWidth; i++) {
                 TempFreeColumns[i] = true;
             }
 
@@ -339,12 +339,12 @@ public class GameBoard {
                 block = this.Blocks[i];
                 if (block.Special != SpecialBlockType.None) {
                     Column = block.Column;
-                    if (Column >= 0 && Column < 12) TempFreeColumns[Column] = false;
+                    if (Column >= 0 && Column < Configuration.BoardMaxWidth) TempFreeColumns[Column] = false;
                 }
             }
 
             LastNonSpecialColumnResult = -1;
-            for (int i = 0; i < this.Width && i < 12; i++) {
+            for (int i = 0; i < this.Width && i < Configuration.BoardMaxWidth; i++) {
                 if (TempFreeColumns[i]) {
                     if (LastNonSpecialColumnResult == -1) {
                         LastNonSpecialColumnResult = i;
@@ -359,14 +359,14 @@ public class GameBoard {
     }
 
     public ZenmevelPoint ConvertRawZenmevelPointToSimZenmevelPoint(ZenmevelPoint RawZenmevelPoint) {
-        RawZenmevelPoint.X -= (int)this.LocationX;
-        RawZenmevelPoint.Y -= (int)this.LocationY;
+        RawZenmevelPoint.X -= this.LocationX;
+        RawZenmevelPoint.Y -= this.LocationY;
         if (this.UseRenderScale) {
-            RawZenmevelPoint.X = (int)((float)Mathf.RoundToInt((float)RawZenmevelPoint.X / this.RenderScale));
-            RawZenmevelPoint.Y = (int)((float)Mathf.RoundToInt((float)RawZenmevelPoint.Y / this.RenderScale));
+            RawZenmevelPoint.X = Mathf.RoundToInt(RawZenmevelPoint.X / this.RenderScale);
+            RawZenmevelPoint.Y = Mathf.RoundToInt(RawZenmevelPoint.Y / this.RenderScale);
         }
-        RawZenmevelPoint.X = (int)((long)RawZenmevelPoint.X * MAXIMUM_OF_ALL_FREQUENCIES);
-        RawZenmevelPoint.Y = (int)((long)RawZenmevelPoint.Y * MAXIMUM_OF_ALL_FREQUENCIES);
+        RawZenmevelPoint.X = (int)((long)RawZenmevelPoint.X * Configuration.SimScale);
+        RawZenmevelPoint.Y = (int)((long)RawZenmevelPoint.Y * Configuration.SimScale);
         return RawZenmevelPoint;
     }
 
@@ -684,14 +684,14 @@ public class GameBoard {
                         retVal.Width = Convert.ToInt32(xAndY[0]);
                         retVal.Height = Convert.ToInt32(xAndY[1]);
 
-                        if (retVal.Width > 12) {
-                            WidthMod = 12 - retVal.Width;
-                            retVal.Width = 12;
+                        if (retVal.Width > Configuration.BoardMaxWidth) {
+                            WidthMod = Configuration.BoardMaxWidth - retVal.Width;
+                            retVal.Width = Configuration.BoardMaxWidth;
                         }
 
-                        if (retVal.Height > 12) {
-                            HeightMod = 12 - retVal.Height;
-                            retVal.Height = 12;
+                        if (retVal.Height > Configuration.BoardMaxHeight) {
+                            HeightMod = Configuration.BoardMaxHeight - retVal.Height;
+                            retVal.Height = Configuration.BoardMaxHeight;
                         }
 
                         retVal.FinishSizeSet();
@@ -762,8 +762,8 @@ public class GameBoard {
                             }
 
                             B = Block.GetNextFree(retVal);
-                            B.SetX(X * 47000, true);
-                            B.SetY(Y * 47000, true);
+                            B.SetX(X * Configuration.FullBlockSizeSim, true);
+                            B.SetY(Y * Configuration.FullBlockSizeSim, true);
                             B.SetBlockDesc(SpecialBlockType.None, Color < 0 ? null : BlockColor.AllColors[Color]);
                             B.SetDirection((BlockDirection)Convert.ToInt32(xAndYAndColorAndDirectionAndSpecial[3]));
 
@@ -854,7 +854,7 @@ public class GameBoard {
                     retVal.NumberOfDistinctColors = Convert.ToInt32(value);
                     break;
                 case "SpecialBlockTypeFrequencies":
-                    retVal.SpecialBlockTypeFrequencies = new int[50]; // Length of SpecialBlockType enum
+                    retVal.SpecialBlockTypeFrequencies = new int[(int)SpecialBlockType.Length];
                     string[] Entries = value.Split('|');
                     foreach (string Entry in Entries) {
                         if (Entry == string.Empty) break;
@@ -904,11 +904,11 @@ public class GameBoard {
             int RemainingForColors = MAXIMUM_OF_ALL_FREQUENCIES - SpecialFrequencyTotal;
             retVal.ColorFrequencies = new int[9]; // Length of BlockColor.AllColors
             if (retVal.GameStyles.Contains(GameStyle.SunAndMoon)) {
-                retVal.ColorFrequencies[7] = RemainingForColors / 2;
-                retVal.ColorFrequencies[8] = RemainingForColors / 2;
+                retVal.ColorFrequencies[BlockColor.COLOR_SUN] = RemainingForColors / 2;
+                retVal.ColorFrequencies[BlockColor.COLOR_MOON] = RemainingForColors / 2;
             } else {
-                for (int i = 1; i <= 6; i++) { // Colors 1-6 are the core colors
-                    retVal.ColorFrequencies[i] = RemainingForColors / 6;
+                for (int i = 1; i <= BlockColor.STANDARD_COLOR_COUNT; i++) { // Colors 1-6 are the core colors
+                    retVal.ColorFrequencies[i] = RemainingForColors / BlockColor.STANDARD_COLOR_COUNT;
                 }
             }
         }
@@ -1033,7 +1033,7 @@ public class GameBoard {
             }
 
             //Block Y values from a real-time game should all be multiples of 47000 by now
-            sb.Append((block.XSim / 47000) + "," + (block.YSim / 47000) + ","
+            sb.Append((block.XSim / Configuration.FullBlockSizeSim) + "," + (block.YSim / Configuration.FullBlockSizeSim) + ","
                 + ((block.BlockColor == null) ? "-1" : block.BlockColor.ColorIndex.ToString()) + "," + ((int)block.Direction) + ","
                 + ((int)block.Special) + "," + Configuration.WriteBool(block.IsDirectionLocked) + "," + Configuration.WriteBool(block.IsBoardedUp)
                 );
@@ -1065,7 +1065,7 @@ public class GameBoard {
             sb.AppendLine();
         }
 
-        if (this.NumberOfDistinctColors != 6) {
+        if (this.NumberOfDistinctColors != BlockColor.STANDARD_COLOR_COUNT) {
             sb.Append("NumberOfDistinctColors:").AppendLine(this.NumberOfDistinctColors.ToString());
         }
 
@@ -1126,22 +1126,22 @@ public class GameBoard {
     }
 
     public void FinishSizeSet() {
-        if (this.Width < 5)
-            this.Width = 5;
+        if (this.Width < Configuration.BoardMinWidth)
+            this.Width = Configuration.BoardMinWidth;
 
-        if (this.Width > 12)
-            this.Width = 12;
+        if (this.Width > Configuration.BoardMaxWidth)
+            this.Width = Configuration.BoardMaxWidth;
 
-        if (this.Height < 7)
-            this.Height = 7;
+        if (this.Height < Configuration.BoardMinHeight)
+            this.Height = Configuration.BoardMinHeight;
 
-        if (this.Height > 12)
-            this.Height = 12;
+        if (this.Height > Configuration.BoardMaxHeight)
+            this.Height = Configuration.BoardMaxHeight;
 
-        this.SimPixelWidth = 47000 * (int)this.Width;
-        this.SimPixelHeight = 47000 * (int)this.Height;
-        this.BaseDisplayPixelWidth = 47 * (int)this.Width;
-        this.BaseDisplayPixelHeight = 47 * (int)this.Height;
+        this.SimPixelWidth = Configuration.FullBlockSizeSim * this.Width;
+        this.SimPixelHeight = Configuration.FullBlockSizeSim * this.Height;
+        this.BaseDisplayPixelWidth = Configuration.BlockSizeDisp * this.Width;
+        this.BaseDisplayPixelHeight = Configuration.BlockSizeDisp * this.Height;
         this.EffectiveDisplayPixelWidth = BaseDisplayPixelWidth;
         this.EffectiveDisplayPixelHeight = BaseDisplayPixelHeight;
 
@@ -1282,7 +1282,7 @@ public class GameBoard {
                 }
 
                 if (NewBlock.YSim < this.SimPixelHeight) {
-                    NewBlock.SetY(BlockRow * 47000, true);
+                    NewBlock.SetY(BlockRow * Configuration.FullBlockSizeSim, true);
                 }
 
                 // Avoid overlaps
@@ -1333,7 +1333,7 @@ public class GameBoard {
                     );
                     if (ChosenBlock != null) {
                         if (ChosenBlock.YSim < this.SimPixelHeight) {
-                            ChosenBlock.SetY(i * 47000, true);
+                            ChosenBlock.SetY(i * Configuration.FullBlockSizeSim, true);
                         }
                         // Avoid overlaps
                         DoesntFit2 = false;
@@ -1479,7 +1479,7 @@ public class GameBoard {
                 retVal = Block.GetNextFree(this);
                 retVal.SetBlockDesc(SpecificType, ChosenColor);
                 if (ChosenColor != null) {
-                    retVal.SetDirection((BlockDirection)this.Random.Next(1, 7));
+                    retVal.SetDirection((BlockDirection)this.Random.Next((int)BlockDirection.Up, (int)BlockDirection.Length));
                 }
             }
         } else {
@@ -1515,7 +1515,7 @@ public class GameBoard {
 
                 retVal = Block.GetNextFree(this);
                 retVal.SetBlockDesc(SpecialBlockType.None, Color);
-                retVal.SetDirection((BlockDirection)this.Random.Next(1, 7));
+                retVal.SetDirection((BlockDirection)this.Random.Next((int)BlockDirection.Up, (int)BlockDirection.Length));
             } else {
                 if (SpecialData.SpecialTypes.Count > 0) {
                     retVal = Block.GetNextFree(this);
@@ -1533,7 +1533,7 @@ public class GameBoard {
         if (retVal != null) {
             bool DidOverlap = false;
             int lowestY = 0;
-            int X = Column * 47000;
+            int X = Column * Configuration.FullBlockSizeSim;
             foreach (Block OldB in this.Blocks) {
                 if (OldB.XSim + Configuration.FullBlockSizeSim <= X ||
                 OldB.XSim >= X + Configuration.FullBlockSizeSim) continue; // Completely outside the column
@@ -1588,10 +1588,10 @@ public class GameBoard {
         }
     }
     public int GetBlockDyingCountInColumn(int Column) {
-        int X = Column * 47000;
+        int X = Column * Configuration.FullBlockSizeSim;
 
-        int MinX = X - 47000 + 1000;
-        int MaxX = X + 47000 - 1000;
+        int MinX = X - Configuration.BlockSizeSimMinusOne;
+        int MaxX = X + Configuration.BlockSizeSimMinusOne;
 
         int count = 0;
 
@@ -1603,10 +1603,10 @@ public class GameBoard {
     }
     readonly List<Block> GetBlockCountInColumn_blocksInColumn = new List<Block>();
     public int GetBlockCountInColumn(int Column, bool IncludeDyingBlocks) {
-        int X = Column * 47000;
+        int X = Column * Configuration.FullBlockSizeSim;
 
-        int MinX = X - 47000 + 1000;
-        int MaxX = X + 47000 - 1000;
+        int MinX = X - Configuration.BlockSizeSimMinusOne;
+        int MaxX = X + Configuration.BlockSizeSimMinusOne;
 
         bool foundWall = false;
         int highestWallYSim = 0;
@@ -1640,7 +1640,7 @@ public class GameBoard {
         }
     }
     public Block GetTopBlockInColumn(int Column) {
-        int X = Column * 47000;
+        int X = Column * Configuration.FullBlockSizeSim;
 
         Block retVal = null;
 
@@ -1656,8 +1656,8 @@ public class GameBoard {
         return retVal;
     }
     public Block GetPrimaryBlockOnCell(int Row, int Column) {
-        int Y = Row * 47000;
-        int X = Column * 47000;
+        int Y = Row * Configuration.FullBlockSizeSim;
+        int X = Column * Configuration.FullBlockSizeSim;
 
         const int HALF_SIZE = Configuration.FullBlockSizeSim / 2;
 
@@ -1949,7 +1949,7 @@ public class GameBoard {
         BoardStreamExplosion E = new BoardStreamExplosion(LocationCenterXSim, LocationCenterYSim, this, Color.streamImage, Color.streamImageShader);
         E.XChangeSim = XChangeSim;
         E.YChangeSim = YChangeSim;
-        E.RotationDegrees = (float)Configuration.PermanentRandom.Next(0, 360);
+        E.RotationDegrees = Configuration.PermanentRandom.Next(0, 360);
         this.StreamExplosions.Add(E);
     }
 
@@ -2003,7 +2003,7 @@ public class GameBoard {
                 if (this.ActionDifficultyData != null) {
                     this.BlockFallSpeedSkipCount = this.ActionDifficultyData.SpeedUpMode_SkipCount;
                 } else {
-                    this.BlockFallSpeedSkipCount = 177; //in case the action difficulty data did not get set, which I'm actually not sure how that was possible
+                    this.BlockFallSpeedSkipCount = ActionDifficultyData.SpeedUpMode_DefaultSkipCount; //in case the action difficulty data did not get set, which I'm actually not sure how that was possible
                 }
             }
         }
@@ -2046,7 +2046,7 @@ public class GameBoard {
         if (this.IsGameOver) return false;
 
         ++this.GameSecondCycleCount;
-        if (this.GameSecondCycleCount >= 59) {
+        if (this.GameSecondCycleCount >= GameLoop.CyclesPerSecond) {
             this.GameSecondCycleCount = 0;
             ++this.GameSecond;
             if (Game.Instance.CurrentGameBoard == this) {
