@@ -282,9 +282,9 @@ public class Block{
         if ( BlockColor == null ) {
           if ( Board.ColorFrequencies == null ) {
           if ( Board.GameStyles.Contains( GameStyle.SunAndMoon ) ) {
-            BlockColor = global::BlockColor.AllColors[Board.Random.Next( 7, 9 )];
+            BlockColor = BlockColor.AllColors[Board.Random.Next( 7, 9 )];
           } else {
-            BlockColor = global::BlockColor.AllColors[Board.Random.Next( 0, 1 + Board.NumberOfDistinctColors )];
+            BlockColor = BlockColor.AllColors[Board.Random.Next( 0, 1 + Board.NumberOfDistinctColors )];
           }
           } else {
             int total = 0;
@@ -300,7 +300,7 @@ public class Block{
             for ( int i = 0; i < 9; i++ ) {
               cdf += Board.ColorFrequencies[i];
               if ( v < cdf ) {
-                BlockColor = global::BlockColor.AllColors[i];
+                BlockColor = BlockColor.AllColors[i];
                 break;
               }
             }
@@ -309,14 +309,14 @@ public class Block{
         if ( this.DirectionBeforeBecomingSpecial != null ) {
           this.SetDirection( this.DirectionBeforeBecomingSpecial.Value );
         } else {
-          this.SetDirection( (BlockDirection)Board.Random.Next( 1, 7 ) );
+          this.SetDirection( (BlockDirection)Board.Random.Next( (int)BlockDirection.Up, (int)BlockDirection.Length ) );
         }
         Board.TotalBlocksUncharred++;
         SetBlockDesc( SpecialBlockType.None, BlockColor );
         Game.Instance.PlaySound( "CharredBreak" );
         break;
       default:
-        DyingCountRemaining = 60;
+        DyingCountRemaining = Configuration.DefaultDyingCount;
         if ( specialData != null && specialData.DyingAnimator != null ) {
           CurrentDyingAnimation = specialData.DyingAnimator.GetCopy( false );
         } else if ( StandardDyingAnimator != null ) {
@@ -363,10 +363,10 @@ public class Block{
     if ( Board == null )
       return;
 
-    int StartX = this.XSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.5),
-        StartY = this.YSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.5),
-        EndX = this.RightSim + (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.5),
-        EndY = this.BottomSim + (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.5);
+    int StartX = this.XSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
+        StartY = this.YSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
+        EndX = this.RightSim + (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
+        EndY = this.BottomSim + (int)(Configuration.SimPixelsInABlockSimAmount*0.5);
     
     for ( int i = 0; i < Board.Blocks.Count; i ++ ) {
       Block Other = Board.Blocks[i];
@@ -395,12 +395,12 @@ public class Block{
     if ( Board == null )
       return;
 
-    int StartX = this.XSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.5),
-        StartY = this.YSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.5),
-        EndX = this.RightSim + (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.5),
-        EndY = this.BottomSim + (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.5);
-    int SlimdownValue = (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.75);
-    int SlimdownEndValue = (int)(((double)Configuration.SimPixelsInABlockSimAmount)*0.25);
+    int StartX = this.XSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
+        StartY = this.YSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
+        EndX = this.RightSim + (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
+        EndY = this.BottomSim + (int)(Configuration.SimPixelsInABlockSimAmount*0.5);
+    int SlimdownValue = (int)(Configuration.SimPixelsInABlockSimAmount*0.75);
+    int SlimdownEndValue = (int)(Configuration.SimPixelsInABlockSimAmount*0.25);
     int SpecialStartX = StartX + SlimdownValue,
         SpecialStartY = StartY + SlimdownValue,
         SpecialEndX = EndX - SlimdownEndValue,
@@ -475,7 +475,7 @@ public class Block{
 
       Block.UnclaimTile();
 
-      if ( Block.BottomSim >= this.YSim - 5000 ) {
+      if ( Block.BottomSim >= this.YSim - Configuration.SimScale5 ) {
         topBlock = Block;
       }
     }
@@ -630,11 +630,11 @@ public class Block{
     }
 
     // --- EMIT THROUGH CHAINS ---
-    if (ShouldBeCountedForBlockDropping && YSim >= -(Configuration.SimPixelsInABlockSimAmount-1000) && Board != null) {
+    if (ShouldBeCountedForBlockDropping && YSim >= -Configuration.BlockSizeSimMinusOne && Board != null) {
       Board.TotalBlocksDropped++;
       ShouldBeCountedForBlockDropping = false;
     }
-    if (ShouldBeCountedForBlockAddedScoring && YSim >= -(Configuration.SimPixelsInABlockSimAmount-1000) && Board != null) {
+    if (ShouldBeCountedForBlockAddedScoring && YSim >= -Configuration.BlockSizeSimMinusOne && Board != null) {
       Board.BoardScore++;
       ShouldBeCountedForBlockAddedScoring = false;
     }
@@ -1147,12 +1147,12 @@ public class Block{
 
   public void DropStreamExplosion( int XChangeSim, int YChangeSim ) {
     BoardStreamExplosion Explosion = new BoardStreamExplosion( 
-      XSim+24000, YSim+24000, Board,
-      (this.BlockColor == null) ? global::BlockColor.AllColors[0].streamImage : BlockColor.streamImage,
-      (this.BlockColor == null) ? global::BlockColor.AllColors[0].streamImageShader : BlockColor.streamImageShader );
+      XSim+Configuration.CenterOfBlockSim, YSim+Configuration.CenterOfBlockSim, Board,
+      (this.BlockColor == null) ? BlockColor.AllColors[0].streamImage : BlockColor.streamImage,
+      (this.BlockColor == null) ? BlockColor.AllColors[0].streamImageShader : BlockColor.streamImageShader );
     Explosion.XChangeSim = XChangeSim;
     Explosion.YChangeSim = YChangeSim;
-    Explosion.RotationDegrees = (float)Configuration.PermanentRandom.Next( 0, 360 );
+    Explosion.RotationDegrees = Configuration.PermanentRandom.Next( 0, 360 );
     
     Board.StreamExplosions.Add( Explosion );
   }
@@ -1268,7 +1268,7 @@ public class Block{
       }
 
       if ( StreamColor.EmitsColorIndex != StreamColor.ColorIndex ) {
-        StreamColor = global::BlockColor.AllColors[StreamColor.EmitsColorIndex];
+        StreamColor = BlockColor.AllColors[StreamColor.EmitsColorIndex];
       }
     }
     if ( StreamColor == null ) {
@@ -1352,7 +1352,7 @@ public class Block{
         XChangeSim = Configuration.StreamSpeedSim;
         break;
     }
-    Game.Instance.AddStream( XSim+24000, YSim+24000, 
+    Game.Instance.AddStream( XSim+Configuration.CenterOfBlockSim, YSim+Configuration.CenterOfBlockSim, 
       Chain, Board, StreamColor, XChangeSim, YChangeSim,
       (MatchType == BlockMatchType.StreamRedirectMatch) ? OverridingStreamDistanceSim : -1, 
       (PriorStream == null) ? -1 : PriorStream.RemainingDistanceEnergizedSim,
@@ -1368,7 +1368,7 @@ public class Block{
       default:
         return true;
     }
-    Game.Instance.AddStream( XSim+24000, YSim+24000, 
+    Game.Instance.AddStream( XSim+Configuration.CenterOfBlockSim, YSim+Configuration.CenterOfBlockSim, 
       Chain, Board, StreamColor, XChangeSim, YChangeSim,
       (MatchType == BlockMatchType.StreamRedirectMatch) ? OverridingStreamDistanceSim : -1,
       (PriorStream == null) ? -1 : PriorStream.RemainingDistanceEnergizedSim,
@@ -1390,19 +1390,19 @@ public class Block{
   }
 
   private void EmitQuadStreams( Chain Chain, BlockColor HitByColor, bool StartedByPlayer, int OverridingStreamDistanceSim, BoardStream PriorStream ) {
-    Game.Instance.AddStream( XSim+24000, YSim+24000, 
+    Game.Instance.AddStream( XSim+Configuration.CenterOfBlockSim, YSim+Configuration.CenterOfBlockSim, 
       Chain, Board, HitByColor, - Configuration.StreamSpeedSim, 0, OverridingStreamDistanceSim, 
       (PriorStream == null) ? -1 : PriorStream.RemainingDistanceEnergizedSim,
       this, PriorStream );
-    Game.Instance.AddStream( XSim+24000, YSim+24000, 
+    Game.Instance.AddStream( XSim+Configuration.CenterOfBlockSim, YSim+Configuration.CenterOfBlockSim, 
       Chain, Board, HitByColor, Configuration.StreamSpeedSim, 0, OverridingStreamDistanceSim, 
       (PriorStream == null) ? -1 : PriorStream.RemainingDistanceEnergizedSim,
       this, PriorStream );
-    Game.Instance.AddStream( XSim+24000, YSim+24000, 
+    Game.Instance.AddStream( XSim+Configuration.CenterOfBlockSim, YSim+Configuration.CenterOfBlockSim, 
       Chain, Board, HitByColor, 0, - Configuration.StreamSpeedSim, OverridingStreamDistanceSim, 
       (PriorStream == null) ? -1 : PriorStream.RemainingDistanceEnergizedSim,
       this, PriorStream );
-    Game.Instance.AddStream( XSim+24000, YSim+24000, 
+    Game.Instance.AddStream( XSim+Configuration.CenterOfBlockSim, YSim+Configuration.CenterOfBlockSim, 
       Chain, Board, HitByColor, 0, Configuration.StreamSpeedSim, OverridingStreamDistanceSim, 
       (PriorStream == null) ? -1 : PriorStream.RemainingDistanceEnergizedSim,
       this, PriorStream );
@@ -1489,7 +1489,7 @@ public class Block{
     if ( Board != null && this.LastXSim == this.XSim && this.LastYSim == this.YSim ) {
       if ( (specialData == null || !specialData.IsImmobile) ) {//walls don't get this effect, since it will burn the wall texture
 
-        int ColumnIndex = this.XDisp / 47;
+        int ColumnIndex = this.XDisp / Configuration.BlockSizeDisp;
         if ( ColumnIndex >= 0 && ColumnIndex < Board.ColumnDireLevels.Length ) {
           byte CurrentColumnDireLevel = Board.ColumnDireLevels[ColumnIndex];
           switch ( CurrentColumnDireLevel ) {

@@ -56,7 +56,7 @@ public class BoardStream
 	{
 	    int blocksInChainCount = Chain.BlocksInChainCount;
 	    if ( blocksInChainCount < 1 ) blocksInChainCount = 1;
-	    this.RemainingDistanceSim = blocksInChainCount * 48000;
+	    this.RemainingDistanceSim = blocksInChainCount * Configuration.BlockSizeSimPlusOne;
 	    if ( this.RemainingDistanceEnergizedSim > 0 )
 		this.RemainingDistanceSim += this.RemainingDistanceEnergizedSim;
 	}
@@ -159,7 +159,7 @@ public class BoardStream
 
         //removes a stream if it meets a block with the opposing color, unless that opposing color block is part of a chain
         if ( block.BlockColor != null && block.BlockColor == BlockColor.OpposingColor && block.CurrentChain == null ) {
-        	    if (((Board.UsesOpposingColors) || (block.BlockColor.ColorIndex >= 7))) {
+        	    if (((Board.UsesOpposingColors) || (block.BlockColor.ColorIndex >= BlockColor.FIRST_EXTENDED_COLOR))) {
         		IsToBeRemoved = true;
         		return;
         	    }
@@ -314,22 +314,22 @@ public class BoardStream
 		
 		if ( isComparingFromY )
 		{
-			int queryStreamLine = LastLocationCenterYSim - (Block.LastYSim+24000);
-			int currentStreamLine = LocationCenterYSim - (Block.YSim+24000);
-			if ( queryStreamLine < 0 && currentStreamLine >= 0)
+			int lastStreamLine = LastLocationCenterYSim - (Block.LastYSim+Configuration.CenterOfBlockSim);
+			int currentStreamLine = LocationCenterYSim - (Block.YSim+Configuration.CenterOfBlockSim);
+			if ( lastStreamLine < 0 && currentStreamLine >= 0)
 			    return true;
 			
-			if ( queryStreamLine > 0 && currentStreamLine <= 0)
+			if ( lastStreamLine > 0 && currentStreamLine <= 0)
 			    return true;
 		}
 		else
 		{
-			int queryStreamLine = LastLocationCenterXSim - (Block.LastXSim+24000);
-			int currentStreamLine = LocationCenterXSim - (Block.XSim+24000) ;
-			if ( queryStreamLine < 0 && currentStreamLine >= 0)
+			int lastStreamLine = LastLocationCenterXSim - (Block.LastXSim+Configuration.CenterOfBlockSim);
+			int currentStreamLine = LocationCenterXSim - (Block.XSim+Configuration.CenterOfBlockSim) ;
+			if ( lastStreamLine < 0 && currentStreamLine >= 0)
 			    return true;
 			
-			if ( queryStreamLine > 0 && currentStreamLine <= 0)
+			if ( lastStreamLine > 0 && currentStreamLine <= 0)
 			    return true;
 		}
 		
@@ -339,7 +339,7 @@ public class BoardStream
     #region Render
     public void Render(UnityRenderer R)
     {		
-		R.DrawImageFromCenterPossiblyScaledFromBase(this.BlockColor.streamImage, LocationCenterXSim / 1000, LocationCenterYSim / 1000, Color.white, BlockColor.streamImageShader, RotationDegrees );
+		R.DrawImageFromCenterPossiblyScaledFromBase(this.BlockColor.streamImage, LocationCenterXSim / Configuration.SimScale, LocationCenterYSim / Configuration.SimScale, Color.white, BlockColor.streamImageShader, RotationDegrees );
     }
     #endregion
     
@@ -352,8 +352,8 @@ public class BoardStream
 			this.BlockColor.streamImage != null )
 		{
 		    BoardStreamTrail trail = new BoardStreamTrail();
-		    trail.TargetXDisp = this.LocationCenterXSim / 1000;
-		    trail.TargetYDisp = this.LocationCenterYSim / 1000;
+		    trail.TargetXDisp = this.LocationCenterXSim / Configuration.SimScale;
+		    trail.TargetYDisp = this.LocationCenterYSim / Configuration.SimScale;
 		    trail.XDisp = trail.TargetXDisp + XOffsetDisp;
 		    trail.YDisp = trail.TargetYDisp + YOffsetDisp;
 		    trail.RotationDegrees = Configuration.PermanentRandom.Next(0,360);
@@ -367,8 +367,8 @@ public class BoardStream
 		if ( this.Chain != null && this.Chain.IsScoreInvertedChain )
 		{
 		    BoardStreamTrail trail = new BoardStreamTrail();
-		    trail.XDisp = this.LocationCenterXSim / 1000;
-		    trail.YDisp = this.LocationCenterYSim / 1000;
+		    trail.XDisp = this.LocationCenterXSim / Configuration.SimScale;
+		    trail.YDisp = this.LocationCenterYSim / Configuration.SimScale;
 		    trail.TargetXDisp = trail.XDisp + XOffsetDisp;
 		    trail.TargetYDisp = trail.YDisp + YOffsetDisp;
 		    trail.RotationDegrees = Configuration.PermanentRandom.Next(0,360);
@@ -382,8 +382,8 @@ public class BoardStream
 		if ( this.RemainingDistanceEnergizedSim > 0 )
 		{
 		    BoardStreamTrail trail = new BoardStreamTrail();
-		    trail.XDisp = this.LocationCenterXSim / 1000;
-		    trail.YDisp = this.LocationCenterYSim / 1000;
+		    trail.XDisp = this.LocationCenterXSim / Configuration.SimScale;
+		    trail.YDisp = this.LocationCenterYSim / Configuration.SimScale;
 		    trail.TargetXDisp = trail.XDisp + XOffsetDisp;
 		    trail.TargetYDisp = trail.YDisp + YOffsetDisp;
 		    trail.RotationDegrees = Configuration.PermanentRandom.Next(0,360);
@@ -448,7 +448,7 @@ public class BoardStreamTrail
     #region Render
     public void Render(UnityRenderer R)
     {
-		if ( Opacity <= 00 )
+		if ( Opacity <= 0 )
 			return;
 		if ( this.IsRotationIncreasing )
 		{
@@ -505,9 +505,9 @@ public class BoardStreamExplosion
     #region Render
     public void Render(UnityRenderer R)
     {
-		if ( Opacity <= 00 )
+		if ( Opacity <= 0 )
 			return;
-	R.DrawImageFromCenterPossiblyScaledFromBase(Image, LocationCenterXSim / 1000, LocationCenterYSim / 1000, new Color(1f, 1f, 1f, Opacity), ShaderType, RotationDegrees );
+	R.DrawImageFromCenterPossiblyScaledFromBase(Image, LocationCenterXSim / Configuration.SimScale, LocationCenterYSim / Configuration.SimScale, new Color(1f, 1f, 1f, Opacity), ShaderType, RotationDegrees );
     }
     #endregion
 }
@@ -545,7 +545,7 @@ public class BoardWinEffect
 	{
 		if ( this.Animator == null ) 
 			return;
-		R.DrawImageFromCenterPossiblyScaledFromBase(this.Animator.CurrentImage, this.LocationCenterXSim / 1000, this.LocationCenterYSim / 1000, Color.white, ShaderType.Additive, this.RotationDegrees );
+		R.DrawImageFromCenterPossiblyScaledFromBase(this.Animator.CurrentImage, this.LocationCenterXSim / Configuration.SimScale, this.LocationCenterYSim / Configuration.SimScale, Color.white, ShaderType.Additive, this.RotationDegrees );
 	}
 	
 	public void Destroy()
@@ -600,9 +600,9 @@ public class BoardComboText
 			{
 				this.Board.ExplodeAtPoint( this.LocationUpperLeftXSim, this.LocationUpperLeftYSim, this.ColorForExplosions );
 				ZenmevelSize size = GameDisplay.Instance.renderer.MeasureGUIText(this.Text, FontType.BlackBig, 2 );
-				this.Board.ExplodeAtPoint( this.LocationUpperLeftXSim + (size.Width * 1000), this.LocationUpperLeftYSim, this.ColorForExplosions );
-				this.Board.ExplodeAtPoint( this.LocationUpperLeftXSim, this.LocationUpperLeftYSim + (size.Height * 1000), this.ColorForExplosions );
-				this.Board.ExplodeAtPoint( this.LocationUpperLeftXSim + (size.Width * 1000), this.LocationUpperLeftYSim + (size.Height * 1000), this.ColorForExplosions );
+				this.Board.ExplodeAtPoint( this.LocationUpperLeftXSim + (size.Width * Configuration.SimScale), this.LocationUpperLeftYSim, this.ColorForExplosions );
+				this.Board.ExplodeAtPoint( this.LocationUpperLeftXSim, this.LocationUpperLeftYSim + (size.Height * Configuration.SimScale), this.ColorForExplosions );
+				this.Board.ExplodeAtPoint( this.LocationUpperLeftXSim + (size.Width * Configuration.SimScale), this.LocationUpperLeftYSim + (size.Height * Configuration.SimScale), this.ColorForExplosions );
 			}
     		}
     	}
@@ -618,7 +618,7 @@ public class BoardComboText
     }
     public void Render(UnityRenderer R)
     {
-	R.DrawRawTextBorderedPossiblyScaledFromBase(Text, LocationUpperLeftXSim / 1000, LocationUpperLeftYSim / 1000, ColorMath.FromAlphaAndColor(InnerColor, Alpha ), ColorMath.FromAlphaAndColor(OuterColor, Alpha ), FontType.BlackBig, false, false );
+	R.DrawRawTextBorderedPossiblyScaledFromBase(Text, LocationUpperLeftXSim / Configuration.SimScale, LocationUpperLeftYSim / Configuration.SimScale, ColorMath.FromAlphaAndColor(InnerColor, Alpha ), ColorMath.FromAlphaAndColor(OuterColor, Alpha ), FontType.BlackBig, false, false );
     }
     public void Destroy()
     {
@@ -675,7 +675,7 @@ public class BoardScoreText
     }
     public void Render(UnityRenderer R)
     {
-	R.DrawRawTextBorderedPossiblyScaledFromBase(Text, LocationUpperLeftXSim / 1000, LocationUpperLeftYSim / 1000, ColorMath.FromAlphaAndColor(InnerColor, Alpha ), ColorMath.FromAlphaAndColor(OuterColor, Alpha ), FontType.BlackNormal, false, false );
+	R.DrawRawTextBorderedPossiblyScaledFromBase(Text, LocationUpperLeftXSim / Configuration.SimScale, LocationUpperLeftYSim / Configuration.SimScale, ColorMath.FromAlphaAndColor(InnerColor, Alpha ), ColorMath.FromAlphaAndColor(OuterColor, Alpha ), FontType.BlackNormal, false, false );
     }
     public void Destroy()
     {
@@ -775,10 +775,10 @@ public class Chain
 	}
 	this.ChainToMergeIntoThis.StreamsInChain.Clear();
 	
-	foreach( int offset in this.ChainToMergeIntoThis.OtherBlocksHitByChain )
+	foreach( int blockID in this.ChainToMergeIntoThis.OtherBlocksHitByChain )
 	{
-	    if ( !this.OtherBlocksHitByChain.Contains(offset) )
-		this.OtherBlocksHitByChain.Add(offset);
+	    if ( !this.OtherBlocksHitByChain.Contains(blockID) )
+		this.OtherBlocksHitByChain.Add(blockID);
 	}
 	this.ChainToMergeIntoThis.OtherBlocksHitByChain.Clear();
 	

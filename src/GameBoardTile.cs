@@ -67,13 +67,13 @@ public class GameBoardTile
     public void SetX(int X_Sim)
     {
          this.XSim = X_Sim;
-         XDisp = this.XSim / 1000;
+         XDisp = this.XSim / Configuration.SimScale;
     }
 
     public void SetY(int Y_Sim)
     {
          YSim = Y_Sim;
-    	 YDisp = this.YSim / 1000;
+    	 YDisp = this.YSim / Configuration.SimScale;
     }
 
     
@@ -81,8 +81,8 @@ public class GameBoardTile
     public void RecalculateAdjacencies()
     {
 
-        SetX(Col*47000);
-        SetY(Row*47000);
+        SetX(Col*Configuration.BlockSizeSim);
+        SetY(Row*Configuration.BlockSizeSim);
 
         if (TileAbove == null && Row > 0)
         {
@@ -108,8 +108,8 @@ public class GameBoardTile
     {
         if (!IsWall)
         {
-            var X_Display = XDisp + 23 - 1;
-            var Y_Display = YDisp + 23 - 1;
+            var X_Display = XDisp + Configuration.BlockHalfSizeDisp - 1;
+            var Y_Display = YDisp + Configuration.BlockHalfSizeDisp - 1;
             
             Color color = Board.GridColor;
 
@@ -123,16 +123,15 @@ public class GameBoardTile
 
                 if (showOverlay)
                 {
-                    var intensity = (float)Board.NextBlockCounter / (Board.ActionDifficultyData.GetBlockInterval(Board) * 1.4f);
+                    var intensity = Board.NextBlockCounter / (Board.ActionDifficultyData.GetBlockInterval(Board) * 1.4f);
                     if (intensity < 0) intensity = 0;
                     if (intensity > 1) intensity = 1;
 
                     if (Board.GameStyles.Contains(GameStyle.Solitaire)) intensity = 0;
 
-                    object boardMouse = InputHandling.Instance.BoardMouse;
-                    if ((object)Board == (object)InputHandling.Instance.BoardSecondaryKeyboard ||
-                        (object)Board == (object)InputHandling.Instance.BoardTertiaryKeyboard ||
-                        (object)Board == boardMouse)
+                    if (Board == InputHandling.Instance.BoardSecondaryKeyboard ||
+                        Board == InputHandling.Instance.BoardTertiaryKeyboard ||
+                        Board == InputHandling.Instance.BoardMouse)
                     {
                         color = new Color(1.0f, 1.0f, intensity);
                     }
@@ -159,8 +158,8 @@ public class GameBoardTile
 
     public void RenderOverlay(UnityRenderer R)
     {
-        var X_Display = XDisp + 23 - 1;
-        var Y_Display = YDisp + 23 - 1;
+        var X_Display = XDisp + Configuration.BlockHalfSizeDisp - 1;
+        var Y_Display = YDisp + Configuration.BlockHalfSizeDisp - 1;
         if (WhiteOverlayAlpha > 0)
         {
             R.DrawImageFromCenterPossiblyScaledFromBase(gridImageWhite,

@@ -64,18 +64,18 @@ public class GameCommand
 			case GameCommandType.GarbageDrops:
 				if (IntData != null && IntData.Length >= 1)
 				{
-					var random = Board.RandomForGeneratingBlocks.Next(0, Board.Width);
+					var firstColumn = Board.RandomForGeneratingBlocks.Next(0, Board.Width);
 					var newY = -141000;
-					var newX = random;
+					var newX = firstColumn;
 					for (var i = 0; i < IntData.Length; i++ )
 					{
                         var sbGroup = (SpecialBlockGroup)IntData[i];
-                        var newBlock = Board.CreateSpecialBlock(newX * 47000, newY, newX, sbGroup);
+                        var newBlock = Board.CreateSpecialBlock(newX * Configuration.BlockSizeSim, newY, newX, sbGroup);
 
                         Board.AddBlock(newBlock, false, true);
                         newX++;
 						if (newX >= Board.Width) { newX = 0; }
-						if (newX == random) { newY -= 47000; }
+						if (newX == firstColumn) { newY -= Configuration.BlockSizeSim; }
 					}
 				}
 				break;
@@ -140,7 +140,7 @@ public class GameCommand
                 if (IntData != null && IntData.Length >= 2)
                 {
                     var direction = (BlockDirection)IntData[0];
-                    var blockID = (Int32)IntData[1];
+                    var blockID = IntData[1];
 
                     if (!Board.BlocksByID.ContainsKey(blockID)) return;
                     var block = Board.BlocksByID[blockID];
@@ -153,7 +153,7 @@ public class GameCommand
             case GameCommandType.BlockEmission:
                 if (IntData != null && IntData.Length >= 1)
                 {
-                    var blockID = (Int32) IntData[0];
+                    var blockID = IntData[0];
                     if (!Board.BlocksByID.ContainsKey(blockID)) return;
                     var block = Board.BlocksByID[blockID];
                     block.DoPlayerEmission();

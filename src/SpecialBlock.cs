@@ -108,8 +108,8 @@ public class SpecialBlock
             if (MainAnimator.CurrentImage != null)
                 R.DrawImageFromCenterPossiblyScaledFromBase(
                     MainAnimator.CurrentImage,
-                    X + 23,
-                    Y + 23,
+                    X + Configuration.BlockHalfSizeDisp,
+                    Y + Configuration.BlockHalfSizeDisp,
                     Block.GetDarkColor(DrawDark, SpecialColor), ShaderType.Normal, 0.0f,
                     IsDrawnFlipX, IsDrawnFlipY);
     }
