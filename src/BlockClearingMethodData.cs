@@ -47,7 +47,7 @@ public class BlockClearingMethodData
             return;
         }
         HasInitialized = true;
-        for (BlockClearingMethod bcm = global::BlockClearingMethod.Chain; bcm < global::BlockClearingMethod.Length; bcm++)
+        for (BlockClearingMethod bcm = BlockClearingMethod.Chain; bcm < BlockClearingMethod.Length; bcm++)
         {
             BlockClearingMethodData bcmd = new BlockClearingMethodData(bcm);
             Dictionary[bcm] = bcmd;

@@ -292,14 +292,13 @@ public class BoardAI
 		{
 			if(released.Count > 0)
 			{
-				AIBlockChain loc = released[released.Count - 1];
+				AIBlockChain chain = released[released.Count - 1];
 				released.RemoveAt(released.Count - 1);
-				loc.Reset();
-				return loc;
+				chain.Reset();
+				return chain;
 			}
 
-			AIBlockChain newobj = new AIBlockChain();
-			return newobj;
+			return new AIBlockChain();
 		}
 
         /// <summary>
@@ -323,19 +322,19 @@ public class BoardAI
 
 		public AIBlockChain GetCopyMinusLast(int Count)
 		{
-			AIBlockChain loc = AIBlockChain.GetNextFree();
+			AIBlockChain copy = AIBlockChain.GetNextFree();
 
 			for (int i = 0; i < Count; i++)
 			{
 				Block Item = Chain[i];
-				loc.Chain.Add(Item);
+				copy.Chain.Add(Item);
 				if(ChainDirections.ContainsKey(Item))
 				{
-					loc.ChainDirections[Item] = ChainDirections[Item];
+					copy.ChainDirections[Item] = ChainDirections[Item];
 				}
 			}
 
-			return loc;
+			return copy;
 		}	
 	}	
 
@@ -375,31 +374,31 @@ public class BoardAI
 		Board.SetIsFastForwarding(false, false, "AI1", false);
 		if(!Board.IsDire)
 		{
-			int addtile = 3;
+			int rowsToKeepFree = 3;
 			switch (Board.AIDifficulty)
 			{
 			case 0:
 			case 1:
-				addtile = 6;
+				rowsToKeepFree = 6;
 				break;
 			case 2:
 			case 3:
 			case 4:
-				addtile = 5;
+				rowsToKeepFree = 5;
 				break;
 			case 5:
 			case 6:
 			case 7:
 			case 8:
-				addtile = 4;
+				rowsToKeepFree = 4;
 				break;
 			}
 
-			int targetheight = Board.Height - addtile;
-			if(targetheight > 0)
+			int targetHeight = Board.Height - rowsToKeepFree;
+			if(targetHeight > 0)
 			{
-				int blockcount = Board.Width * targetheight;
-				if(blockcount > Board.Blocks.Count)
+				int blockCount = Board.Width * targetHeight;
+				if(blockCount > Board.Blocks.Count)
 				{
 					Board.SetIsFastForwarding(true, true, "AI2", false);
 				}
@@ -508,13 +507,13 @@ public class BoardAI
 				break;
 		}
 
-		AIBlockChain bestchain = null;
+		AIBlockChain bestChain = null;
 		if(item.Chain.Count == 0)
 		{
 			AIBlockChain.Release(item);
 			item = null;
 
-			bestchain = null;
+			bestChain = null;
 			foreach(KeyValuePair<Block, AIBlockChain> Item in CurrentBoardChains)
 			{
 				if(Item.Key.DyingCountRemaining > 0 || !Board.Blocks.Contains(Item.Key) || Item.Key.CurrentChain != null)
@@ -523,60 +522,60 @@ public class BoardAI
 				if(Item.Value == null || Item.Value.Chain == null || Item.Value.Chain.Count < Configuration.BaseMinChainSize)
 					continue;
 
-				if(bestchain == null)
+				if(bestChain == null)
 				{
-					bestchain = Item.Value;
+					bestChain = Item.Value;
 				}
 
-				if(bestchain.Chain.Count < Item.Value.Chain.Count)
+				if(bestChain.Chain.Count < Item.Value.Chain.Count)
 				{
 					if(Item.Value.Chain.Count <= MaxChainSize || Configuration.PermanentRandom.Next(0, 2000) <= RandomSwitchChance)
 					{
-						bestchain = Item.Value;
+						bestChain = Item.Value;
 					}
 				}
 			}
 
-			if(bestchain != null && bestchain.Chain.Count >= Configuration.BaseMinChainSize)
+			if(bestChain != null && bestChain.Chain.Count >= Configuration.BaseMinChainSize)
 			{
 				Block ActiveBlock2 = null;
-				for (int i = 0; i < bestchain.ChainDirections.Count; i++)
+				for (int i = 0; i < bestChain.ChainDirections.Count; i++)
 				{
-					if(i >= bestchain.Chain.Count)
+					if(i >= bestChain.Chain.Count)
 						break;
 
-					ActiveBlock2 = bestchain.Chain[i];
-					ActiveBlock2.SetDirection(bestchain.ChainDirections[ActiveBlock2]);
+					ActiveBlock2 = bestChain.Chain[i];
+					ActiveBlock2.SetDirection(bestChain.ChainDirections[ActiveBlock2]);
 				}
-				bestchain.Chain[0].EmitStream(null, null, false, false, true, BlockMatchType.FullMatch, null);
+				bestChain.Chain[0].EmitStream(null, null, false, false, true, BlockMatchType.FullMatch, null);
 			}
 			ClearAll();
 			return;
 		}
 
 		workingChains.Add(item);
-		int activecycles = 1;
-		while (activecycles > 0)
+		int unfinishedChains = 1;
+		while (unfinishedChains > 0)
 		{
-			activecycles = 0;
+			unfinishedChains = 0;
 			for (int i = 0; i < workingChains.Count; i++)
 			{
-				bestchain = workingChains[i];
-				if(!bestchain.IsChainFinished)
+				bestChain = workingChains[i];
+				if(!bestChain.IsChainFinished)
 				{
-					bestchain.AddNextSteps(Board);
-					if(!bestchain.IsChainFinished)
-						activecycles++;
+					bestChain.AddNextSteps(Board);
+					if(!bestChain.IsChainFinished)
+						unfinishedChains++;
 				}
-				if(bestchain.Chain.Count >= 30)
+				if(bestChain.Chain.Count >= 30)
 				{
-					activecycles = 0;
+					unfinishedChains = 0;
 					break;
 				}
 			}
 		}
 
-		bestchain = null;
+		bestChain = null;
 		foreach(AIBlockChain Item in workingChains)
 		{
 			if(Item == null || Item.Chain.Count < Configuration.BaseMinChainSize)
@@ -587,44 +586,44 @@ public class BoardAI
 				continue;
 			}
 
-			if(bestchain == null)
+			if(bestChain == null)
 			{
-				bestchain = Item;
+				bestChain = Item;
 			}
 
-			if(bestchain.Chain.Count < Item.Chain.Count)
+			if(bestChain.Chain.Count < Item.Chain.Count)
 			{
-				bestchain = Item;
+				bestChain = Item;
 			}
 		}
 
-		if(bestchain == null)
+		if(bestChain == null)
 		{
 			foreach(AIBlockChain Item in workingChains)
 			{
 				if(Item == null || Item.Chain.Count < Configuration.BaseMinChainSize)
 					continue;
 
-				if(bestchain == null)
+				if(bestChain == null)
 				{
-					bestchain = Item;
+					bestChain = Item;
 				}
 
-				if(bestchain.Chain.Count < Item.Chain.Count)
+				if(bestChain.Chain.Count < Item.Chain.Count)
 				{
 					if(Item.Chain.Count <= MaxChainSize || Configuration.PermanentRandom.Next(0, 2000) <= RandomSwitchChance)
 					{
-						bestchain = Item;
+						bestChain = Item;
 					}
 				}
 			}
 		}
 
-		CurrentBoardChains[ActiveBlock] = bestchain;
+		CurrentBoardChains[ActiveBlock] = bestChain;
 
  		foreach(AIBlockChain Item in workingChains)
 		{
-			if(bestchain == Item)
+			if(bestChain == Item)
 				continue;
 			AIBlockChain.Release(Item);
 		}

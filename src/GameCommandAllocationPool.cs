@@ -34,9 +34,7 @@ public class GameCommandAllocationPool
 		else
 		{
 			// didn't have a free item ready, so create a new one
-			gameCommand = new GameCommand();
-			
-			return gameCommand;
+			return new GameCommand();
 		}
 	}
 

@@ -42,7 +42,7 @@ public class GameLoop
 				if ( this.LastTurnMS > this.MaxTurnMS )
 					this.MaxTurnMS = this.LastTurnMS;
 				this.swTurn.Reset();
-				this.AvgTurnSimCycleMS = this.TotalTurnSimCycleMS / 8;
+				this.AvgTurnSimCycleMS = this.TotalTurnSimCycleMS / Configuration.CyclesPerTurn;
 				this.TotalTurnSimCycleMS = 0;
 				this.swTurn.Start();
 			}
@@ -101,9 +101,9 @@ public class GameLoop
 				}
 				for ( int i = 0; i < Board.ComboTexts.Count; i++ )
 				{
-					BoardComboText Block = Board.ComboTexts[i];
-					Block.Move();
-					if ( Block.Board == null )
+					BoardComboText ComboText = Board.ComboTexts[i];
+					ComboText.Move();
+					if ( ComboText.Board == null )
 					{
 						i--;
 						continue;
@@ -111,9 +111,9 @@ public class GameLoop
 				}
 				for ( int i = 0; i < Board.ScoreTexts.Count; i++ )
 				{
-					BoardScoreText Block = Board.ScoreTexts[i];
-					Block.Move();
-					if ( Block.Board == null )
+					BoardScoreText ScoreText = Board.ScoreTexts[i];
+					ScoreText.Move();
+					if ( ScoreText.Board == null )
 					{
 						i--;
 						continue;
@@ -332,12 +332,12 @@ public class GameLoop
 							BoardStream Stream = Board.Streams[i];
 							Stream.IsToBeRemoved = true;
 						}
-						int x = (int)(Board.SimPixelWidth/2);
-						int y = (int)(Board.SimPixelHeight/2);
+						int x = Board.SimPixelWidth/2;
+						int y = Board.SimPixelHeight/2;
 						string Words = Language.Current.GetValue( "StreamImplosion" );
 						ZenmevelSize Size = GameDisplay.Instance.renderer.MeasureGUIText( Words, FontType.BlackBig, 2 );
-						x -= ((int)(Size.Width/2)) * 1000;
-						y -= ((int)(Size.Height/2)) * 1000;
+						x -= (Size.Width/2) * Configuration.SimScale;
+						y -= (Size.Height/2) * Configuration.SimScale;
 						Board.ComboTexts.Add( new BoardComboText( x, y, Words, ColorMath.AlmostWhite, ColorMath.FailureRedOuter, Board, BlockColor.AllColors[0] ) );
 					}
 					//clean up streams that are going to be removed
@@ -400,14 +400,14 @@ public class GameLoop
 											int ScoreX = (int)(TotalXForChain / TotalBlocksForChain);
 											int ScoreY = (int)(TotalYForChain / TotalBlocksForChain);
 											string ScoreDesc = TotalScoreForChain.ToString();
-											ZenmevelSize ActualSizeMaybe = GameDisplay.Instance.renderer.MeasureGUIText( ScoreDesc, FontType.BlackNormal, 2 );
-											ScoreX -= (int)(ActualSizeMaybe.Width/2);
-											ScoreY -= (int)(ActualSizeMaybe.Height/2);
+											ZenmevelSize ScoreSize = GameDisplay.Instance.renderer.MeasureGUIText( ScoreDesc, FontType.BlackNormal, 2 );
+											ScoreX -= ScoreSize.Width/2;
+											ScoreY -= ScoreSize.Height/2;
 											Color ScoreColor = ColorMath.AlmostBlack;
 											if ( ColorMatching != null )
 												ScoreColor = ColorMatching.RawColorDark;
 											Board.ScoreTexts.Add(
-												new BoardScoreText( ScoreX * 1000, ScoreY * 1000, ScoreDesc, ColorMath.AlmostWhite, ScoreColor, Board ) );
+												new BoardScoreText( ScoreX * Configuration.SimScale, ScoreY * Configuration.SimScale, ScoreDesc, ColorMath.AlmostWhite, ScoreColor, Board ) );
 										}
 
 										VirtualChainNumber -= Stream.Chain.ChainNumber;
@@ -434,7 +434,7 @@ public class GameLoop
 															int DividingChainNumber = (11 - Stream.Chain.ChainNumber);
 															if ( DividingChainNumber < 1 )
 																DividingChainNumber = 1;
-															int StreamsToRevert = (int)(VirtualChainNumber / DividingChainNumber);
+															int StreamsToRevert = VirtualChainNumber / DividingChainNumber;
 															if ( StreamsToRevert < 1 )
 																StreamsToRevert = 1;
 															{
@@ -495,14 +495,14 @@ public class GameLoop
 											int cy = (int)(TotalYForChain / TotalBlocksForChain);
 											string Words = "x" + Stream.Chain.ChainNumber;
 											ZenmevelSize Size = GameDisplay.Instance.renderer.MeasureGUIText( Words, FontType.BlackBig, 2 );
-											cx -= (int)(Size.Width/2);
-											cy -= (int)(Size.Height/2);
+											cx -= Size.Width/2;
+											cy -= Size.Height/2;
 											Color FontColor = ColorMath.AlmostBlack;
 											
 											if ( ColorMatching != null )
 												FontColor = ColorMatching.RawColorDark;
 											Board.ComboTexts.Add(
-												new BoardComboText( cx * 1000, cy * 1000, Words, ColorMath.AlmostWhite, FontColor, Board, ColorMatching ) );
+												new BoardComboText( cx * Configuration.SimScale, cy * Configuration.SimScale, Words, ColorMath.AlmostWhite, FontColor, Board, ColorMatching ) );
 		
 											int ComboSize = Stream.Chain.ChainNumber;
 											if ( ComboSize > 8 )

@@ -99,7 +99,7 @@ public class GameStyleData
             return;
         }
         HasInitialized = true;
-        for (GameStyle gs = global::GameStyle.Puzzle; gs < global::GameStyle.Length; gs++)
+        for (GameStyle gs = GameStyle.Puzzle; gs < GameStyle.Length; gs++)
         {
             GameStyleData gsd = new GameStyleData(gs);
             if (gsd.IsSelectable)

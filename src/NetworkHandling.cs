@@ -28,8 +28,8 @@ public class NetworkHandling
 
     public void SendCycleEnding(GameBoard Board)
     {
-        int Version = Board.Random.Next();
-        int Version2 = Board.RandomForGeneratingBlocks.Next();
+        Board.Random.Next();
+        Board.RandomForGeneratingBlocks.Next();
 
         Board.GameCyclesSinceSync = 0;
     }

@@ -66,7 +66,7 @@ public class PlayerRelationshipData
             return;
         }
         HasInitialized = true;
-        for (PlayerRelationship pr = global::PlayerRelationship.Normal; pr < global::PlayerRelationship.Length; pr++)
+        for (PlayerRelationship pr = PlayerRelationship.Normal; pr < PlayerRelationship.Length; pr++)
         {
             var prd = new PlayerRelationshipData(pr);
             if (prd.CanBePlayedOnePlayer)
