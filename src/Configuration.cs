@@ -149,7 +149,7 @@ public static class Configuration
         }
         for (int i = 0; i < list.Count; i++)
         {
-            newSwapWith = (int)(Rand.Next((int)0, (int)list.Count));
+            newSwapWith = Rand.Next(0, list.Count);
             if (newSwapWith != i)
             {
                 object tempObjectHolder = list[newSwapWith];
@@ -234,7 +234,7 @@ public static class Configuration
         byte LengthData = Reader.ReadByte();
         if (LengthData == 0)
             return null;
-        bool[] ArrayData = new bool[(int)LengthData];
+        bool[] ArrayData = new bool[LengthData];
         for (int i = 0; i < LengthData; i++)
             ArrayData[i] = Reader.ReadBoolean();
         return ArrayData;
@@ -244,7 +244,7 @@ public static class Configuration
         byte LengthData = Reader.ReadByte();
         if (LengthData == 0)
             return null;
-        int[] ArrayData = new int[(int)LengthData];
+        int[] ArrayData = new int[LengthData];
         for (int i = 0; i < LengthData; i++)
             ArrayData[i] = Reader.ReadInt32();
         return ArrayData;
@@ -254,7 +254,7 @@ public static class Configuration
         byte LengthData = Reader.ReadByte();
         if (LengthData == 0)
             return null;
-        string[] ArrayData = new string[(int)LengthData];
+        string[] ArrayData = new string[LengthData];
         for (int i = 0; i < LengthData; i++)
             ArrayData[i] = Reader.ReadString();
         return ArrayData;

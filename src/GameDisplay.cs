@@ -28,7 +28,7 @@ public class GameDisplay
     public const int STYLE_PANEL_DARKNESS = 7;
     public const int STYLE_BUTTON_HIGHLIGHTED = 8;
 
-    private const int AdventureMapMoveStep = 10;
+    private const int ScreenMargin = 10;
 
     //This value lets us see the virtual resolution border, so the user can better compensate for weird resolutions
     public bool DebugOutputOn = false;
@@ -320,7 +320,7 @@ public class GameDisplay
 
             bool allBoardsHaveRoomToScaleForFullscreenWidth = (boardFullSize > fullNoEdgeEach && boardFullSize > 0);
             float scaledDownWidthness = (allBoardsHaveRoomToScaleForFullscreenWidth) ?
-                                        (float)fullNoEdgeEach / (float)boardFullSize : 1.0f;
+                                        (float)fullNoEdgeEach / boardFullSize : 1.0f;
 
             int minTopBar = LevelTextDisplay.Instance.IsVisible && LevelTextDisplay.Instance.windowBoxBounds.height > 40f ? Mathf.RoundToInt( LevelTextDisplay.Instance.windowBoxBounds.height ) : 40;
             int buffer = minTopBar + 40;
@@ -328,7 +328,7 @@ public class GameDisplay
             int pixelHeightNeededForFullVersion = boardFullHeightSize + verticalBufferWeWillUse;
             bool boardsExceedHeight = pixelHeightNeededForFullVersion > this.EffectiveHeight;
             float scaledDownHeightness = ( boardsExceedHeight ) ?
-                                            (float)this.EffectiveHeight / (float)pixelHeightNeededForFullVersion : 1.0f;
+                                            (float)this.EffectiveHeight / pixelHeightNeededForFullVersion : 1.0f;
             bool isEitherTooBig = allBoardsHaveRoomToScaleForFullscreenWidth || boardsExceedHeight;
             float scaleToBeWithin = 1.0f;
             if ( isEitherTooBig )
@@ -384,9 +384,9 @@ public class GameDisplay
                 board.LocationY = verticalOffsetForBoards;
 
                 //make sure it doesn't escape the effective width
-                int maxWitdth = this.EffectiveWidth - rightSideWidth - edgeSoftBufferOnEachSide;
-                if ( board.LocationX + board.EffectiveDisplayPixelWidth > maxWitdth )
-                    board.LocationX = maxWitdth - board.EffectiveDisplayPixelWidth;
+                int maxWidth = this.EffectiveWidth - rightSideWidth - edgeSoftBufferOnEachSide;
+                if ( board.LocationX + board.EffectiveDisplayPixelWidth > maxWidth )
+                    board.LocationX = maxWidth - board.EffectiveDisplayPixelWidth;
                 if ( board.LocationX < 0 )
                     board.LocationX = 0;
             }
@@ -466,8 +466,8 @@ public class GameDisplay
                 {
                     if ( secKeyboard == board )
                     {
-                        int cursorX = InputHandling.Instance.SecondaryCursorColumn * 47 + 23;
-                        int cursorY = InputHandling.Instance.SecondaryCursorRow * 47 + 23;
+                        int cursorX = InputHandling.Instance.SecondaryCursorColumn * Configuration.BlockSizeDisp + Configuration.BlockHalfSizeDisp;
+                        int cursorY = InputHandling.Instance.SecondaryCursorRow * Configuration.BlockSizeDisp + Configuration.BlockHalfSizeDisp;
 
                         this.renderer.DrawImageFromCenterPossiblyScaledFromBase( this.imgSecondaryCursor.CurrentImage, cursorX, cursorY, Color.white, ShaderType.Normal );
                     }
@@ -477,8 +477,8 @@ public class GameDisplay
                 {
                     if ( thirdKeyboard == board )
                     {
-                        int cursorX = InputHandling.Instance.TertiaryCursorColumn * 47 + 23;
-                        int cursorY = InputHandling.Instance.TertiaryCursorRow * 47 + 23;
+                        int cursorX = InputHandling.Instance.TertiaryCursorColumn * Configuration.BlockSizeDisp + Configuration.BlockHalfSizeDisp;
+                        int cursorY = InputHandling.Instance.TertiaryCursorRow * Configuration.BlockSizeDisp + Configuration.BlockHalfSizeDisp;
 
                         this.renderer.DrawImageFromCenterPossiblyScaledFromBase( this.imgSecondaryCursor.CurrentImage, cursorX, cursorY, Color.white, ShaderType.Normal );
                     }
@@ -544,7 +544,7 @@ public class GameDisplay
 
         GameTheme.TitleMenu.Render( renderer );
 
-        renderer.DrawImage( this.ZenmevelLogo, this.EffectiveWidth - 200, this.EffectiveHeight - 180, global::ShaderType.Normal, 0f, false );
+        renderer.DrawImage( this.ZenmevelLogo, this.EffectiveWidth - 200, this.EffectiveHeight - 180, ShaderType.Normal, 0f, false );
     }
 
     public void ResetHUDButtonStatesForNewBoard()
@@ -796,7 +796,7 @@ public class GameDisplay
                 if ( this.btnGameStyles == null )
                 {
                     this.btnGameStyles = new List<ZenmevelCustomButton>();
-                    for ( int iStyle = 0; iStyle < 21; iStyle++ )
+                    for ( int iStyle = 0; iStyle < (int)GameStyle.Length; iStyle++ )
                     {
                         ZenmevelCustomButton btn = new ZenmevelCustomButton();
                         btn.childBounds = new Rect( 0, 0, 32, 32 );
@@ -1200,7 +1200,7 @@ public class GameDisplay
         {
             //tether
             if ( btnNextLevel.childBounds.xMax != this.EffectiveWidth )
-                btnNextLevel.childBounds.x = ( (int)( this.EffectiveWidth ) ) - btnNextLevel.childBounds.width;
+                btnNextLevel.childBounds.x = this.EffectiveWidth - btnNextLevel.childBounds.width;
 
             if ( btnNextLevel.childBounds.yMax != yPosition )
                 btnNextLevel.childBounds.y = ( (int)( yPosition ) ) - btnNextLevel.childBounds.height;
@@ -1237,7 +1237,7 @@ public class GameDisplay
         {
             //tether
             if ( btnViewCompletionStats.childBounds.xMax != this.EffectiveWidth )
-                btnViewCompletionStats.childBounds.x = ( (int)( this.EffectiveWidth ) ) - btnViewCompletionStats.childBounds.width;
+                btnViewCompletionStats.childBounds.x = this.EffectiveWidth - btnViewCompletionStats.childBounds.width;
 
             if ( btnViewCompletionStats.childBounds.yMax != yPosition )
                 btnViewCompletionStats.childBounds.y = ( (int)( yPosition ) ) - btnViewCompletionStats.childBounds.height;
@@ -1467,15 +1467,15 @@ public class GameDisplay
                 this.bottomButtonMinY -= Mathf.RoundToInt( btn.childBounds.height + 10 );
             }
 
-            btn.childBounds.y = (float)this.bottomButtonMinY;
+            btn.childBounds.y = this.bottomButtonMinY;
             btn.childBounds.x = bottomButtonCurX;
             bottomButtonCurX += btn.childBounds.width + 10;
         }
 
         // <<< Left Side of Main Menu   -   use 134x44 buttons!
 
-        int adventureY = 40;
-        int adventureX = AdventureMapMoveStep;
+        int messageY = 40;
+        int messageX = ScreenMargin;
         DateTime now = DateTime.Now;
         foreach ( TextLine message in ZenmevelGUIManager.Instance.LocalMessages )
         {
@@ -1490,8 +1490,8 @@ public class GameDisplay
 
             if ( message.DisplayUntil >= now )
             {
-                message.Render( adventureX, adventureY );
-                adventureY += message.TextSize.Height + AdventureMapMoveStep;
+                message.Render( messageX, messageY );
+                messageY += message.TextSize.Height + ScreenMargin;
             }
         }
     }
@@ -1530,7 +1530,7 @@ public class GameDisplay
             text += Environment.NewLine + Environment.NewLine + Game.Instance.CurrentGameBoard.MustAuthorizeCycleCount + Language.AuthorizeCycles;
 
         if ( text != String.Empty )
-            renderer.DrawGUITextBordered( text, AdventureMapMoveStep, AdventureMapMoveStep, ActualWidth - AdventureMapMoveStep, ActualHeight - AdventureMapMoveStep, ColorMath.AlmostWhite, ColorMath.DarkBlue, FontType.LightSmall, false );
+            renderer.DrawGUITextBordered( text, ScreenMargin, ScreenMargin, ActualWidth - ScreenMargin, ActualHeight - ScreenMargin, ColorMath.AlmostWhite, ColorMath.DarkBlue, FontType.LightSmall, false );
     }
 
     private void RenderGUIHUDTextLineAlwaysWithoutCornersOrOffset( string Text, FontType Type, Color C1, Color C2, ref int Y )
@@ -1598,7 +1598,7 @@ public class GameDisplay
         if ( this.GetIsAlignedToSingleBoard() )
             xOffset = Game.Instance.CurrentGameBoard.LocationX + Game.Instance.CurrentGameBoard.EffectiveDisplayPixelWidth + 50 + WidthToAddOnLeftAlign;
         else
-            xOffset = this.EffectiveWidth - AdventureMapMoveStep - WidthToSubtractOnRightAlign;
+            xOffset = this.EffectiveWidth - ScreenMargin - WidthToSubtractOnRightAlign;
 
         return xOffset;
     }

@@ -61,9 +61,9 @@ public class GameSettings
     public bool KeyboardAssignedToLeftBoard;
 
 
-    public int LastBoardWidth = 8;
+    public int LastBoardWidth = Configuration.DefaultBoardWidth;
 
-    public int LastBoardHeight = 12;
+    public int LastBoardHeight = Configuration.DefaultBoardHeight;
 
     public List<GameStyle> LastSelectedGameStyles = new List<GameStyle>();
 
@@ -108,7 +108,7 @@ public class GameSettings
         set
         {
             minMouseDragDistDisp = value;
-            MinMouseDragDistSim = minMouseDragDistDisp * 1000;
+            MinMouseDragDistSim = minMouseDragDistDisp * Configuration.SimScale;
         }
     }
 

@@ -360,20 +360,20 @@ public class GameThemeSprite
                 if (this.UseUV)
                 {
                     R.DrawImageWithKeyframeAnimation(this.Image1, this.UVX.IntValue, this.UVY.IntValue, this.Image1.Width, this.Image1.Height, this.KeyframeAnimation,
-                    this.LocationX.ToFloatNonSim() + OffsetX, this.LocationY.ToFloatNonSim() + OffsetY, Diffuse, ShaderType.Normal, (float)this.Rotation, 1f, this.FlipTextureX, this.FlipTextureY, false, UVUseType.ExtendedStretched);
+                    this.LocationX.ToFloatNonSim() + OffsetX, this.LocationY.ToFloatNonSim() + OffsetY, Diffuse, ShaderType.Normal, this.Rotation, 1f, this.FlipTextureX, this.FlipTextureY, false, UVUseType.ExtendedStretched);
                 }
                 else
                 {
-                    R.DrawImageWithKeyframeAnimation(this.Image1, 0, 0, this.Image1.Width, this.Image1.Height, this.KeyframeAnimation, this.LocationX.ToFloatNonSim() + OffsetX, this.LocationY.ToFloatNonSim() + OffsetY, Diffuse, ShaderType.Normal, (float)this.Rotation, 1f, this.FlipTextureX, this.FlipTextureY, false, UVUseType.Basic);
+                    R.DrawImageWithKeyframeAnimation(this.Image1, 0, 0, this.Image1.Width, this.Image1.Height, this.KeyframeAnimation, this.LocationX.ToFloatNonSim() + OffsetX, this.LocationY.ToFloatNonSim() + OffsetY, Diffuse, ShaderType.Normal, this.Rotation, 1f, this.FlipTextureX, this.FlipTextureY, false, UVUseType.Basic);
                 }
             }
             else
             {
                 // Render the sprite as UV or not as UV
                 if (this.UseUV)
-                    R.DrawUVImage(this.Image1, this.LocationX.IntValue + OffsetX, this.LocationY.IntValue + OffsetY, this.UVX.IntValue, this.UVY.IntValue, this.Image1.Width, this.Image1.Height, Diffuse, ShaderType.Normal, (float)this.Rotation, this.FlipTextureX, this.FlipTextureY, this.uvScrollSpeedInternal > Mat.Zero || this.Rotation != 0);
+                    R.DrawUVImage(this.Image1, this.LocationX.IntValue + OffsetX, this.LocationY.IntValue + OffsetY, this.UVX.IntValue, this.UVY.IntValue, this.Image1.Width, this.Image1.Height, Diffuse, ShaderType.Normal, this.Rotation, this.FlipTextureX, this.FlipTextureY, this.uvScrollSpeedInternal > Mat.Zero || this.Rotation != 0);
                 else
-                    R.DrawImage(this.Image1, this.LocationX.IntValue + OffsetX, this.LocationY.IntValue + OffsetY, Diffuse, ShaderType.Normal, (float)this.Rotation, this.FlipTextureX, this.FlipTextureY, this.Rotation != 0);
+                    R.DrawImage(this.Image1, this.LocationX.IntValue + OffsetX, this.LocationY.IntValue + OffsetY, Diffuse, ShaderType.Normal, this.Rotation, this.FlipTextureX, this.FlipTextureY, this.Rotation != 0);
             }
         }
     }

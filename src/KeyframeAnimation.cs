@@ -37,7 +37,7 @@ public class KeyframeAnimation
 
         KeyframeAnimationFrame CurrentKeyframe = null;
         string[] Parts;
-        int TmpInt = 0;
+        int FrameIndex = 0;
         string FirstPart = System.String.Empty;
         string SecondPart = System.String.Empty;
         string ThirdPart = System.String.Empty;
@@ -75,7 +75,7 @@ public class KeyframeAnimation
 
             try
             {
-                TmpInt = Convert.ToInt32(FirstPart);
+                FrameIndex = Convert.ToInt32(FirstPart);
             }
             catch
             {
@@ -83,19 +83,19 @@ public class KeyframeAnimation
                 continue;
             }
 
-            if (KeyFrameDictionary.ContainsKey(TmpInt))
+            if (KeyFrameDictionary.ContainsKey(FrameIndex))
             {
-                CurrentKeyframe = KeyFrameDictionary[TmpInt];
+                CurrentKeyframe = KeyFrameDictionary[FrameIndex];
             }
             else
             {
-                CurrentKeyframe = new KeyframeAnimationFrame(TmpInt);
-                KeyFrameDictionary[TmpInt] = CurrentKeyframe;
+                CurrentKeyframe = new KeyframeAnimationFrame(FrameIndex);
+                KeyFrameDictionary[FrameIndex] = CurrentKeyframe;
             }
 
-            if (TmpInt > MaxFrameIndex)
+            if (FrameIndex > MaxFrameIndex)
             {
-                MaxFrameIndex = TmpInt;
+                MaxFrameIndex = FrameIndex;
             }
 
             try

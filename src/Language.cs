@@ -50,19 +50,19 @@ public class Language
             return;
         }
 
-        XmlDocument suTextFile = null;
-        XmlElement suTextRoot = null;
+        XmlDocument languageDocument = null;
+        XmlElement languageRoot = null;
 
         try
         {
-            suTextFile = new XmlDocument();
-            suTextFile.XmlResolver = null;
+            languageDocument = new XmlDocument();
+            languageDocument.XmlResolver = null;
             using (StringReader SR = new StringReader(resData.text))
             {
                 SR.Read(); // skip first character
-                suTextFile.Load(SR);
+                languageDocument.Load(SR);
             }
-            suTextRoot = suTextFile.DocumentElement;
+            languageRoot = languageDocument.DocumentElement;
         }
         catch (Exception E)
         {
@@ -78,14 +78,14 @@ public class Language
         else
             WasFileOpened = true;
 
-        if (suTextRoot == null)
+        if (languageRoot == null)
         {
             Configuration.WriteToErrorFile("LocalizationMissingErrors", "Missing root xml element in file", LanguageLocation);
             return;
         }
 
-        char[] Seperators = new char[4] { ' ', '.', ',', '-' };
-        foreach (XmlNode LocaSegment in suTextRoot.GetElementsByTagName("ln"))
+        char[] Separators = new char[4] { ' ', '.', ',', '-' };
+        foreach (XmlNode LocaSegment in languageRoot.GetElementsByTagName("ln"))
         {
             try
             {
@@ -96,14 +96,14 @@ public class Language
                     valuesDictionary.Add(LocaSegment.Attributes["id"].Value, FormatInnerText(LocaSegment.InnerText));
 
                     if (Game.Instance.TestMode)
-                        WordsLoaded += LocaSegment.InnerText.Split(Seperators, StringSplitOptions.RemoveEmptyEntries).Length;
+                        WordsLoaded += LocaSegment.InnerText.Split(Separators, StringSplitOptions.RemoveEmptyEntries).Length;
                 }
                 else if (!valuesDictionary.ContainsKey(LocaSegment.Attributes["id"].Value))
                 {
                     valuesDictionary.Add(LocaSegment.Attributes["id"].Value, FormatInnerText(LocaSegment.InnerText));
 
                     if (Game.Instance.TestMode)
-                        WordsLoaded += LocaSegment.InnerText.Split(Seperators, StringSplitOptions.RemoveEmptyEntries).Length;
+                        WordsLoaded += LocaSegment.InnerText.Split(Separators, StringSplitOptions.RemoveEmptyEntries).Length;
                 }
             }
             catch (Exception E)

@@ -183,11 +183,11 @@ public class SpriteObject
 
         if( this.ExtendedDrawWidth != this.fixedSize )
         {
-            WidthMultiFactor = this.ExtendedDrawWidth / (float)this.fixedSize;
+            WidthMultiFactor = this.ExtendedDrawWidth / this.fixedSize;
         }
         if( this.ExtendedDrawHeight != this.fixedSize )
         {
-            HeightMultiFactor = this.ExtendedDrawHeight / (float)this.fixedSize;
+            HeightMultiFactor = this.ExtendedDrawHeight / this.fixedSize;
         }
 
         while( this.ExtendedUVX > this.fixedSize )
@@ -205,14 +205,14 @@ public class SpriteObject
             if( this.ExtendedUVX == this.fixedSize )
                 WidthUVShift = 1;
             else
-                WidthUVShift = ( this.fixedSize - this.ExtendedUVX ) / (float)this.fixedSize;
+                WidthUVShift = ( this.fixedSize - this.ExtendedUVX ) / this.fixedSize;
         }
         if( this.ExtendedUVY != 0 )
         {
             if( this.ExtendedUVY == this.fixedSize )
                 HeightUVShift = 1;
             else
-                HeightUVShift = this.ExtendedUVY / (float)this.fixedSize;
+                HeightUVShift = this.ExtendedUVY / this.fixedSize;
         }
 
         WidthMultiFactor += WidthUVShift;

@@ -377,13 +377,13 @@ public class UnityRenderer {
 
         DelayedRenderer delayed = DelayedRenderer.GetNextFree();
         switch ( UVUseType ) {
-            case global::UVUseType.None:
+            case UVUseType.None:
                 delayed.SetUVUseTypeNone( Img.ID, Img.Texture, ShaderType, Mtl, newMatrix, Sprite, DiffuseColor );
                 break;
-            case global::UVUseType.Basic:
+            case UVUseType.Basic:
                 delayed.SetUVUseTypeBasic( Img.ID, Img.Texture, ShaderType, Mtl, newMatrix, Sprite, DiffuseColor, FlipX, FlipY );
                 break;
-            case global::UVUseType.ExtendedTiled:
+            case UVUseType.ExtendedTiled:
                 delayed.SetUVUseTypeExtended( Img.ID, Img.Texture, ShaderType, Mtl, newMatrix, Sprite, DiffuseColor, FlipX, FlipY, DrawWidth, DrawHeight, UVX, UVY );
                 break;
         }
@@ -573,9 +573,7 @@ public class UnityRenderer {
 
         if ( style != null ) {
             measurementContent.text = Text;
-            Vector2 rect = style.CalcSize( measurementContent );
-
-            return rect;
+            return style.CalcSize( measurementContent );
         } else {
             return new Vector2(0,0);
         }
