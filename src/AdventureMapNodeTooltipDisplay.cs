@@ -13,7 +13,7 @@ public class AdventureMapNodeTooltipDisplay : AbstractZenmevelWindow {
         IsTooltipStyleWindow = true;
         IsAlwaysOnTop = true;
         CanBeAutoClosed = true;
-        OverrideGUIStyle = MainCameraLogic.Instance.CurrentSkin.customStyles[5];
+        OverrideGUIStyle = MainCameraLogic.Instance.CurrentSkin.customStyles[GameDisplay.STYLE_PANEL_YELLOW];
     }
 
     protected override void SubclassInit () {
@@ -31,19 +31,19 @@ public class AdventureMapNodeTooltipDisplay : AbstractZenmevelWindow {
         firstColumnLabels.Add(moveLimitLabel);
         difficultyLabel = AddLabel ( 200, 26, string.Empty );
         firstColumnLabels.Add(difficultyLabel);
-        gameStylesHeaderLabel = AddLabel ( 200, 26, global::System.Environment.NewLine + Language.Current.GetValue("AdventureMapNodeTooltip_GameStyles"), FontType.BlackSmall );
+        gameStylesHeaderLabel = AddLabel ( 200, 26, System.Environment.NewLine + Language.Current.GetValue("AdventureMapNodeTooltip_GameStyles"), FontType.BlackSmall );
         firstColumnLabels.Add(gameStylesHeaderLabel);
         gameStylesContentLabel = AddLabel ( 200, 26, string.Empty );
         firstColumnLabels.Add(gameStylesContentLabel);
-        winObjectivesHeaderLabel = AddLabel ( 200, 26, global::System.Environment.NewLine + Language.Current.GetValue("AdventureMapNodeTooltip_WinObjectives"), FontType.BlackSmall );
+        winObjectivesHeaderLabel = AddLabel ( 200, 26, System.Environment.NewLine + Language.Current.GetValue("AdventureMapNodeTooltip_WinObjectives"), FontType.BlackSmall );
         firstColumnLabels.Add(winObjectivesHeaderLabel);
         winObjectivesContentLabel = AddLabel ( 200, 26, string.Empty );
         firstColumnLabels.Add(winObjectivesContentLabel);
-        lossObjectivesHeaderLabel = AddLabel ( 200, 26, global::System.Environment.NewLine + Language.Current.GetValue("AdventureMapNodeTooltip_LossObjectives"), FontType.BlackSmall );
+        lossObjectivesHeaderLabel = AddLabel ( 200, 26, System.Environment.NewLine + Language.Current.GetValue("AdventureMapNodeTooltip_LossObjectives"), FontType.BlackSmall );
         firstColumnLabels.Add(lossObjectivesHeaderLabel);
         lossObjectivesContentLabel = AddLabel ( 200, 26, string.Empty );
         firstColumnLabels.Add(lossObjectivesContentLabel);
-        levelTextHeaderLabel = AddLabel ( 200, 26, global::System.Environment.NewLine + Language.Current.GetValue("AdventureMapNodeTooltip_LevelText"), FontType.BlackSmall );
+        levelTextHeaderLabel = AddLabel ( 200, 26, System.Environment.NewLine + Language.Current.GetValue("AdventureMapNodeTooltip_LevelText"), FontType.BlackSmall );
         firstColumnLabels.Add(levelTextHeaderLabel);
         levelTextContentLabel = AddLabel ( 200, 26, string.Empty );
         firstColumnLabels.Add(levelTextContentLabel);
@@ -79,7 +79,7 @@ public class AdventureMapNodeTooltipDisplay : AbstractZenmevelWindow {
                 string gameStylesDisplay = string.Empty;
                 foreach ( GameStyle s in CurrentLevel.GameStyles ) {
                     d = GameStyleData.Dictionary[s];
-                    gameStylesDisplay += d.Name + global::System.Environment.NewLine;
+                    gameStylesDisplay += d.Name + System.Environment.NewLine;
                 }
                 gameStylesContentLabel.IsVisible = true;
                 gameStylesContentLabel.SetText ( gameStylesDisplay, FontType.LightNormal );

@@ -52,37 +52,37 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
             return;
         }
 
-        string sBoardName = BoardToShow.DisplayName;
-        UnityEngine.Color sBoardColor = ColorMath.AlmostWhite;
+        string boardNameText = BoardToShow.DisplayName;
+        UnityEngine.Color boardNameColor = ColorMath.AlmostWhite;
 
-        ZenmevelSize sBoardNameSize = GameDisplay.Instance.renderer.MeasureGUIText(sBoardName, 580, FontType.BlackNormal, 2);
-        ZenmevelLabel boardName = this.AddLabel(sBoardNameSize.Width,sBoardNameSize.Height, sBoardName, FontType.BlackNormal);
+        ZenmevelSize boardNameSize = GameDisplay.Instance.renderer.MeasureGUIText(boardNameText, 580, FontType.BlackNormal, 2);
+        ZenmevelLabel boardName = this.AddLabel(boardNameSize.Width,boardNameSize.Height, boardNameText, FontType.BlackNormal);
 
-        boardName.InnerColor = sBoardColor;
+        boardName.InnerColor = boardNameColor;
 
         boardName.childBounds.x = (this.Bounds.width  - this.CenteringOffsetX - boardName.childBounds.width) / 2f;
 
-        int sScrollAreaWidth = 700;
+        int scrollAreaWidth = 700;
 
-        this.BeginVerticallyScrollableArea(0, UnityEngine.Mathf.RoundToInt(boardName.childBounds.yMax), sScrollAreaWidth, 510 - UnityEngine.Mathf.RoundToInt(boardName.childBounds.yMax + 10f), 2000);
+        this.BeginVerticallyScrollableArea(0, UnityEngine.Mathf.RoundToInt(boardName.childBounds.yMax), scrollAreaWidth, 510 - UnityEngine.Mathf.RoundToInt(boardName.childBounds.yMax + 10f), 2000);
 
         float nextVScrollY = 8f;
 
-        this.AddTipAndWinLossConditions(BoardToShow, ref nextVScrollY, sScrollAreaWidth);
+        this.AddTipAndWinLossConditions(BoardToShow, ref nextVScrollY, scrollAreaWidth);
 
-        this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_GameStyles"), FontType.BlackMedium, sScrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY);
+        this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_GameStyles"), FontType.BlackMedium, scrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY);
 
-        AbstractZenmevelControl tAnchor = null;
+        AbstractZenmevelControl gameStylesAnchor = null;
         if ( BoardToShow.GameStyles.Count <= 0 )
         {
-            this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_GameStyles_Normal"), FontType.BlackSemiSmall, sScrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY)
+            this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_GameStyles_Normal"), FontType.BlackSemiSmall, scrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY)
                 .SetMouseoverDelegate(() => { 
                         ZenmevelGUIManager.Instance.AddToolTipLine(Language.Current.GetValue("InGameHelp_GameStyles_Normal_ToolTip"));
                     });
         }
         else
         {
-            this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_Hover"), FontType.LightNormal, sScrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY);
+            this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_Hover"), FontType.LightNormal, scrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY);
             const int btnWidth = 42;
 
             float nextHScrollX = 0f;
@@ -90,7 +90,7 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
             int curIdx = 0;
             foreach ( GameStyle gameStyle in BoardToShow.GameStyles ) {
 
-                Configuration.RunCenterCalculations( ref numHInOneRow, ref nextHScrollX, ref nextVScrollY, curIdx, sScrollAreaWidth, btnWidth, 0, BoardToShow.GameStyles.Count );
+                Configuration.RunCenterCalculations( ref numHInOneRow, ref nextHScrollX, ref nextVScrollY, curIdx, scrollAreaWidth, btnWidth, 0, BoardToShow.GameStyles.Count );
 
                 ZenmevelCustomButton btnMyCustom = AddCustomButton(32,32);
                 GameStyleData gsd = GameStyleData.Dictionary[gameStyle];
@@ -101,7 +101,7 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
                         ZenmevelGUIManager.Instance.AddToolTipLine(Language.Current.GetValue( "GS_" + gameStyleForDelegate.ToString()  + "_ToolTip" ));
                     });
 
-                tAnchor = btnMyCustom;
+                gameStylesAnchor = btnMyCustom;
                 btnMyCustom.childBounds.x = nextHScrollX;
                 btnMyCustom.childBounds.y = nextVScrollY;
                 btnMyCustom.IsVisible = true;
@@ -111,15 +111,15 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
             }
         }
 
-        if ( tAnchor != null )
+        if ( gameStylesAnchor != null )
         {
-            nextVScrollY = tAnchor.childBounds.yMax + BUTTON_PADDING;
+            nextVScrollY = gameStylesAnchor.childBounds.yMax + BUTTON_PADDING;
         }
 
         if ( !BoardToShow.IsQuickGame )
         {
             ZenmevelCustomButton btnMyCustom = null;
-            AbstractZenmevelControl tAnchor2 = null;
+            AbstractZenmevelControl specialBlocksAnchor = null;
 
             System.Collections.Generic.Dictionary<SpecialBlockGroupData, bool> sbGroups = new System.Collections.Generic.Dictionary<SpecialBlockGroupData, bool>();
             foreach (SpecialBlockGroupData sbGroupData in BoardToShow.AllowedSpecialBlocksFull)
@@ -150,9 +150,9 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
 
             if (sbGroups.Count > 0)
             {
-                this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_SpecialBlocks"), FontType.BlackMedium, sScrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY);
+                this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_SpecialBlocks"), FontType.BlackMedium, scrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY);
 
-                this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_Hover"), FontType.LightNormal, sScrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY);
+                this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_Hover"), FontType.LightNormal, scrollAreaWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, 10, ref nextVScrollY);
                 const int btnWidth = 74;
 
                 float nextHScrollX = 0f;
@@ -160,7 +160,7 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
                 int curIdx = 0;
                 foreach (SpecialBlockGroupData groupData in sbGroups.Keys)
                 {
-                    Configuration.RunCenterCalculations(ref numHInOneRow, ref nextHScrollX, ref nextVScrollY, curIdx, sScrollAreaWidth, btnWidth, 0, sbGroups.Keys.Count);
+                    Configuration.RunCenterCalculations(ref numHInOneRow, ref nextHScrollX, ref nextVScrollY, curIdx, scrollAreaWidth, btnWidth, 0, sbGroups.Keys.Count);
 
                     btnMyCustom = AddCustomButton(64, 64);
                     btnMyCustom.Image = groupData.Image;
@@ -169,7 +169,7 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
                     btnMyCustom.SetMouseoverDelegate(() => {
                         ZenmevelGUIManager.Instance.AddToolTipLine(groupDataForDelegate.Tooltip);
                     });
-                    tAnchor2 = btnMyCustom;
+                    specialBlocksAnchor = btnMyCustom;
                     btnMyCustom.childBounds.x = nextHScrollX;
                     btnMyCustom.childBounds.y = nextVScrollY;
                     if (groupData.Type == SpecialBlockGroup.DirectionLocked || groupData.Type == SpecialBlockGroup.BoardedUp)
@@ -183,9 +183,9 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
                     --numHInOneRow;
                 }
             }
-            if ( tAnchor2 != null )
+            if ( specialBlocksAnchor != null )
             {
-                nextVScrollY = tAnchor2.childBounds.yMax + 20;
+                nextVScrollY = specialBlocksAnchor.childBounds.yMax + 20;
             }
         }
         
@@ -193,7 +193,7 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
 
         AmendVerticallyScrollableAreaHeightOfInternalPlane(UnityEngine.Mathf.RoundToInt(nextVScrollY));
 
-        this.AddFreestandingButton(Language.Current.GetValue("START"), 2, ColorMath.FreeButtonOrange, () =>
+        this.AddFreestandingButton(Language.Current.GetValue("START"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange, () =>
         {
             this.SetAllLocalAsViewed();
 
@@ -238,9 +238,9 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
         {
             this.AddSizedLabelForScrollArea(Language.Current.GetValue("SpecialWinObjectives_Ingame"), FontType.BlackMedium,
             scrollAreaWidth, ColorMath.LightGreen, ColorMath.AlmostBlack, 3, ref nextY);
-            foreach (ObjectiveProgressDescription spc in specialWinConditions)
+            foreach (ObjectiveProgressDescription condition in specialWinConditions)
             {
-                this.AddSizedLabelForScrollArea(spc.Text, FontType.BlackSemiSmall, scrollAreaWidth,
+                this.AddSizedLabelForScrollArea(condition.Text, FontType.BlackSemiSmall, scrollAreaWidth,
                  ColorMath.LightGreen, ColorMath.AlmostBlack, 3, ref nextY);
             }
             foreach (string str in specialWinStrings)
@@ -256,9 +256,9 @@ public class BeforeLevelPopup : AbstractZenmevelWindow
         {
             this.AddSizedLabelForScrollArea(Language.Current.GetValue("SpecialLossObjectives_Ingame"), FontType.BlackMedium,
             scrollAreaWidth, ColorMath.LightRed, ColorMath.AlmostBlack, 3, ref nextY);
-            foreach (ObjectiveProgressDescription spc in specialLossConditions)
+            foreach (ObjectiveProgressDescription condition in specialLossConditions)
             {
-                this.AddSizedLabelForScrollArea(spc.Text, FontType.BlackSemiSmall, scrollAreaWidth,
+                this.AddSizedLabelForScrollArea(condition.Text, FontType.BlackSemiSmall, scrollAreaWidth,
                  ColorMath.LightRed, ColorMath.AlmostBlack, 3, ref nextY);
             }
             foreach (string str in specialLossStrings)

@@ -33,7 +33,7 @@ public class GameOverPopup : AbstractZenmevelWindow {
         Color titleInnerColor = ColorMath.MatchCompleteYellowInner;
         Color titleOuterColor = ColorMath.MatchCompleteYellowOuter;
         FontType titleFont = FontType.BlackBig;
-        int titleFontSize = 2;
+        int titleBorderOffset = 2;
         if (IsForAfterGameOver)
         {
             isVs = Game.Instance.NumberLocalPlayers > 1 && Game.Instance.CurrentGameBoard.PlayerRelationshipData != null &&
@@ -62,11 +62,11 @@ public class GameOverPopup : AbstractZenmevelWindow {
         else
         {
             titleFont = FontType.BlackNormal;
-            titleFontSize = 1;
+            titleBorderOffset = 1;
             titleText = Language.Current.GetValue("Rewards_Header");
         }
-        ZenmevelSize titleSize = GameDisplay.Instance.renderer.MeasureGUIText(titleText, 580, titleFont, titleFontSize);
-        ZenmevelLabel title = AddLabel(titleSize.Width, titleSize.Height, titleText, titleFont, titleFontSize);
+        ZenmevelSize titleSize = GameDisplay.Instance.renderer.MeasureGUIText(titleText, 580, titleFont, titleBorderOffset);
+        ZenmevelLabel title = AddLabel(titleSize.Width, titleSize.Height, titleText, titleFont, titleBorderOffset);
         title.InnerColor = titleInnerColor;
         title.OuterColor = titleOuterColor;
         title.childBounds.x = (this.Bounds.width - CenteringOffsetX - title.childBounds.width) / 2;
@@ -130,12 +130,12 @@ public class GameOverPopup : AbstractZenmevelWindow {
             {
                 if (Game.Instance.CurrentGameBoard.IsQuickGame)
                 {
-                    AddFreestandingButton(Language.Current.GetValue("PlayAgain"), 2, ColorMath.FreeButtonOrange,
+                    AddFreestandingButton(Language.Current.GetValue("PlayAgain"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                         delegate
                         {
                             InputHandling.Instance.btnRestart_MouseDown();
                         });
-                    AddFreestandingButton(Language.Current.GetValue("Menu"), 2, ColorMath.FreeButtonOrange,
+                    AddFreestandingButton(Language.Current.GetValue("Menu"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                         delegate
                         {
                             InputHandling.Instance.btnMainMenu_MouseDown();
@@ -144,7 +144,7 @@ public class GameOverPopup : AbstractZenmevelWindow {
                 else if (Game.Instance.CurrentGameBoard.NextBoardPath != null
                     && Game.Instance.CurrentGameBoard.NextBoardPath != string.Empty)
                 {
-                    AddFreestandingButton(Language.Current.GetValue("Next"), 2, ColorMath.FreeButtonOrange,
+                    AddFreestandingButton(Language.Current.GetValue("Next"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                         delegate
                         {
                             InputHandling.Instance.btnNextLevel_MouseDown();
@@ -153,7 +153,7 @@ public class GameOverPopup : AbstractZenmevelWindow {
                 else
                 {
                     //last or final mission
-                    AddFreestandingButton(Language.Current.GetValue("Menu"), 2, ColorMath.FreeButtonOrange,
+                    AddFreestandingButton(Language.Current.GetValue("Menu"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                         delegate
                         {
                             InputHandling.Instance.btnMainMenu_MouseDown();
@@ -161,13 +161,13 @@ public class GameOverPopup : AbstractZenmevelWindow {
                 }
             }
             else {
-                AddFreestandingButton(Language.Restart, 2, ColorMath.FreeButtonOrange,
+                AddFreestandingButton(Language.Restart, GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                     delegate
                     {
                         InputHandling.Instance.btnRestart_MouseDown();
                     });
 
-                var subMenuButton = AddFreestandingButton(Language.Current.GetValue("Menu"), 2, ColorMath.FreeButtonOrange,
+                var subMenuButton = AddFreestandingButton(Language.Current.GetValue("Menu"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                     delegate
                     {
                         InputHandling.Instance.btnMainMenu_MouseDown();
@@ -180,7 +180,7 @@ public class GameOverPopup : AbstractZenmevelWindow {
         }
         if (this.freestandingButtons.Count == 0)
         {
-            AddFreestandingButton(Language.Current.GetValue("OK"), 2, ColorMath.FreeButtonOrange,
+            AddFreestandingButton(Language.Current.GetValue("OK"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                 delegate
                 {
                     if (ConfirmClickedDelegate != null)
@@ -196,7 +196,7 @@ public class GameOverPopup : AbstractZenmevelWindow {
                 freeButtonTotalWidth += BUTTON_PADDING;
             freeButtonTotalWidth += button.childBounds.width;
         }
-        float freeButtonY = 460;
+        float freeButtonY = CONTENT_HEIGHT;
         float freeButtonX = (Bounds.width - CenteringOffsetX - freeButtonTotalWidth) / 2;
         foreach (ZenmevelButton button in this.freestandingButtons)
         {
@@ -208,7 +208,7 @@ public class GameOverPopup : AbstractZenmevelWindow {
         if( includeMoreConstraintsButton )
         {
             //centered
-            ZenmevelButton moreConstraintsButton = AddFreestandingButton(Language.Current.GetValue("ViewBoard"), 3, ColorMath.RoyalBlue,
+            ZenmevelButton moreConstraintsButton = AddFreestandingButton(Language.Current.GetValue("ViewBoard"), GameDisplay.STYLE_FREESTANDING_SMALL_BUTTON, ColorMath.RoyalBlue,
                 delegate
                 {
                     if (ConfirmClickedDelegate != null)

@@ -26,8 +26,8 @@ public class IWantMorePopup : AbstractZenmevelWindow {
         ClearAndResetWindowContent();
 
         int contentWidth = 700;
-        BeginVerticallyScrollableArea(0, Mathf.RoundToInt(5), 
-            contentWidth, CONTENT_HEIGHT - Mathf.RoundToInt(5 + BUTTON_PADDING), 2000);
+        BeginVerticallyScrollableArea(0, 5, 
+            contentWidth, CONTENT_HEIGHT - (5 + BUTTON_PADDING), 2000);
 
         float nextY = 8;
         ZenmevelLabel logoImage = AddLabel(532, 205, string.Empty);
@@ -42,14 +42,14 @@ public class IWantMorePopup : AbstractZenmevelWindow {
         AmendVerticallyScrollableAreaHeightOfInternalPlane(Mathf.RoundToInt(nextY));
 
         //add the actual buttons
-        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_BuyNow"), 2, ColorMath.FreeButtonOrange,
+        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_BuyNow"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
             delegate
             {
                 this.IsVisible = false;
                 MainMenu.Instance.IsVisible = true;
                 Application.OpenURL(Startup.VendorURL);
             });
-        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_MaybeLater"), 2, ColorMath.FreeButtonOrange, 
+        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_MaybeLater"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange, 
             delegate
             {
                 this.IsVisible = false;
@@ -62,7 +62,7 @@ public class IWantMorePopup : AbstractZenmevelWindow {
                 freeButtonTotalWidth += BUTTON_PADDING;
             freeButtonTotalWidth += button.childBounds.width;
         }
-        float freeButtonY = 460;
+        float freeButtonY = CONTENT_HEIGHT;
         float freeButtonX = (Bounds.width - CenteringOffsetX - freeButtonTotalWidth) / 2;
         foreach (ZenmevelButton button in this.freestandingButtons)
         {

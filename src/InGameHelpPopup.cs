@@ -45,7 +45,7 @@ public class InGameHelpPopup : AbstractZenmevelWindow
     public void Show(bool ShouldUnpauseWhenHelpIsClosed, bool ShouldBeSyncedOverNetwork)
     {
 
-        ZenmevelButtonClickDelegate scriptDelegate = ShouldUnpauseWhenHelpIsClosed
+        ZenmevelButtonClickDelegate closeDelegate = ShouldUnpauseWhenHelpIsClosed
                     ? new ZenmevelButtonClickDelegate(() =>
                     {
                         if (Game.Instance.RunStatus == RunStatus.Paused)
@@ -172,10 +172,10 @@ public class InGameHelpPopup : AbstractZenmevelWindow
             if (OutOfBoardReference)
             {
                 // Open board view - show all specials
-                foreach (SpecialBlockGroupData themeParam in SpecialBlockGroupData.Dictionary.Values)
+                foreach (SpecialBlockGroupData groupData in SpecialBlockGroupData.Dictionary.Values)
                 {
-                    if (themeParam != null && themeParam.Image != null && themeParam.Type != SpecialBlockGroup.EmptyBlock && themeParam.Type != SpecialBlockGroup.RandomBlock)
-                        specialList.Add(themeParam);
+                    if (groupData != null && groupData.Image != null && groupData.Type != SpecialBlockGroup.EmptyBlock && groupData.Type != SpecialBlockGroup.RandomBlock)
+                        specialList.Add(groupData);
                 }
             }
             else
@@ -246,7 +246,7 @@ public class InGameHelpPopup : AbstractZenmevelWindow
 
 
             // Color Blocks
-            ZenmevelCustomButton mayhemButton = null;
+            ZenmevelCustomButton colorButton = null;
             lastControl = null;
             List<BlockColor> colorList = new List<BlockColor>();
 
@@ -282,19 +282,19 @@ public class InGameHelpPopup : AbstractZenmevelWindow
                 foreach (BlockColor color in colorList)
                 {
                     Configuration.RunCenterCalculations(ref rowColor, ref leftColor, ref lastBelow, colColor, effectiveWidth, 50 + BUTTON_PADDING_SMALL, 0, colorList.Count);
-                    mayhemButton = this.AddCustomButton(50, 50);
-                    mayhemButton.IsImageCentered = true;
-                    mayhemButton.Image = color.blockImageUp;
+                    colorButton = this.AddCustomButton(50, 50);
+                    colorButton.IsImageCentered = true;
+                    colorButton.Image = color.blockImageUp;
                     {
                         string tooltipTextForDelegate = color.GetColorTooltip();
-                        mayhemButton.SetMouseoverDelegate(() => ZenmevelGUIManager.Instance.AddToolTipLine(tooltipTextForDelegate));
+                        colorButton.SetMouseoverDelegate(() => ZenmevelGUIManager.Instance.AddToolTipLine(tooltipTextForDelegate));
                     }
-                    lastControl = mayhemButton;
-                    mayhemButton.childBounds.x = leftColor;
-                    mayhemButton.childBounds.y = lastBelow;
-                    mayhemButton.IsVisible = true;
+                    lastControl = colorButton;
+                    colorButton.childBounds.x = leftColor;
+                    colorButton.childBounds.y = lastBelow;
+                    colorButton.IsVisible = true;
 
-                    leftColor = mayhemButton.childBounds.xMax + BUTTON_PADDING_SMALL;
+                    leftColor = colorButton.childBounds.xMax + BUTTON_PADDING_SMALL;
 
                     ++colColor;
                     --rowColor;
@@ -306,7 +306,6 @@ public class InGameHelpPopup : AbstractZenmevelWindow
 
 
             // Tips Area
-            ZenmevelCustomButton moebiusButton = null;
             lastControl = null;
 
             this.AddSizedLabelForScrollArea(Language.Current.GetValue("InGameHelp_Tips"), FontType.BlackMedium, effectiveWidth, ColorMath.AlmostWhite, ColorMath.AlmostBlack, LEFT_INDENT, ref lastBelow);
@@ -340,7 +339,7 @@ public class InGameHelpPopup : AbstractZenmevelWindow
             this.CenterWindow();
             this.IsVisible = true;
 
-            this.closeClickedDelegate = scriptDelegate;
+            this.closeClickedDelegate = closeDelegate;
         }
     }
 

@@ -14,7 +14,7 @@ public class LevelObjectiveDisplay : AbstractZenmevelWindow
     {
         IsPaletteStyleWindow = true;
         CountsAsMainMenuWindow = false;
-        OverrideGUIStyle = MainCameraLogic.Instance.CurrentSkin.customStyles[5];
+        OverrideGUIStyle = MainCameraLogic.Instance.CurrentSkin.customStyles[GameDisplay.STYLE_PANEL_YELLOW];
     }
     public static LevelObjectiveDisplay Instance = new LevelObjectiveDisplay();
 

@@ -7,7 +7,7 @@ public class LevelTextDisplay : AbstractZenmevelWindow
     {
         IsPaletteStyleWindow = true;
         CountsAsMainMenuWindow = false;
-        OverrideGUIStyle = MainCameraLogic.Instance.CurrentSkin.customStyles[5];
+        OverrideGUIStyle = MainCameraLogic.Instance.CurrentSkin.customStyles[GameDisplay.STYLE_PANEL_YELLOW];
     }
     public static LevelTextDisplay Instance = new LevelTextDisplay();
 
@@ -61,7 +61,7 @@ public class LevelTextDisplay : AbstractZenmevelWindow
                              - GAP - GAP;
             if (height <= 1)
                 height = 1;
-            if ((float)height > this.label.innerRect.height)
+            if (height > this.label.innerRect.height)
                 height = Mathf.RoundToInt(this.label.innerRect.height);
             if (height < 50)
                 height = 50;

@@ -7,13 +7,13 @@ public class LevelsMenu : AbstractZenmevelWindow
     protected override void SubclassInit()
     {
         AddLabel(200, 20, Language.CurrentWebDemo.GetValue("LevelsH"), FontType.BlackSemiSmall);
-        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_Brainteasers"), 2, ColorMath.FreeButtonOrange,
+        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_Brainteasers"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                               () =>
                               {
                                   ZenmevelGUIManager.Instance.HideAllWindows();
                                   PuzzleMenu.Instance.Show(GameLevelSet.DemoPuzzles);
                               });
-        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_ActionSampler"), 2, ColorMath.FreeButtonOrange,
+        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_ActionSampler"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                               () =>
                               {
                                   GameLevelSet set = GameLevelSet.Sampler;
@@ -26,13 +26,13 @@ public class LevelsMenu : AbstractZenmevelWindow
                                       PuzzleMenu.Instance.Show(set);
                                   }
                               });
-        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_Adventure"), 2, ColorMath.FreeButtonOrange,
+        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_Adventure"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                               () =>
                               {
                                   ZenmevelGUIManager.Instance.HideAllWindows();
                                   PuzzleMenu.Instance.Show(GameLevelSet.Adventure);
                               });
-        AddFreestandingButton(Language.Current.GetValue("Back"), 3, ColorMath.RoyalBlue,
+        AddFreestandingButton(Language.Current.GetValue("Back"), GameDisplay.STYLE_FREESTANDING_SMALL_BUTTON, ColorMath.RoyalBlue,
                               ProcessClick_Back);
         IsWindowBackgroundDrawn = false;
         this.FillScreen();

@@ -10,19 +10,19 @@ public class MainMenu : AbstractZenmevelWindow
 
     protected override void SubclassInit()
     {
-        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_LiteGame"), 2, ColorMath.FreeButtonOrange,
+        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_LiteGame"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                           () =>
                           {
                               ZenmevelGUIManager.Instance.HideAllWindows();
                               ZenmevelGUIManager.Instance.ShowWindow(QuickGameMenu.Instance);
                           });
-        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_Levels"), 2, ColorMath.FreeButtonOrange,
+        AddFreestandingButton(Language.CurrentWebDemo.GetValue("WebDemo_Levels"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                           () =>
                           {
                               ZenmevelGUIManager.Instance.HideAllWindows();
                               ZenmevelGUIManager.Instance.ShowWindow(LevelsMenu.Instance);
                           });
-        AddFreestandingButton(Language.Current.GetValue("MainMenuTutorials"), 2, ColorMath.FreeButtonOrange,
+        AddFreestandingButton(Language.Current.GetValue("MainMenuTutorials"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange,
                           () =>
                           {
                               ZenmevelGUIManager.Instance.HideAllWindows();

@@ -18,7 +18,7 @@ public class PuzzleMenu : AbstractZenmevelWindow
 
   private GameLevelSet levelSet;
   public GameLevelSet LevelSetLastUsedToActuallyStartGame;
-  private ZenmevelButtonSet<string> puzzleFilenames;
+  private ZenmevelButtonSet<string> puzzleDisplayNames;
   private const int minimumButtonWidth = 10;
   private const int maximumButtonWidth = 280;
 
@@ -46,7 +46,7 @@ public class PuzzleMenu : AbstractZenmevelWindow
 
     AddLabel( 100, 20, string.Empty );
 
-    puzzleFilenames = AddButtonSet<string>(400, 520, 26, null, ( string item ) =>
+    puzzleDisplayNames = AddButtonSet<string>(400, 520, 26, null, ( string item ) =>
     {
       if (item == null)
       {
@@ -67,7 +67,7 @@ public class PuzzleMenu : AbstractZenmevelWindow
     });
 
 
-    puzzleFilenames.SetGetGUIStyleForItemDelegate( ( string item ) =>
+    puzzleDisplayNames.SetGetGUIStyleForItemDelegate( ( string item ) =>
     {
       if (item == null)
       {
@@ -82,7 +82,7 @@ public class PuzzleMenu : AbstractZenmevelWindow
       return null;
     });
 
-    puzzleFilenames.SetItemMouseoverDelegate( ( string Item ) =>
+    puzzleDisplayNames.SetItemMouseoverDelegate( ( string Item ) =>
     {
       if (Item == null)
       {
@@ -165,7 +165,7 @@ public class PuzzleMenu : AbstractZenmevelWindow
       levelSet.ResetLevels();
     }
 
-    puzzleFilenames.SetItems( levelSet.levelDisplayNamesForDisplay );
+    puzzleDisplayNames.SetItems( levelSet.levelDisplayNamesForDisplay );
   }
   #endregion Methods
 }

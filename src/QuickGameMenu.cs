@@ -116,10 +116,10 @@ public class QuickGameMenu : AbstractZenmevelWindow {
           });
         gameStyleButtonToggleSet = this.AddButtonToggleSet<GameStyleData>(buttonWidth, 34, ZenmevelSize.Create(34, 34), null, null, 
           (Item) => { 
-              GameImage I = Item.Image;
-              if (I != null && I.Texture != null)
+              GameImage image = Item.Image;
+              if (image != null && image.Texture != null)
               {
-                  return ZenmevelGUIManager.Instance.GetNextFreeGUIContent(I.Texture);
+                  return ZenmevelGUIManager.Instance.GetNextFreeGUIContent(image.Texture);
               }
               return ZenmevelGUIManager.Instance.GetNextFreeGUIContent(Item.Name);
           });
@@ -137,10 +137,10 @@ public class QuickGameMenu : AbstractZenmevelWindow {
         
         specialBlockTypeButtonToggleSet = this.AddButtonToggleSet<SpecialBlockGroupData>(buttonWidth, 174, ZenmevelSize.Create(58, 58), null, null, 
           (Item) => { 
-              GameImage I = Item.Image;
-              if (I != null && I.Texture != null)
+              GameImage image = Item.Image;
+              if (image != null && image.Texture != null)
               {
-                  return ZenmevelGUIManager.Instance.GetNextFreeGUIContent(I.Texture);
+                  return ZenmevelGUIManager.Instance.GetNextFreeGUIContent(image.Texture);
               }
               return ZenmevelGUIManager.Instance.GetNextFreeGUIContent(Item.Name);
           });

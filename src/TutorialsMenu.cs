@@ -14,11 +14,11 @@ public class TutorialsMenu : AbstractZenmevelWindow
     {
         AddLabel(100, 20, Language.Current.GetValue("TutorialsMenuH"), FontType.BlackSemiSmall);
 
-        AddFreestandingButton(Language.Current.GetValue("TutorialsMenu_Basic"), 2, ColorMath.FreeButtonOrange, ProcessClick_Basic);
-        AddFreestandingButton(Language.Current.GetValue("TutorialsMenu_Advanced"), 2, ColorMath.FreeButtonOrange, ProcessClick_Advanced);
-        AddFreestandingButton(Language.Current.GetValue("TutorialsMenu_SpecialBlocks"), 2, ColorMath.FreeButtonOrange, ProcessClick_SpecialBlocks);
+        AddFreestandingButton(Language.Current.GetValue("TutorialsMenu_Basic"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange, ProcessClick_Basic);
+        AddFreestandingButton(Language.Current.GetValue("TutorialsMenu_Advanced"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange, ProcessClick_Advanced);
+        AddFreestandingButton(Language.Current.GetValue("TutorialsMenu_SpecialBlocks"), GameDisplay.STYLE_FREESTANDING_LARGE_BUTTON, ColorMath.FreeButtonOrange, ProcessClick_SpecialBlocks);
 
-        AddFreestandingButton(Language.Current.GetValue("Back"), 3, ColorMath.RoyalBlue, ProcessClick_Back);
+        AddFreestandingButton(Language.Current.GetValue("Back"), GameDisplay.STYLE_FREESTANDING_SMALL_BUTTON, ColorMath.RoyalBlue, ProcessClick_Back);
 
         this.IsWindowBackgroundDrawn = false;
         FillScreen();
