@@ -619,7 +619,7 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
             button.Style = MainCameraLogic.Instance.CurrentSkin.customStyles[ButtonStyle];
             switch ( ButtonStyle )
             {
-                case 3:
+                case GameDisplay.STYLE_FREESTANDING_SMALL_BUTTON:
                     //green button
                     width = 134;
                     height = 44;
@@ -901,7 +901,7 @@ protected void BeginVerticallyScrollableArea(int XOffset, int YOffset, int Expec
             windowBoxBounds = new Rect(0, 0, GameDisplay.Instance.ActualWidth, GameDisplay.Instance.ActualHeight);
             if (windowFunction == null)
                 windowFunction = WindowFunctionCall;
-            windowBoxBounds = UnityEngine.GUI.Window(WindowID, windowBoxBounds, windowFunction, string.Empty, MainCameraLogic.Instance.CurrentSkin.customStyles[7]);
+            windowBoxBounds = UnityEngine.GUI.Window(WindowID, windowBoxBounds, windowFunction, string.Empty, MainCameraLogic.Instance.CurrentSkin.customStyles[GameDisplay.STYLE_PANEL_DARKNESS]);
 
             if (IsAlwaysOnTop)
                 UnityEngine.GUI.BringWindowToFront(WindowID);

@@ -229,7 +229,7 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
         GUIContent Content;
         int index = 0;
         bool isOn = false;
-        GUIStyle offButton = GUI.skin.customStyles[4];
+        GUIStyle offButton = GUI.skin.customStyles[GameDisplay.STYLE_PANEL_TRANS];
         foreach (ItemType Item in this.items)
         {
             Content = null;

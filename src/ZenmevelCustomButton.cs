@@ -35,7 +35,7 @@ public class ZenmevelCustomButton : AbstractZenmevelControl
         //NB: EffectiveScrollPosition does NOT come into effect here due to Zenmevel.Rect already containing scroll position
         if (this.IsRepeatButton)
         {
-            bool OnClicked = GUI.RepeatButton(ZenmevelRectangle, string.Empty, GUI.skin.customStyles[1]);
+            bool OnClicked = GUI.RepeatButton(ZenmevelRectangle, string.Empty, GUI.skin.customStyles[GameDisplay.STYLE_CUSTOM_BUTTON]);
             if (OnClicked)
             {
                 IsMouseDown = true;
@@ -51,7 +51,7 @@ public class ZenmevelCustomButton : AbstractZenmevelControl
         }
         else
         {
-            bool OnClicked = GUI.Button(ZenmevelRectangle, string.Empty, GUI.skin.customStyles[1]);
+            bool OnClicked = GUI.Button(ZenmevelRectangle, string.Empty, GUI.skin.customStyles[GameDisplay.STYLE_CUSTOM_BUTTON]);
             if (OnClicked)
             {
                 IsMouseDown = true;

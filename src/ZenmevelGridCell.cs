@@ -17,7 +17,7 @@ public class ZenmevelGridCell
     private List<Rect> imageRectangles;
 
     public Color BackgroundColor = Color.blue;
-    public Color ForegoundColor = Color.white;
+    public Color ForegroundColor = Color.white;
 
     private ZenmevelPoint FontDrawOffset = ZenmevelPoint.Create(Configuration.OutOfBounds,Configuration.OutOfBounds);
 
@@ -225,7 +225,7 @@ public class ZenmevelGridCell
                 GameDisplay.Instance.renderer.DrawGUITextBorderedOffset(text,
                     (int)Mathf.Round(buttonRect.x + FontDrawOffset.X), (int)Mathf.Round(buttonRect.y + FontDrawOffset.Y),
                     1000, 1000,
-                    ForegoundColor, BackgroundColor,
+                    ForegroundColor, BackgroundColor,
                     GetFont(),
                     IncludeCorners: false, Offset: 1);
             }
@@ -234,7 +234,7 @@ public class ZenmevelGridCell
                 GameDisplay.Instance.renderer.DrawGUITextBorderedOffset(text,
                     textStartX, textStartY,
                     CellInnerRect.width, CellInnerRect.height,
-                    ForegoundColor, BackgroundColor, font,
+                    ForegroundColor, BackgroundColor, font,
                     IncludeCorners: false, Offset: 1);
             }
         }

@@ -289,7 +289,7 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
         if (IncludeClearingButtonInDropdown)
         {
             Rect clearRect = new Rect(0, nextY, scrollViewPortalRect.width, heightPerItem );
-            if (GUI.Button(clearRect, string.Empty, GUI.skin.customStyles[0]))
+            if (GUI.Button(clearRect, string.Empty, GUI.skin.customStyles[GameDisplay.STYLE_SINGLE_SELECT_DROPDOWN]))
             {
                 ClearSelectedItem();
                 if( selectionChangedDelegate != null )
@@ -319,7 +319,7 @@ public class ZenmevelSingleSelectDropdown<ItemType>: AbstractZenmevelControl //w
             
             //as this is in a popup, just make these switch the selection and then close the popup
 
-            if (GUI.Button(itemEntry, string.Empty, GUI.skin.customStyles[0]))
+            if (GUI.Button(itemEntry, string.Empty, GUI.skin.customStyles[GameDisplay.STYLE_SINGLE_SELECT_DROPDOWN]))
             {
                 SetSelectedItem(thisItem);
                 if (selectionChangedDelegate != null)
