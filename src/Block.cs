@@ -1158,7 +1158,7 @@ public class Block{
   }
 
   public bool EmitStream( Chain Chain, BlockColor HitByColor, 
-    bool AllowAddToExistingChain, bool PlayRichochetSound, bool StartedByPlayer, BlockMatchType MatchType,
+    bool AllowAddToExistingChain, bool PlayRicochetSound, bool StartedByPlayer, BlockMatchType MatchType,
     BoardStream PriorStream
   ) {
     int OverridingStreamDistanceSim;
@@ -1309,7 +1309,7 @@ public class Block{
         if ( Group != null ) {
           Group.Play();
         }
-      } else if ( PlayRichochetSound ) {
+      } else if ( PlayRicochetSound ) {
         Game.Instance.PlaySound( "BlockRicochet" );
       }
     }

@@ -37,9 +37,9 @@ public class GameBoardTile
 
     public  static GameImage gridImageDark=   null;
 
-    public  static GameImage gridHightlight  = null;
+    public  static GameImage gridHighlight  = null;
 
-    public static GameImage gridHightlightDark  = null;
+    public static GameImage gridHighlightDark  = null;
 
 	public GameBoardTile(GameBoard Board, int Col, int Row)
 	{
