@@ -61,8 +61,8 @@ public class AdventureMapNodeTooltipDisplay : AbstractZenmevelWindow {
             ToolbarText = CurrentLevel.DisplayName;
             if ( ToolbarText == null || ToolbarText == string.Empty ) ToolbarText = CurrentLevel.FileName;
 
-            foreach ( ZenmevelLabel a in firstColumnLabels ) {
-                a.IsVisible = false;
+            foreach ( ZenmevelLabel label in firstColumnLabels ) {
+                label.IsVisible = false;
             }
 
             if ( CurrentLevel.TimeLimit > 0 ) {
@@ -104,12 +104,12 @@ public class AdventureMapNodeTooltipDisplay : AbstractZenmevelWindow {
             float yPos = 8f;
             float width = ToolbarWidth;
 
-            foreach ( ZenmevelLabel l in firstColumnLabels ) {
-                if ( l.IsVisible ) {
-                    l.AutosizeToText ();
-                    l.childBounds.y = yPos;
-                    yPos = l.childBounds.yMax + 2f; // Add two px of padding for each one
-                    if ( width < l.childBounds.width ) width = l.childBounds.width;
+            foreach ( ZenmevelLabel label in firstColumnLabels ) {
+                if ( label.IsVisible ) {
+                    label.AutosizeToText ();
+                    label.childBounds.y = yPos;
+                    yPos = label.childBounds.yMax + 2f; // Add two px of padding for each one
+                    if ( width < label.childBounds.width ) width = label.childBounds.width;
                 }
             }
 

@@ -293,13 +293,13 @@ public class Block{
             }
 
             // Grab value between 0,total
-            int v = Board.Random.Next( 0, total );
+            int randomValue = Board.Random.Next( 0, total );
 
             // Cumulative distribution function
             int cdf = 0;
             for ( int i = 0; i < 9; i++ ) {
               cdf += Board.ColorFrequencies[i];
-              if ( v < cdf ) {
+              if ( randomValue < cdf ) {
                 BlockColor = BlockColor.AllColors[i];
                 break;
               }

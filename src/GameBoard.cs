@@ -1458,7 +1458,7 @@ public class GameBoard {
                 for (SpecialBlockType i = SpecialBlockType.Glass; i < SpecialBlockType.Length; i++) {
                     Frequency = this.SpecialBlockTypeFrequencies[(int)i];
                     if (Frequency <= 0) continue;
-                    SpecialData = SpecialBlockGroupData.GetGroupDataForType((SpecialBlockType)i);
+                    SpecialData = SpecialBlockGroupData.GetGroupDataForType(i);
                     if (SpecialData == null) continue;
                     if (IsForInitialCreation) {
                         if (!SpecialData.CanBePlacedAtStart) continue;
