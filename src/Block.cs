@@ -107,8 +107,8 @@ public class Block{
 
   public void SetX( int XSim, bool SetLastXSim ) {
     this.XSim = XSim;
-    this.XDisp = XSim / Configuration.DispToSimMultiplier;
-    this.RightSim = this.XSim + (Configuration.SimPixelsInABlockSimAmount); 
+    this.XDisp = XSim / Configuration.SimScale;
+    this.RightSim = this.XSim + (Configuration.BlockSizeSim); 
     if ( SetLastXSim ) {
       this.LastXSim = this.XSim;
     }
@@ -116,17 +116,17 @@ public class Block{
 
   public void SetY( int YSim, bool SetLastYSim ) {
     this.YSim = YSim;
-    this.YDisp = YSim / Configuration.DispToSimMultiplier;
-    this.BottomSim = this.YSim + (Configuration.SimPixelsInABlockSimAmount); 
+    this.YDisp = YSim / Configuration.SimScale;
+    this.BottomSim = this.YSim + (Configuration.BlockSizeSim); 
     if ( SetLastYSim )
       this.LastYSim = this.YSim;
   }
 
   public int Row { get {
-    return YSim / Configuration.SimPixelsInABlockSimAmount;
+    return YSim / Configuration.BlockSizeSim;
   } }
   public int Column { get {
-    return XSim / Configuration.SimPixelsInABlockSimAmount;
+    return XSim / Configuration.BlockSizeSim;
   } }
 
   public BlockColor BlockColor { get { return blockColor; } }
@@ -363,10 +363,10 @@ public class Block{
     if ( Board == null )
       return;
 
-    int StartX = this.XSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
-        StartY = this.YSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
-        EndX = this.RightSim + (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
-        EndY = this.BottomSim + (int)(Configuration.SimPixelsInABlockSimAmount*0.5);
+    int StartX = this.XSim - (Configuration.BlockSizeSim) - (int)(Configuration.BlockSizeSim*0.5),
+        StartY = this.YSim - (Configuration.BlockSizeSim) - (int)(Configuration.BlockSizeSim*0.5),
+        EndX = this.RightSim + (int)(Configuration.BlockSizeSim*0.5),
+        EndY = this.BottomSim + (int)(Configuration.BlockSizeSim*0.5);
     
     for ( int i = 0; i < Board.Blocks.Count; i ++ ) {
       Block Other = Board.Blocks[i];
@@ -395,12 +395,12 @@ public class Block{
     if ( Board == null )
       return;
 
-    int StartX = this.XSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
-        StartY = this.YSim - (Configuration.SimPixelsInABlockSimAmount) - (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
-        EndX = this.RightSim + (int)(Configuration.SimPixelsInABlockSimAmount*0.5),
-        EndY = this.BottomSim + (int)(Configuration.SimPixelsInABlockSimAmount*0.5);
-    int SlimdownValue = (int)(Configuration.SimPixelsInABlockSimAmount*0.75);
-    int SlimdownEndValue = (int)(Configuration.SimPixelsInABlockSimAmount*0.25);
+    int StartX = this.XSim - (Configuration.BlockSizeSim) - (int)(Configuration.BlockSizeSim*0.5),
+        StartY = this.YSim - (Configuration.BlockSizeSim) - (int)(Configuration.BlockSizeSim*0.5),
+        EndX = this.RightSim + (int)(Configuration.BlockSizeSim*0.5),
+        EndY = this.BottomSim + (int)(Configuration.BlockSizeSim*0.5);
+    int SlimdownValue = (int)(Configuration.BlockSizeSim*0.75);
+    int SlimdownEndValue = (int)(Configuration.BlockSizeSim*0.25);
     int SpecialStartX = StartX + SlimdownValue,
         SpecialStartY = StartY + SlimdownValue,
         SpecialEndX = EndX - SlimdownEndValue,
@@ -466,8 +466,8 @@ public class Block{
       if ( Block.YSim >= this.YSim || Block == this )
         continue;
 
-      if ( Block.XSim + (Configuration.SimPixelsInABlockSimAmount) <= XSim || 
-           Block.XSim >= XSim+(Configuration.SimPixelsInABlockSimAmount) )
+      if ( Block.XSim + (Configuration.BlockSizeSim) <= XSim || 
+           Block.XSim >= XSim+(Configuration.BlockSizeSim) )
         continue;
 
       if ( Block.BottomSim > this.YSim )
@@ -714,7 +714,7 @@ public class Block{
       } else {
         this.SetY( (this.YSim + CurrentFallRate), false );
         if ( IsWater && this.BottomSim > PixelHeight ) {
-          ShiftUpwards( PixelHeight-(Configuration.SimPixelsInABlockSimAmount) );
+          ShiftUpwards( PixelHeight-(Configuration.BlockSizeSim) );
           TryToClaimTile( true );
         }
       }
@@ -780,15 +780,15 @@ public class Block{
           if( BottomSim > PixelHeight ) {
             Settle = true;
             if ( !IsWater ) {
-              ShiftUpwards(Board.SimPixelHeight-(Configuration.SimPixelsInABlockSimAmount));
+              ShiftUpwards(Board.SimPixelHeight-(Configuration.BlockSizeSim));
               for ( int i = 0; i < Board.Blocks.Count; i ++ ) {
                 Block Block = Board.Blocks[i];
                 if (Block==this) {
                   continue;
                 }
               
-                if (Block.XSim + (Configuration.SimPixelsInABlockSimAmount) <= XSim || 
-                    Block.XSim >= XSim+(Configuration.SimPixelsInABlockSimAmount)) {
+                if (Block.XSim + (Configuration.BlockSizeSim) <= XSim || 
+                    Block.XSim >= XSim+(Configuration.BlockSizeSim)) {
                   continue;
                 }
               
@@ -799,14 +799,14 @@ public class Block{
                     this.CurrentFallRate = 0;
                   }
                   CurrentFallRateIsZero = false;
-                  ShiftUpwards(Block.YSim-(Configuration.SimPixelsInABlockSimAmount));
+                  ShiftUpwards(Block.YSim-(Configuration.BlockSizeSim));
                   TryToClaimTile( true );
                 }
               }
             } else if ( IsWater ) {
               int ValueToSet = this.YSim+Configuration.BlockRiseInWaterRate;
-              if ( ValueToSet + (Configuration.SimPixelsInABlockSimAmount) < PixelHeight ) {
-                ValueToSet = PixelHeight - (Configuration.SimPixelsInABlockSimAmount);
+              if ( ValueToSet + (Configuration.BlockSizeSim) < PixelHeight ) {
+                ValueToSet = PixelHeight - (Configuration.BlockSizeSim);
                 ShiftUpwards( ValueToSet );
                 TryToClaimTile( true );
               } else {
@@ -825,8 +825,8 @@ public class Block{
           if (Block==this) {
             continue;
           }
-          if (Block.XSim + (Configuration.SimPixelsInABlockSimAmount) <= XSim || 
-              Block.XSim >= XSim+(Configuration.SimPixelsInABlockSimAmount)) {
+          if (Block.XSim + (Configuration.BlockSizeSim) <= XSim || 
+              Block.XSim >= XSim+(Configuration.BlockSizeSim)) {
             continue;
           }
           if ( ( Block.YSim > YSim && Block.YSim < BottomSim ) || (YSim == Block.YSim) ) {
@@ -851,7 +851,7 @@ public class Block{
                 this.CurrentFallRate = 0;
               }
               CurrentFallRateIsZero = false;
-              ShiftUpwards(Block.YSim-(Configuration.SimPixelsInABlockSimAmount));
+              ShiftUpwards(Block.YSim-(Configuration.BlockSizeSim));
             }
           }
         }
@@ -873,7 +873,7 @@ public class Block{
             }
             if ( BoardTile.YSim > YSim && BoardTile.YSim < BottomSim ) {
               Settle = true;
-              ShiftUpwards(BoardTile.YSim-(Configuration.SimPixelsInABlockSimAmount));
+              ShiftUpwards(BoardTile.YSim-(Configuration.BlockSizeSim));
             }
           }
         }
@@ -884,7 +884,7 @@ public class Block{
           CurrentFallRate = 0;
         }
         if ( YSim < 0 && ( !ChildBlockAccepts || (MovedUpwardsDuringLastMove && !LastWillHaveHardLanding) ) ) {
-          if ( MovedUpwardsDuringLastMove && ( YSim >= -(Configuration.SimPixelsInABlockSimAmount/2) || YSim < -(Configuration.SimPixelsInABlockSimAmount/2 + 17625) ) ) {
+          if ( MovedUpwardsDuringLastMove && ( YSim >= -(Configuration.BlockSizeSim/2) || YSim < -(Configuration.BlockSizeSim/2 + 17625) ) ) {
             //do not do road particles
           } else if ( Board.GameStyles.Contains( GameStyle.Zen ) ) {
             if ( BottomSim <= 0 && Board.GetBlockDyingCountInColumn( this.Column ) == 0 ) {
@@ -900,8 +900,8 @@ public class Block{
               if ( GameOverForColumn ) {
                 for ( int z = 0; z < Board.Blocks.Count; z ++ ) {
                   Block Block = Board.Blocks[z];
-                  if ( Block.XSim + (Configuration.SimPixelsInABlockSimAmount) <= XSim || 
-                    Block.XSim >= XSim+(Configuration.SimPixelsInABlockSimAmount)) {
+                  if ( Block.XSim + (Configuration.BlockSizeSim) <= XSim || 
+                    Block.XSim >= XSim+(Configuration.BlockSizeSim)) {
                     //not in the right area
                   } else {
                     if ( Block.YSim > BottomSim && Block.ClaimedTile == null && !Block.MovedUpwardsDuringLastMove ) {
@@ -997,8 +997,8 @@ public class Block{
       if ( Block == this )
         continue;
 
-      if ( Block.XSim + (Configuration.SimPixelsInABlockSimAmount) <= XSim || 
-           Block.XSim >= XSim+(Configuration.SimPixelsInABlockSimAmount)) {
+      if ( Block.XSim + (Configuration.BlockSizeSim) <= XSim || 
+           Block.XSim >= XSim+(Configuration.BlockSizeSim)) {
         continue;
       }
 
@@ -1010,7 +1010,7 @@ public class Block{
           Game.Instance.PlaySound( "WallBreak" );
           continue;
       	} else {
-          Block.ShiftUpwards(YSim-(Configuration.SimPixelsInABlockSimAmount));
+          Block.ShiftUpwards(YSim-(Configuration.BlockSizeSim));
       	}
       }
     }
@@ -1029,7 +1029,7 @@ public class Block{
           continue;
         }
         if ( ( BoardTile.YSim > YSim && BoardTile.YSim < BottomSim ) || 
-            ( YSim > BoardTile.YSim && YSim < (BoardTile.YSim+(Configuration.SimPixelsInABlockSimAmount)) ) ) {
+            ( YSim > BoardTile.YSim && YSim < (BoardTile.YSim+(Configuration.BlockSizeSim)) ) ) {
           BoardTile.IsWall = false;
           Game.Instance.PlaySound( "WallBreak" );
         }
@@ -1045,14 +1045,14 @@ public class Block{
   }
 
   private void TryToClaimTile( bool ClearWillHaveHardLandingIfClaiming ) {
-    if ( XSim %(Configuration.SimPixelsInABlockSimAmount) != 0 || YSim % (Configuration.SimPixelsInABlockSimAmount) != 0 )
+    if ( XSim %(Configuration.BlockSizeSim) != 0 || YSim % (Configuration.BlockSizeSim) != 0 )
       return;
 
     if ( CurrentJumpRate != 0 )
       return;
 
-    int TileX = XSim / (Configuration.SimPixelsInABlockSimAmount);
-    int TileY = YSim / (Configuration.SimPixelsInABlockSimAmount);
+    int TileX = XSim / (Configuration.BlockSizeSim);
+    int TileY = YSim / (Configuration.BlockSizeSim);
 
     if ( TileX >= 0 && TileX < this.Board.Width && TileY >= 0 && TileY < Board.Height ) {
       ClaimedTile = Board.Tiles[TileX, TileY];
@@ -1512,7 +1512,7 @@ public class Block{
     if ( CurrentDyingAnimation != null && !IsBoardedUp ) {
       if (CurrentDyingAnimation.CurrentImage != null) {
         R.DrawImageFromCenterPossiblyScaledFromBase(CurrentDyingAnimation.CurrentImage,
-            XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset, YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset,
+            XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset, YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset,
             Color.white, ShaderType.Normal);
       }
       return;
@@ -1521,7 +1521,7 @@ public class Block{
     if ( CurrentFormationAnimation != null ) {
       if (CurrentFormationAnimation.CurrentImage != null) {
         R.DrawImageFromCenterPossiblyScaledFromBase(CurrentFormationAnimation.CurrentImage,
-            XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset, YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset,
+            XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset, YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset,
             Color.white, ShaderType.Normal);
       }
       return;
@@ -1530,7 +1530,7 @@ public class Block{
     if ( CurrentActivationAnimationNonUniqueReference != null ) {
       if (CurrentActivationAnimationNonUniqueReference.CurrentImage != null) {
         R.DrawImageFromCenterPossiblyScaledFromBase(CurrentActivationAnimationNonUniqueReference.CurrentImage,
-            XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset, YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset,
+            XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset, YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset,
             Color.white, ShaderType.Normal);
       }
       return;
@@ -1573,20 +1573,20 @@ public class Block{
         }
         if (LastBlockDrawnImage != null) {
             R.DrawImageFromCenterPossiblyScaledFromBase(LastBlockDrawnImage, 
-                XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset, YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset, 
+                XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset, YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset, 
                 useColor, ShaderType.Normal);
         }
       }
     
       if ( CurrentChain != null ) {
           R.DrawImageFromCenterPossiblyScaledFromBase(selectedBlockImage, 
-              XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset, YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset,
+              XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset, YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset,
               Color.white, ShaderType.Normal);
       }
 
       if ( WillHaveHardLanding ) {
           R.DrawImageFromCenterPossiblyScaledFromBase(fallingBlockImage, 
-              XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset, YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset, 
+              XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset, YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset, 
               Color.white, ShaderType.Normal);
       }
     }
@@ -1607,23 +1607,23 @@ public class Block{
     if ( this.BlockColor != null && specialData == null ) {
       if ( this.BlockColor.OverlayAnimator != null && this.BlockColor.OverlayAnimator.CurrentImage != null && !SkipOverlay ) {
         R.DrawImageFromCenterPossiblyScaledFromBase(this.BlockColor.OverlayAnimator.CurrentImage, 
-            this.XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset + ((OverlayShaker == null )? 0 : OverlayShaker.ShakeOffset), 
-            this.YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset, darkColor, ShaderType.Normal);
+            this.XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset + ((OverlayShaker == null )? 0 : OverlayShaker.ShakeOffset), 
+            this.YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset, darkColor, ShaderType.Normal);
       }
     } else if ( specialData != null && specialData.OverlayAnimator != null && specialData.OverlayAnimator.CurrentImage != null && !SkipOverlay ) {
       R.DrawImageFromCenterPossiblyScaledFromBase(specialData.OverlayAnimator.CurrentImage, 
-          this.XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset, 
-          this.YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset, darkColor, ShaderType.Normal);
+          this.XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset, 
+          this.YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset, darkColor, ShaderType.Normal);
     }
 
     if ( CurrentChain != null && CurrentChain.BlocksInChainCount >= CurrentChain.MinChainSize ) {
       if (LastBlockDrawnImage != null) {
         R.DrawImageFromCenterPossiblyScaledFromBase(LastBlockDrawnImage, 
-            XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset, YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset, 
+            XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset, YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset, 
             darkColor, ShaderType.Additive);
       }
       R.DrawImageFromCenterPossiblyScaledFromBase(selectedBlockFullImage,  
-          XDisp + GameDisplay.ScreenBlockSize / 2 + arrowXOffset, YDisp + GameDisplay.ScreenBlockSize / 2 + arrowYOffset,
+          XDisp + Configuration.BlockSizeDisp / 2 + arrowXOffset, YDisp + Configuration.BlockSizeDisp / 2 + arrowYOffset,
           Color.white, ShaderType.Additive);
     }
 
@@ -1632,8 +1632,8 @@ public class Block{
         IsDirectionLocked = false;
       } else {
         R.DrawImageFromCenterPossiblyScaledFromBase( directionLockedBlockImage, 
-            XDisp+GameDisplay.ScreenBlockSize / 2 + arrowXOffset + ((OverlayShaker == null)? 0 : OverlayShaker.ShakeOffset), 
-            YDisp+GameDisplay.ScreenBlockSize / 2 + arrowYOffset,
+            XDisp+Configuration.BlockSizeDisp / 2 + arrowXOffset + ((OverlayShaker == null)? 0 : OverlayShaker.ShakeOffset), 
+            YDisp+Configuration.BlockSizeDisp / 2 + arrowYOffset,
             darkColor, ShaderType.Normal);
       }
     }
@@ -1643,8 +1643,8 @@ public class Block{
         IsBoardedUp = false;
       } else {
         R.DrawImageFromCenterPossiblyScaledFromBase( boardedUpBlockImage, 
-            XDisp+GameDisplay.ScreenBlockSize / 2 + arrowXOffset + ((OverlayShaker == null)? 0 : OverlayShaker.ShakeOffset), 
-            YDisp+GameDisplay.ScreenBlockSize / 2 + arrowYOffset,
+            XDisp+Configuration.BlockSizeDisp / 2 + arrowXOffset + ((OverlayShaker == null)? 0 : OverlayShaker.ShakeOffset), 
+            YDisp+Configuration.BlockSizeDisp / 2 + arrowYOffset,
             darkColor, ShaderType.Normal);
       }
     }
@@ -1661,14 +1661,14 @@ public class Block{
       if ( CurrentChain.BlocksInChainCount >= CurrentChain.MinChainSize ) {
         ZenmevelSize ScoreSize = BlocksInChainSizesLarge[CurrentChain.BlocksInChainCount];
         R.DrawGUITextBorderedPossiblyScaledFromBase(CurrentChain.BlocksInChainCount.ToString(), 
-          GameDisplay.Instance.EffectiveLeft + XDisp + GameDisplay.ScreenBlockSize/2 - (ScoreSize.Width / 2), 
-          GameDisplay.Instance.EffectiveTop + YDisp + GameDisplay.ScreenBlockSize/2 - (ScoreSize.Height / 2), 
+          GameDisplay.Instance.EffectiveLeft + XDisp + Configuration.BlockSizeDisp/2 - (ScoreSize.Width / 2), 
+          GameDisplay.Instance.EffectiveTop + YDisp + Configuration.BlockSizeDisp/2 - (ScoreSize.Height / 2), 
           1000, 1000, ColorMath.AlmostWhite, ColorMath.DarkGreen, FontType.BlackSemiSmall, false);
       } else {
         ZenmevelSize ScoreSize = BlocksInChainSizesSmall[CurrentChain.BlocksInChainCount];
         R.DrawGUITextBorderedPossiblyScaledFromBase(CurrentChain.BlocksInChainCount.ToString(), 
-          GameDisplay.Instance.EffectiveLeft + XDisp + GameDisplay.ScreenBlockSize/2 - (ScoreSize.Width / 2), 
-          GameDisplay.Instance.EffectiveTop + YDisp + GameDisplay.ScreenBlockSize/2 - (ScoreSize.Height / 2), 
+          GameDisplay.Instance.EffectiveLeft + XDisp + Configuration.BlockSizeDisp/2 - (ScoreSize.Width / 2), 
+          GameDisplay.Instance.EffectiveTop + YDisp + Configuration.BlockSizeDisp/2 - (ScoreSize.Height / 2), 
           1000, 1000, ColorMath.AlmostWhite, ColorMath.DarkRed, FontType.BlackSmall, false);
       }
     }
@@ -1687,16 +1687,16 @@ public class Block{
 
     if ( Board != null && Board.LastSwitchedColorChangeBlock == this && !Game.Instance.GameSettings.DisableAutoMarking ) {
       R.DrawGUITextBorderedPossiblyScaledFromBase( BlockAutoMarkLetter, 
-        GameDisplay.Instance.EffectiveLeft + XDisp + GameDisplay.ScreenBlockSize - BlockAutoMarkLetterSize.Width,
-        GameDisplay.Instance.EffectiveTop + YDisp + GameDisplay.ScreenBlockSize - BlockAutoMarkLetterSize.Height, 
+        GameDisplay.Instance.EffectiveLeft + XDisp + Configuration.BlockSizeDisp - BlockAutoMarkLetterSize.Width,
+        GameDisplay.Instance.EffectiveTop + YDisp + Configuration.BlockSizeDisp - BlockAutoMarkLetterSize.Height, 
         10000, 10000, ColorMath.AlmostWhite,                                                      
         GameDisplay.Instance.IsFlashingFast ? ColorMath.RoyalBlue : ColorMath.DarkOrange, 
         FontType.BlackSmall, false );
     } else if ( Mark >= 0 && Mark < BlockManualMarkLetters.Length ) {
       ZenmevelSize Size = BlockManualMarkLetterSizes[Mark];
       R.DrawGUITextBorderedPossiblyScaledFromBase( BlockManualMarkLetters[Mark], 
-        GameDisplay.Instance.EffectiveLeft + XDisp + GameDisplay.ScreenBlockSize - Size.Width,
-        GameDisplay.Instance.EffectiveTop + YDisp + GameDisplay.ScreenBlockSize - Size.Height, 
+        GameDisplay.Instance.EffectiveLeft + XDisp + Configuration.BlockSizeDisp - Size.Width,
+        GameDisplay.Instance.EffectiveTop + YDisp + Configuration.BlockSizeDisp - Size.Height, 
         10000, 10000, ColorMath.AlmostWhite,                                                      
         GameDisplay.Instance.IsFlashingFast ? ColorMath.RoyalBlue : ColorMath.DarkOrange,
         FontType.BlackSmall, false );

@@ -8,9 +8,6 @@ using System.IO;
 
 public static class Configuration
 {
-    public const int FullBlockSizeSim = BlockSizeSim;
-    public static int SimPixelsInABlockSimAmount = BlockSizeSim;
-    public static int DispToSimMultiplier = SimScale;
     #region Tuning values (non-serialized)
 
     public const int CyclesPerTurn = 8;

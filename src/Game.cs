@@ -165,7 +165,7 @@ public class Game
     {
         if (XSim < 0 || YSim < 0)
             return null;
-        return GetTileAtRowCol(Board, YSim / Configuration.FullBlockSizeSim, XSim / Configuration.FullBlockSizeSim);
+        return GetTileAtRowCol(Board, YSim / Configuration.BlockSizeSim, XSim / Configuration.BlockSizeSim);
     }
 
     /// <summary>
@@ -173,8 +173,8 @@ public class Game
     /// </summary>
     public ZenmevelPoint BoardZenmevelPointToRowColUnconstrainedSim(GameBoard Board, ZenmevelPoint PointSim)
     {
-        return ZenmevelPoint.Create((int)Math.Floor((double)PointSim.X / Configuration.FullBlockSizeSim),
-            (int)Math.Floor((double)PointSim.Y / Configuration.FullBlockSizeSim));
+        return ZenmevelPoint.Create((int)Math.Floor((double)PointSim.X / Configuration.BlockSizeSim),
+            (int)Math.Floor((double)PointSim.Y / Configuration.BlockSizeSim));
     }
 
     public void AddStream(int LocationCenterXSim, int LocationCenterYSim, Chain Chain, GameBoard Board, BlockColor BlockColor, int XChangeSim, int YChangeSim,

@@ -762,8 +762,8 @@ public class GameBoard {
                             }
 
                             B = Block.GetNextFree(retVal);
-                            B.SetX(X * Configuration.FullBlockSizeSim, true);
-                            B.SetY(Y * Configuration.FullBlockSizeSim, true);
+                            B.SetX(X * Configuration.BlockSizeSim, true);
+                            B.SetY(Y * Configuration.BlockSizeSim, true);
                             B.SetBlockDesc(SpecialBlockType.None, Color < 0 ? null : BlockColor.AllColors[Color]);
                             B.SetDirection((BlockDirection)Convert.ToInt32(xAndYAndColorAndDirectionAndSpecial[3]));
 
@@ -1033,7 +1033,7 @@ public class GameBoard {
             }
 
             //Block Y values from a real-time game should all be multiples of 47000 by now
-            sb.Append((block.XSim / Configuration.FullBlockSizeSim) + "," + (block.YSim / Configuration.FullBlockSizeSim) + ","
+            sb.Append((block.XSim / Configuration.BlockSizeSim) + "," + (block.YSim / Configuration.BlockSizeSim) + ","
                 + ((block.BlockColor == null) ? "-1" : block.BlockColor.ColorIndex.ToString()) + "," + ((int)block.Direction) + ","
                 + ((int)block.Special) + "," + Configuration.WriteBool(block.IsDirectionLocked) + "," + Configuration.WriteBool(block.IsBoardedUp)
                 );
@@ -1138,8 +1138,8 @@ public class GameBoard {
         if (this.Height > Configuration.BoardMaxHeight)
             this.Height = Configuration.BoardMaxHeight;
 
-        this.SimPixelWidth = Configuration.FullBlockSizeSim * this.Width;
-        this.SimPixelHeight = Configuration.FullBlockSizeSim * this.Height;
+        this.SimPixelWidth = Configuration.BlockSizeSim * this.Width;
+        this.SimPixelHeight = Configuration.BlockSizeSim * this.Height;
         this.BaseDisplayPixelWidth = Configuration.BlockSizeDisp * this.Width;
         this.BaseDisplayPixelHeight = Configuration.BlockSizeDisp * this.Height;
         this.EffectiveDisplayPixelWidth = BaseDisplayPixelWidth;
@@ -1241,7 +1241,7 @@ public class GameBoard {
             }
             B.SkipsFormation = true;
         }
-        BLOCK_Y_MOD = highestY - this.SimPixelHeight + Configuration.FullBlockSizeSim;
+        BLOCK_Y_MOD = highestY - this.SimPixelHeight + Configuration.BlockSizeSim;
         if (BLOCK_Y_MOD > 0) {
             foreach (var B in this.Blocks) {
                 B.SetY(B.YSim - BLOCK_Y_MOD, true);
@@ -1282,7 +1282,7 @@ public class GameBoard {
                 }
 
                 if (NewBlock.YSim < this.SimPixelHeight) {
-                    NewBlock.SetY(BlockRow * Configuration.FullBlockSizeSim, true);
+                    NewBlock.SetY(BlockRow * Configuration.BlockSizeSim, true);
                 }
 
                 // Avoid overlaps
@@ -1333,7 +1333,7 @@ public class GameBoard {
                     );
                     if (ChosenBlock != null) {
                         if (ChosenBlock.YSim < this.SimPixelHeight) {
-                            ChosenBlock.SetY(i * Configuration.FullBlockSizeSim, true);
+                            ChosenBlock.SetY(i * Configuration.BlockSizeSim, true);
                         }
                         // Avoid overlaps
                         DoesntFit2 = false;
@@ -1533,10 +1533,10 @@ public class GameBoard {
         if (retVal != null) {
             bool DidOverlap = false;
             int lowestY = 0;
-            int X = Column * Configuration.FullBlockSizeSim;
+            int X = Column * Configuration.BlockSizeSim;
             foreach (Block OldB in this.Blocks) {
-                if (OldB.XSim + Configuration.FullBlockSizeSim <= X ||
-                OldB.XSim >= X + Configuration.FullBlockSizeSim) continue; // Completely outside the column
+                if (OldB.XSim + Configuration.BlockSizeSim <= X ||
+                OldB.XSim >= X + Configuration.BlockSizeSim) continue; // Completely outside the column
 
                 if (DidOverlap) {
                     if (lowestY < OldB.BottomSim) {
@@ -1549,7 +1549,7 @@ public class GameBoard {
                 }
             }
             if (!DidOverlap) {
-                lowestY -= Configuration.FullBlockSizeSim;
+                lowestY -= Configuration.BlockSizeSim;
             }
             retVal.SetX(X, true); //No network needed ever because this is pre-fill time
             retVal.SetY(lowestY, true); //No network needed ever because this is pre-fill time
@@ -1588,7 +1588,7 @@ public class GameBoard {
         }
     }
     public int GetBlockDyingCountInColumn(int Column) {
-        int X = Column * Configuration.FullBlockSizeSim;
+        int X = Column * Configuration.BlockSizeSim;
 
         int MinX = X - Configuration.BlockSizeSimMinusOne;
         int MaxX = X + Configuration.BlockSizeSimMinusOne;
@@ -1603,7 +1603,7 @@ public class GameBoard {
     }
     readonly List<Block> GetBlockCountInColumn_blocksInColumn = new List<Block>();
     public int GetBlockCountInColumn(int Column, bool IncludeDyingBlocks) {
-        int X = Column * Configuration.FullBlockSizeSim;
+        int X = Column * Configuration.BlockSizeSim;
 
         int MinX = X - Configuration.BlockSizeSimMinusOne;
         int MaxX = X + Configuration.BlockSizeSimMinusOne;
@@ -1634,19 +1634,19 @@ public class GameBoard {
                     i--;
                 }
             }
-            return GetBlockCountInColumn_blocksInColumn.Count + (this.Height - highestWallYSim / Configuration.FullBlockSizeSim);
+            return GetBlockCountInColumn_blocksInColumn.Count + (this.Height - highestWallYSim / Configuration.BlockSizeSim);
         } else {
             return GetBlockCountInColumn_blocksInColumn.Count;
         }
     }
     public Block GetTopBlockInColumn(int Column) {
-        int X = Column * Configuration.FullBlockSizeSim;
+        int X = Column * Configuration.BlockSizeSim;
 
         Block retVal = null;
 
         foreach (var B in Blocks) {
-            if (B.XSim + Configuration.FullBlockSizeSim <= X ||
-                B.XSim >= X + Configuration.FullBlockSizeSim) continue; // Completely outside the column
+            if (B.XSim + Configuration.BlockSizeSim <= X ||
+                B.XSim >= X + Configuration.BlockSizeSim) continue; // Completely outside the column
 
             if (retVal == null || retVal.YSim > B.YSim) {
                 retVal = B;
@@ -1656,20 +1656,20 @@ public class GameBoard {
         return retVal;
     }
     public Block GetPrimaryBlockOnCell(int Row, int Column) {
-        int Y = Row * Configuration.FullBlockSizeSim;
-        int X = Column * Configuration.FullBlockSizeSim;
+        int Y = Row * Configuration.BlockSizeSim;
+        int X = Column * Configuration.BlockSizeSim;
 
-        const int HALF_SIZE = Configuration.FullBlockSizeSim / 2;
+        const int HALF_SIZE = Configuration.BlockSizeSim / 2;
 
         Block retVal = null;
         int localDistanceFromCenter = 0;
         int thisBlockDistance;
         foreach (var B in Blocks) {
-            if (B.XSim + Configuration.FullBlockSizeSim <= X ||
-                B.XSim >= X + Configuration.FullBlockSizeSim) continue; // Completely outside the column
+            if (B.XSim + Configuration.BlockSizeSim <= X ||
+                B.XSim >= X + Configuration.BlockSizeSim) continue; // Completely outside the column
 
-            if (B.YSim + Configuration.FullBlockSizeSim <= Y ||
-                B.YSim >= Y + Configuration.FullBlockSizeSim) continue; // Completely outside the Y
+            if (B.YSim + Configuration.BlockSizeSim <= Y ||
+                B.YSim >= Y + Configuration.BlockSizeSim) continue; // Completely outside the Y
 
             thisBlockDistance = B.YSim - Y - HALF_SIZE + (B.XSim - X - HALF_SIZE);
             if (thisBlockDistance < 0) {

@@ -10,7 +10,6 @@ using Zenmevel.Universal;
 /// </summary>
 public class GameDisplay
 {    
-    public static int ScreenBlockSize = Configuration.BlockSizeDisp;
     public static float CircleRotation = 0f;
     public static float CursorReadyScale = 1f;
     public static bool IsCursorReadyScaleIncreasing = true;

@@ -141,8 +141,8 @@ public class ObjectiveTests
             for (int row = 0; row < Height; row++)
             {
                 Block block = Block.GetNextFree(Board);
-                block.SetX(column * Configuration.FullBlockSizeSim, true);
-                block.SetY((Board.Height - 1 - row) * Configuration.FullBlockSizeSim, true);
+                block.SetX(column * Configuration.BlockSizeSim, true);
+                block.SetY((Board.Height - 1 - row) * Configuration.BlockSizeSim, true);
                 block.SetBlockDesc(SpecialBlockType.None, BlockColor.AllColors[1]);
                 Board.AddBlock(block, false, false);
             }
@@ -168,7 +168,7 @@ public class ObjectiveTests
         GameBoard right = GameBoard.LoadFromLines(1, string.Empty, new[] { "Version:3", "Size:5|7", "CustomDifficulty_StartingFreeRows:7" }, true);
         Game.Instance.StartBoards(new List<GameBoard> { left, right }, GameTheme.InGameThemeList[0]);
         Block stone = Block.GetNextFree(right);
-        stone.SetY((right.Height - 1) * Configuration.FullBlockSizeSim, true);
+        stone.SetY((right.Height - 1) * Configuration.BlockSizeSim, true);
         stone.SetBlockDesc(SpecialBlockType.Stone, BlockColor.AllColors[1]);
         right.AddBlock(stone, false, false);
         left.BoardScore = 500;
