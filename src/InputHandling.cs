@@ -1450,14 +1450,13 @@ public class InputHandling
 
 	private void MoveSecondaryCursor(KeyboardCursorDirection Direction)
 	{
-		GameBoard boardSecondaryKeyboard = BoardSecondaryKeyboard;
-		if (boardSecondaryKeyboard == null || boardSecondaryKeyboard.IsGameOver)
+		if (BoardSecondaryKeyboard == null || BoardSecondaryKeyboard.IsGameOver)
 		{
 			return;
 		}
-		if (boardSecondaryKeyboard == BoardSecondaryKeyboard && ActiveKeyBinds[(int)KeyBind.SecondaryBlockDrag])
+		if (ActiveKeyBinds[(int)KeyBind.SecondaryBlockDrag])
 		{
-			SetDirectionOfBlockAtSecondaryCursor(Direction, boardSecondaryKeyboard);
+			SetDirectionOfBlockAtSecondaryCursor(Direction, BoardSecondaryKeyboard);
 		}
 		switch (Direction)
 		{
@@ -1474,7 +1473,7 @@ public class InputHandling
 			SecondaryCursorColumn++;
 			break;
 		}
-		if (boardSecondaryKeyboard == BoardSecondaryKeyboard && ActiveKeyBinds[(int)KeyBind.SecondaryBlockReverseDrag])
+		if (ActiveKeyBinds[(int)KeyBind.SecondaryBlockReverseDrag])
 		{
 			KeyboardCursorDirection keyboardCursorDirection = Direction;
 			switch (Direction)
@@ -1492,7 +1491,7 @@ public class InputHandling
 				keyboardCursorDirection = KeyboardCursorDirection.LEFT;
 				break;
 			}
-			SetDirectionOfBlockAtSecondaryCursor(keyboardCursorDirection, boardSecondaryKeyboard);
+			SetDirectionOfBlockAtSecondaryCursor(keyboardCursorDirection, BoardSecondaryKeyboard);
 		}
 		ConstrainSecondaryCursorPositionToGameBoard(WrapAroundOnOutOfBounds: true);
 	}
@@ -1597,14 +1596,13 @@ public class InputHandling
 
 	private void MoveTertiaryCursor(KeyboardCursorDirection Direction)
 	{
-		GameBoard boardTertiaryKeyboard = BoardTertiaryKeyboard;
-		if (boardTertiaryKeyboard == null || boardTertiaryKeyboard.IsGameOver)
+		if (BoardTertiaryKeyboard == null || BoardTertiaryKeyboard.IsGameOver)
 		{
 			return;
 		}
-		if (boardTertiaryKeyboard == BoardTertiaryKeyboard && ActiveKeyBinds[(int)KeyBind.TertiaryBlockDrag])
+		if (ActiveKeyBinds[(int)KeyBind.TertiaryBlockDrag])
 		{
-			SetDirectionOfBlockAtTertiaryCursor(Direction, boardTertiaryKeyboard);
+			SetDirectionOfBlockAtTertiaryCursor(Direction, BoardTertiaryKeyboard);
 		}
 		switch (Direction)
 		{
@@ -1621,7 +1619,7 @@ public class InputHandling
 			TertiaryCursorColumn++;
 			break;
 		}
-		if (boardTertiaryKeyboard == BoardTertiaryKeyboard && ActiveKeyBinds[(int)KeyBind.TertiaryBlockReverseDrag])
+		if (ActiveKeyBinds[(int)KeyBind.TertiaryBlockReverseDrag])
 		{
 			KeyboardCursorDirection keyboardCursorDirection = Direction;
 			switch (Direction)
@@ -1639,7 +1637,7 @@ public class InputHandling
 				keyboardCursorDirection = KeyboardCursorDirection.LEFT;
 				break;
 			}
-			SetDirectionOfBlockAtTertiaryCursor(keyboardCursorDirection, boardTertiaryKeyboard);
+			SetDirectionOfBlockAtTertiaryCursor(keyboardCursorDirection, BoardTertiaryKeyboard);
 		}
 		ConstrainTertiaryCursorPositionToGameBoard(WrapAroundOnOutOfBounds: true);
 	}
