@@ -1918,12 +1918,12 @@ public class GameBoard {
         }
     }
     public void AfterGameOver(bool AppliesToAllBoards, bool ForceShowAfterGameoverPopup) {
-        if (this.IsVictory) this.VictoryCountRemaining = 59;
+        if (this.IsVictory) this.VictoryCountRemaining = GameLoop.CyclesPerSecond;
 
         if (this.IsVictory) {
-            GameDisplay.Instance.CurrentBackgroundShaker = new Shaker(59, 3);
+            GameDisplay.Instance.CurrentBackgroundShaker = new Shaker(GameLoop.CyclesPerSecond, 3);
         } else if (!this.HasTutorialFriendlyLoss) {
-            GameDisplay.Instance.CurrentBackgroundShaker = new Shaker(59, 3);
+            GameDisplay.Instance.CurrentBackgroundShaker = new Shaker(GameLoop.CyclesPerSecond, 3);
         }
 
         if (AppliesToAllBoards || ForceShowAfterGameoverPopup) {
