@@ -1232,7 +1232,7 @@ public class GameBoard {
             HandicapPercent = 0;
         }
 
-        int BLOCK_Y_MOD = 0;
+        int BlockYOverflow = 0;
 
         int highestY = 0;
         foreach (var B in this.Blocks) {
@@ -1241,10 +1241,10 @@ public class GameBoard {
             }
             B.SkipsFormation = true;
         }
-        BLOCK_Y_MOD = highestY - this.SimPixelHeight + Configuration.BlockSizeSim;
-        if (BLOCK_Y_MOD > 0) {
+        BlockYOverflow = highestY - this.SimPixelHeight + Configuration.BlockSizeSim;
+        if (BlockYOverflow > 0) {
             foreach (var B in this.Blocks) {
-                B.SetY(B.YSim - BLOCK_Y_MOD, true);
+                B.SetY(B.YSim - BlockYOverflow, true);
             }
         }
 
